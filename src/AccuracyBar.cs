@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Logs an error on load.
+/// </summary>
+internal class AccuracyBar : MonoBehaviour {
+ 
+	void Awake() {
+		Debug.LogError("RYO: deprecated");
+	}
+}

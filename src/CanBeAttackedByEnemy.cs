@@ -1,0 +1,87 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Health))]
+public class CanBeAttackedByEnemy : MonoBehaviour
+{
+	private Health	m_health;
+	
+	public float m_damageScale = 1.0f;
+	
+	private float	m_lastSeenTime = -1000.0f;
+	private float	m_closestSpottedDistanceSq = float.PositiveInfinity;
+	private int		m_numSpots = 0;
+	
+	void Awake()
+	{
+		m_health = gameObject.GetComponent<Health>();
+	}
+
+	/// <summary>
+	/// Disabling this component removes a dead object from sight checks, which skip components that
+	/// are not enabled.
+	/// </summary>
+	void OnKilled(bool killedByPlayer)
+	{
+		enabled = false;
+	}
+	
+	void OnRevived()
+	{
+		enabled = true;
+	}
+
+	public void Damage(Vector3 hitPoint, Vector3 hitNormal, GameObject attacker, float damage)
+	{
+		m_health.Damage(hitPoint, hitNormal, attacker, damage * m_damageScale, false);
+	}
+	
+	public bool IsSpotted()
+	{
+		// Counts as spotted for 3 seconds after the last OnSpotted call.
+		return Time.time - m_lastSeenTime < 3.0f;
+	}
+	
+	public bool IsSpotted(float timeThreshold)
+	{
+		return Time.time - m_lastSeenTime < timeThreshold;
+	}
+	
+	public float GetClosestSpottedEnemyDistanceSq()
+	{
+		return m_closestSpottedDistanceSq;
+	}
+	
+	public bool IsDead()
+	{
+		return m_health.IsDead() || !m_health.enabled;
+	}
+	
+	public int GetNumSpots()
+	{
+		return m_numSpots;
+	}
+	
+	/// <summary>
+	/// Sightings within 0.25 s of each other are merged, keeping the closest distance. A longer gap
+	/// starts a fresh record and resets the spot count.
+	/// </summary>
+	public void OnSpotted(float distanceSq)
+	{
+		if( IsSpotted(0.25f) )
+		{
+			m_closestSpottedDistanceSq = Mathf.Min(m_closestSpottedDistanceSq, distanceSq);
+		}
+		else
+		{
+			m_closestSpottedDistanceSq = distanceSq;
+			m_numSpots = 0;
+		}
+		
+		m_lastSeenTime = Time.time;
+	}
+	
+	public void OnNewSpot()
+	{
+		++m_numSpots;
+	}
+}

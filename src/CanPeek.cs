@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty marker component; only its presence means anything.
+/// </summary>
+class CanPeek : MonoBehaviour {
+}

@@ -1,0 +1,111 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Screen-based dialog front; only ShowYesNo opens a screen, the other methods only log an error.
+/// </summary>
+internal class DialogManager : MonoBehaviour {
+	private static DialogManager g_instance = null;
+
+	public static DialogManager Instance()
+	{
+		return g_instance;
+	}
+	
+	/// <summary>
+	/// Instance stays null until Start runs, so callers in earlier Awake or Start calls get null.
+	/// </summary>
+	private void Start () {
+		g_instance = this;
+	}
+	
+	public void CloseAll()
+	{
+        Debug.LogError("CloseAll");
+	}
+
+	public bool IsShowing()
+	{
+        Debug.LogError("IsShowing");
+        return false;
+	}
+
+	public void ShowPause()
+	{
+        Debug.LogError("ShowPause");
+	}
+
+	/// <summary>
+	/// The yes and no label strings are not passed on to the screen.
+	/// </summary>
+	public void ShowYesNo(string message, string yesLabelString, string noLabelString, YesNoCallback callback )
+	{
+        YesNoDialog.InitScreen(message, callback);
+        FEScreenManager.Instance().PushScreen("YesNoDialog");
+	}
+
+	public void ShowContinue(string message, string buttonString, ContinueCallback callback )
+	{
+        Debug.LogError("ShowContinue");
+	}
+
+	public void ShowContinue(string message, ContinueCallback callback )
+	{
+        Debug.LogError("ShowContinue");
+	}
+
+    public void ShowCharacter(string message, bool tickerText = true, float autoContinueAfterTime = 0f)
+    {
+        Debug.LogError("ShowCharacter");
+    }
+
+    public void ShowCharacterSmall(string message, bool tickerText = true, float autoContinueAfterTime = 0f)
+    {
+        Debug.LogError("ShowCharacterSmall");
+    }
+
+    public void ShowCharacterGoto(string message, string gotoText, ContinueCallback callback, bool tickerText = true, float autoContinueAfterTime = 0f)
+    {
+        Debug.LogError("ShowCharacterGoto");
+    }
+
+    public void ShowConfirmQuitDialog()
+    {
+        Debug.LogError("ShowConfirmQuitDialog");
+    }
+
+	public void ShowOptions(string message, List<string> options, OptionsCallback callback)
+    {
+        Debug.LogError("ShowOptions");
+    }
+	
+	public void ShowHelpDialog()
+	{
+        Debug.LogError("ShowHelpDialog");
+	}
+
+	public void CloseCharacter()
+	{
+        Debug.LogError("CloseCharacter");
+	}
+
+	public void ShowFillSpeedUp()
+	{
+        Debug.LogError("ShowFillSpeedUp");
+	}
+
+	public void ShowHelicopterAssign(string message, GlobeLocationData location, YesNoCallback callback)
+	{
+        Debug.LogError("ShowHelicopterAssign");
+	}
+
+	public void ShowGroundReport(GlobeLocationData location)
+	{
+        Debug.LogError("ShowGroundReport");
+	}
+
+	public void ShowProtectionMissionDetails(GlobeLocationData locationData)
+	{
+        Debug.LogError("ShowProtectionMissionDetails");
+	}
+}

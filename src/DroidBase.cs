@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Has no members. Adding it to an object adds no behaviour.
+/// </summary>
+class DroidBase : MonoBehaviour
+{
+	
+}

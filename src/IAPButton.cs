@@ -1,0 +1,11 @@
+using UnityEngine;
+
+class IAPButton : MonoBehaviour
+{
+    /// <summary>
+    /// Clicking does nothing.
+    /// </summary>
+    void OnClick()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component, no behaviour of its own.
+/// </summary>
+public class RescueFlare : MonoBehaviour {
+	
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no state or behaviour.
+/// </summary>
+public class TutorialState : MonoBehaviour
+{
+}
