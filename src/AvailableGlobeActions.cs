@@ -201,7 +201,7 @@ public class AvailableGlobeActions : MonoBehaviour
 			HelicopterData sendportHeloData = FrontEndStateController.Instance().GetSelectedHelicopter();
 			
 			LocationMissionUtils.SendHelicopterResult result = LocationMissionUtils.TryToSendHelicopterToLocation(sendportHeloData, locationSendToData);
-			if(result != LocationMissionUtils.SendHelicopterResult.ActionSuccessful)
+			if(result != LocationMissionUtils.SendHelicopterResult.Success)
 			{
 				switch(result)
 				{

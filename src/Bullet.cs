@@ -1,5 +1,7 @@
 using UnityEngine;
 
+public delegate void BulletHitCallback(GameObject hitObject, Vector3 hitPoint, Vector3 hitNormal, Vector3 bulletDirection);
+
 //===========================================
 // Displays a bullet
 //===========================================

@@ -16,7 +16,7 @@ class CharacterDialog : MonoBehaviour {
 		m_gotoButton = GameObjectUtils.FindChildGameObject(transform, "GotoButton");
 	}
 
-	public void Init(string message, bool tickerText, float autoContinueAfterTime, string gotoButtonText, ContinueCallback callback)
+	public void Init(string message, bool tickerText, float autoContinueAfterTime, string gotoButtonText = null, ContinueCallback callback = null)
 	{
 		gameObject.SetActive (true);
 

@@ -10,7 +10,7 @@ public class CheckForGameEnd : MonoBehaviour
 	{
 		GameStateDataController.eMetaGameState gameState = GameStateDataController.Instance().GetMetaGameState();
 		if(gameState != GameStateDataController.eMetaGameState.IN_PROGRESS && 
-		   gameState != GameStateDataController.eMetaGameState.INITIALISING)
+		   gameState != GameStateDataController.eMetaGameState.NONE)
 		{
 			GlobeController.Instance().AutoSpin();
 			if(gameState == GameStateDataController.eMetaGameState.SUCCESS || 

@@ -24,7 +24,7 @@ class CityInfectionHealthWidget : MonoBehaviour
 		m_locationData = data;
 		// The stored data is set before this check, so Update still runs for a non-infected
 		// location and keeps hiding the widget.
-		if (data == null || data.GetLocationType() != GlobeLocationData.eLocationType.INFECTED)
+		if (data == null || !data.IsInfected())
 		{
 			m_showHide.Hide();
 			return;

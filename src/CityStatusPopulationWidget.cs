@@ -32,7 +32,7 @@ internal class CityStatusPopulationWidget : MonoBehaviour
 	
 	public void Init(GlobeLocationData data)
 	{
-		bool isCity = (data != null && data.GetLocationType() == GlobeLocationData.LocationType.CITY);
+		bool isCity = (data != null && data.GetLocationType() == GlobeLocationData.eLocationType.CITY);
 		if(isCity == false)
 		{
 			Hide();

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-delegate void ContinuedCallback();
+delegate void ContinueCallback();
 
 /// <summary>
 /// Screen text and callback are static, set by InitScreen before the screen is pushed; one dialog
@@ -9,9 +9,9 @@ delegate void ContinuedCallback();
 internal class ContinueDialog : MonoBehaviour
 {
 	static string g_textMessage = string.Empty;
-	static ContinuedCallback g_callback = null;
+	static ContinueCallback g_callback = null;
 
-	public static void InitScreen(string message, ContinuedCallback callback = null)
+	public static void InitScreen(string message, ContinueCallback callback = null)
 	{
 		g_textMessage = message;
 		g_callback = callback;

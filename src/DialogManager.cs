@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Screen-based dialog front; only ShowYesNo opens a screen, the other methods only log an error.
+/// Screen-based dialog front; only ShowYesNo and ShowPause open a screen, the other methods only log an error.
 /// </summary>
 internal class DialogManager : MonoBehaviour {
 	private static DialogManager g_instance = null;
@@ -32,7 +32,7 @@ internal class DialogManager : MonoBehaviour {
 
 	public void ShowPause()
 	{
-        Debug.LogError("ShowPause");
+        FEScreenManager.Instance().PushScreen("PauseDialog");
 	}
 
 	/// <summary>

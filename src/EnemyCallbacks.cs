@@ -1,5 +1,8 @@
 using UnityEngine;
 
+public delegate void OnKilledCallback(GameObject enemy, bool causedByPlayer);
+public delegate void OnEnabledCallback(GameObject enemy);
+
 public class EnemyCallbacks : MonoBehaviour 
 {
 	private OnKilledCallback m_onKilledCallback;

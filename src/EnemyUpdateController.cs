@@ -2,6 +2,9 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
+public delegate void UpdateOwnedRoundRobinCallback();
+public delegate void UpdateInRangePerFrameCallback();
+
 /// <summary>
 /// Singleton that owns enemy spawning, pooling, per-frame range updates, respawning and blood
 /// effects. Only the last instance to run Awake is returned by Instance.

@@ -139,7 +139,7 @@ public class Equipment : MonoBehaviour
 	/// </summary>
 	public void CheckUnlockState()
 	{
-		if( m_researchable != null && m_researchable.GetState() == Researchable.eState.NOT_RESEARCHABLE )
+		if( m_researchable != null && m_researchable.GetState() == Researchable.eState.LOCKED )
 		{
 			Transform parent = m_researchable.transform.parent;
 			if( parent != null )

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using ZombieRivals;
 
 /// <summary>
 /// Runs one extermination mission: drops the player in, tracks remaining pods on the HUD and
@@ -42,6 +41,10 @@ public class ExterminateMode : MonoBehaviour
         // Update reads both every frame.
         m_extractionLogic   = gameObject.AddComponent<GameModeExtractionLogic>();
         m_gameState         = gameObject.AddComponent<GameState>();
+        // m_timer was never set, so the time limit was dead; nothing else gives a mission its
+        // time, so it gets GameModeTimer's default of 5 minutes.
+        m_timer             = gameObject.AddComponent<GameModeTimer>();
+        m_timer.SetTime(5.0f * 60.0f);
     }
 
     /// <summary>

@@ -154,7 +154,7 @@ public class FrontEndStateController : MonoBehaviour
 		return this.m_selectedEquipment;
 	}
 
-	public void SendCurrentScreenMessage(string message, UnityEngine.Object param)
+	public void SendCurrentScreenMessage(string message, UnityEngine.Object param = null)
 	{
 		FEScreenManager.Instance().SendMessageToScreen(message, param);
 	}
@@ -205,7 +205,8 @@ public class FrontEndStateController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The screen stack methods below only log errors and do nothing.
+	/// PushScreen and TransitionToNewScreen go to FEScreenManager's stack; the other screen stack
+	/// methods below only log errors and do nothing.
 	/// </summary>
 	public void ClearScreenStack()
 	{
@@ -220,7 +221,7 @@ public class FrontEndStateController : MonoBehaviour
 
 	public void PushScreen(string screenName)
 	{
-		Debug.LogError("PushScreen " + screenName);
+		FEScreenManager.Instance().PushScreen(screenName);
 	}
 
 	private void PushScreenAsOverlay(FrontEndScreen newScreen)
@@ -240,7 +241,7 @@ public class FrontEndStateController : MonoBehaviour
 
 	public void TransitionToNewScreen(string screenName)
 	{
-		Debug.LogError("TransitionToNewScreen " + screenName);
+		FEScreenManager.Instance().GoToScreen(screenName);
 	}
 
 	private IEnumerator InterpolateCamera(FrontEndScreen newScreen)

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ZombieRivals;
 
 /// <summary>
 /// Owns the outro osprey: finds the extraction area, spawns the pickup sequence hidden, and plays

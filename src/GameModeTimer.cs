@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZombieRivals;
 
 /// <summary>
 /// Counts down from the mode time only while started; it can go negative, which callers treat as

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZombieRivals;
 
 /// <summary>
 /// Tracks whether the mission has started and finished and starts or stops the scene's mode timer

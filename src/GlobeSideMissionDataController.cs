@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using MissionRewards;
+using static MissionRewards;
 
 /// <summary>
 /// Owns every side mission spec found among its children and splits them into unlock, credit and

@@ -13,10 +13,12 @@ public class GlobeTowerHealthData : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves m_isDamaged unchanged, so only a loaded save can make IsDamaged true.
+    /// Marks the tower damaged and tells the tower renderer, which passes it to the tower's model.
     /// </summary>
     public void Damage()
     {
+        m_isDamaged = true;
+        SigslotController.SendSignal("OnTowerDamaged", GetComponent<GlobeTowerData>());
     }
 
     public bool IsDamaged()

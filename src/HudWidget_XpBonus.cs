@@ -1,4 +1,5 @@
 using UnityEngine;
+using HutongGames.PlayMaker;
 
 /// <summary>
 /// Controls the XP bonus hud widget

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-using Partner.Steam;
-using Partner;
-
 /// <summary>
 /// Uploads one score at a time; calls made while a request is pending are dropped.
 /// </summary>

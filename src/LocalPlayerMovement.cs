@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SimpleAI.Navigation;
-using SimpleAI.Movement;
 
 /// <summary>
 /// Moves one squad soldier along a waypoint list. It takes a straight line when a sphere cast finds

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 class LocalSoldierController : MonoBehaviour
 {
     static LocalSoldierController g_instance = null;
+    public const int NUM_SOLDIERS = 4; // the most in a squad: a helicopter carries four
 
     public static LocalSoldierController Instance()
     {
@@ -505,6 +506,10 @@ class LocalSoldierController : MonoBehaviour
 
     void UpdateSoldierState(int soldierIndex, PlayerState soldierState)
     {
+        // A dead soldier is offered for revival until revived or abandoned, one panel at a time.
+        if (m_soldiers[soldierIndex].IsDead() && !m_soldiers[soldierIndex].shownRevive && HUDPanelController.Instance() != null && !HUDPanelController.Instance().IsRevivalPanelShowing())
+            HUDPanelController.Instance().ShowRevivePanel(soldierIndex, m_soldiers[soldierIndex].soldier, m_soldiers[soldierIndex].health);
+
         if (m_soldiers[soldierIndex].IsDead() || !m_soldiers[soldierIndex].IsActive())
             return;
 

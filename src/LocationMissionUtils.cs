@@ -79,7 +79,7 @@ public class LocationMissionUtils
     };
 
     /// <summary>
-    /// Checks run in priority order: meteor first, then side mission, then non-normal types are
+    /// Checks run in priority order: meteor first, then side mission, then non-city types are
     /// INVALID, then protection, zompod, infection and population states.
     /// </summary>
     public static eLocationState CalculateLocationState(GlobeLocationData locationData)
@@ -88,13 +88,13 @@ public class LocationMissionUtils
         {
             return eLocationState.METEOR;
         }
-        // A side mission wins even for a location whose type is not NORMAL, because this check
+        // A side mission wins even for a location whose type is not CITY, because this check
         // comes before the type filter.
         if (locationData.IsSideMissionActive())
         {
             return eLocationState.SIDE_MISSION;
         }
-        if (locationData.GetLocationType() != GlobeLocationData.eLocationType.NORMAL)
+        if (locationData.GetLocationType() != GlobeLocationData.eLocationType.CITY)
         {
             return eLocationState.INVALID;
         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZombieRivals;
 
 /// <summary>
 /// Grading data for a finished mission; full success needs every count at its maximum, danger at or

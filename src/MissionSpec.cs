@@ -11,7 +11,7 @@ public class MissionSpec : MonoBehaviour
     // Serialized fields for inspector
 
     public enum eMode { MODE_SEARCH_AND_REPAIR, MODE_REINFORCEMENT };
-    public eMode m_mode;
+    public global::eMode m_mode;
 
     public EnemyProgressionSpec[] m_enemies;
     public EnemyProgressionSpec[] m_spawnEnemies; // used for reinforcements

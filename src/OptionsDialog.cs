@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+delegate void OptionsCallback(string option);
+
 /// <summary>
 /// Builds up to five option buttons from a hidden prefab, stacked vertically around the message.
 /// </summary>

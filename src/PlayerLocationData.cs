@@ -46,7 +46,7 @@ public class PlayerLocationData : MonoBehaviour
 		m_leaderboardLat = 0f;
 	}
 
-	private void OnSerialiser( HashTableSerialiser profile )
+	private void OnSerialise( HashTableSerialiser profile )
 	{
 		profile.Serialise( "m_campaignLong", ref m_campaignLong );
 		profile.Serialise( "m_campaignLat", ref m_campaignLat );

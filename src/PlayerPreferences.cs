@@ -54,7 +54,7 @@ internal class PlayerPreferences : MonoBehaviour
 	{
 	}
 
-	private void OnSerialiser( HashTableSerialiser profile )
+	private void OnSerialise( HashTableSerialiser profile )
 	{
 	}
 

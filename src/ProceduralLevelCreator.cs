@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using SimpleJSON;
 
 /// <summary>
 /// Waits for a ready LevelCreator and a LevelSpec, rebuilds the level until its counts match the

@@ -49,11 +49,9 @@ internal class ProtectMissionSuccessDialog : MonoBehaviour
 	private void CountUp( GlobeLocationData location, GlobeProtectionMissionData missionData)
 	{
 		StartTicker("CODE_CreditsLabel", missionData.m_numCredits);
-		// Rewards are granted right away; the tickers only animate the display.
-		PlayerData15.Instance().AwardCredits(missionData.m_numCredits);
 		StartTicker("CODE_ResearchLabel", missionData.m_numResearchPoints);
-		PlayerData15.Instance().AwardResearchPoints(missionData.m_numResearchPoints);
 		
+		// MissionFinished pays the rewards; the tickers only animate the display.
 		missionData.MissionFinished(location);
 	}
 

@@ -33,7 +33,7 @@ public class QuickInfoPopup : MonoBehaviour
             {
                 GlobeLocationData location = locations[i];
 
-                if ((location.GetLocationType() == GlobeLocationData.eLocationType.MISSION) ||
+                if ((location.GetLocationType() == GlobeLocationData.eLocationType.CITY && location.IsInfected()) ||
                     (location.GetLocationType() == GlobeLocationData.eLocationType.SIDE_MISSION && location.IsSideMissionActive()))
                 {
                     if (!m_recentLocation.Contains(location))

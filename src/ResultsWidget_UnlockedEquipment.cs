@@ -38,7 +38,7 @@ public class ResultsWidget_UnlockedEquipment : MonoBehaviour
 			else if (CurrentMissionSetup.Instance().m_rewards.GetInventoryUnlocks().Count > 0)
 			{
 				// Only the first inventory unlock is displayed.
-				InventoryUnlock iu = CurrentMissionSetup.Instance().m_rewards.GetInventoryUnlocks()[0];
+				MissionRewards.InventoryUnlock iu = CurrentMissionSetup.Instance().m_rewards.GetInventoryUnlocks()[0];
 				Equipment unlockEquip = EquipmentDatabase.Instance().FindEquipment(iu.m_equipID);
 			
 				SetupInventryUnlock(

@@ -96,9 +96,9 @@ class SideMissionStatusWidget : MonoBehaviour
                 // Any non-tower equipment is assumed to carry a HelicopterEquipment whose prefab
                 // holds HelicopterData; that type name becomes the state.
                 HelicopterEquipment helicopterEquipment = equipment.GetComponent<HelicopterEquipment>();
-                HelicopterData data = helicopterEquipment.m_helicopterDataPrefab.GetComponent<HelicopterData>();
+                HelicopterData helicopterData = helicopterEquipment.m_helicopterDataPrefab.GetComponent<HelicopterData>();
 
-                m_inventoryUnlockDataDictionary.SetVariable("UnlockType_State", data.GetHelicopterType().ToString());
+                m_inventoryUnlockDataDictionary.SetVariable("UnlockType_State", helicopterData.GetHelicopterType().ToString());
             }
 
             m_inventoryUnlockDataDictionary.UpdateVariables();

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Static signal/slot dispatcher: signals are keyed by the hash of a method name, and sending one
-/// calls that public instance method on every registered slot by reflection.
+/// calls that instance method on every registered slot by reflection.
 /// </summary>
 public class SigslotController : MonoBehaviour {
 
@@ -87,9 +87,9 @@ public class SigslotController : MonoBehaviour {
 			}//if object has been destroyed but not unregistered
 
 			Type type = currObject.GetType();
-			// The slot must have a public instance method with this exact name and matching
-			// parameters, or the call fails.
-			MethodInfo functionInfo = type.GetMethod( functionName , BindingFlags.Public | BindingFlags.Instance | BindingFlags.FlattenHierarchy );
+			// The slot must have an instance method (public or private) with this exact name and
+			// matching parameters, or the call fails.
+			MethodInfo functionInfo = type.GetMethod( functionName , BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.FlattenHierarchy );
 			functionInfo.Invoke( currObject , objects);
 			
 			

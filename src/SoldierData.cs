@@ -604,7 +604,7 @@ public class SoldierData : MonoBehaviour {
 	}
 
 	public void Killed() {
-		m_isDead = false;
+		m_isDead = true;
 	}
 
 	public int GetHelicopterID() {
@@ -638,7 +638,7 @@ public class SoldierData : MonoBehaviour {
 	}
 
 	public void SetWeapon(Equipment equip) {
-		if(equip.m_type == eEquipmentType.PRIMARY) {
+		if(equip.m_type == Equipment.eType.PRIMARY) {
 			m_primaryWeapon = equip.name;
 		}
 		else {

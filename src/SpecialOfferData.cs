@@ -66,7 +66,7 @@ public class SpecialOfferData : MonoBehaviour
 		profile.PopPath();
 	}
 
-	private void OnSerialiser( HashTableSerialiser profile )
+	private void OnSerialise( HashTableSerialiser profile )
 	{
 		profile.Serialise( "m_lastSeenId", ref m_lastSeenId );
 		profile.Serialise( "m_givenStarterPack", ref m_givenStarterPack );

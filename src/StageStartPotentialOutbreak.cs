@@ -22,7 +22,7 @@ public class StageStartPotentialOutbreak : MonoBehaviour
 
 		foreach( GlobeLocationData location in gdc.GetLocations() )
 		{
-			if ( location.GetLocationType() == eLocationType.CITY &&
+			if ( location.GetLocationType() == GlobeLocationData.eLocationType.CITY &&
 				!location.IsInfected() && 
 				!location.IsOutbreakWaitingOrInProgress() && 
 				!location.IsProtectionMission() && 

@@ -44,7 +44,7 @@ public class StartPotentialOutbreakParams
 		{
 			// Skips cities already infected, pending, protected or next to a potential or infected
 			// city.
-			if ( location.GetLocationType() == eLocationType.CITY &&
+			if ( location.GetLocationType() == GlobeLocationData.eLocationType.CITY &&
 				!location.IsLinkedToZomPod() &&
 				!location.IsOutbreakWaitingOrInProgress() &&
 				!location.IsProtectionMission() &&

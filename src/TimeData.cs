@@ -8,6 +8,8 @@ using UnityEngine;
 public class TimeData : MonoBehaviour
 {
 	private const float VISUAL_TIME_MULTIPLIER = 30f;
+	public const int SECONDS_IN_MINUTE = 60;
+	public const int MINUTES_IN_HOUR = 60;
 
 	private static TimeData g_instance = null;
 

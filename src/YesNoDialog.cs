@@ -2,6 +2,8 @@ using System;
 using UnityEngine;
 using Random=UnityEngine.Random;
 
+delegate void YesNoCallback(bool yes);
+
 /// <summary>
 /// Modal yes/no prompt; the message and callback are static, so InitScreen must precede each push.
 /// </summary>

@@ -34,7 +34,7 @@ namespace GO.PlayMaker
 			List<GlobeLocationData> locations	= GlobeDataController.Instance().GetLocations();
 			foreach ( GlobeLocationData locationData in locations )
 			{
-				if( locationData.GetLocationType() == GlobeLocationData.eType.BASE && locationData.IsInfected() )
+				if( locationData.GetLocationType() == GlobeLocationData.eLocationType.CITY && locationData.IsInfected() )
 				{
 					locationData.CleanupInfection( m_cleanSpeed * Time.deltaTime );
 					bCleaned	= true;

@@ -1,4 +1,3 @@
-using VALVAVIO.FlowControl;
 using UnityEngine;
 using HutongGames.PlayMaker;
 

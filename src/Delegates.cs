@@ -1,0 +1,4 @@
+/// <summary>
+/// Draws immediate-mode GUI; registered with GUIManager.
+/// </summary>
+public delegate void OnGUIRenderCallback();

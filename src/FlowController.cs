@@ -1,0 +1,305 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Runs the game's scenes: the boot builds the data root, the globe and the services that the
+/// boot and data scenes held, then moves between the story, front-end and mission scenes. Scene
+/// loads clear what is not DontDestroyOnLoad; each scene's own script is created once it loads.
+/// </summary>
+public class FlowController : MonoBehaviour
+{
+	public enum eState
+	{
+		BOOT,
+		PRE_MISSION_STORY,
+		FRONTEND,
+		MISSION,
+		POST_MISSION_STORY
+	}
+
+	private const string FRONTEND_SCENE = "FrontEnd15";
+	private const string MISSION_BOOT_SCENE = "MissionBoot15";
+	private const string PRE_MISSION_STORY_SCENE = "PreMissionStory15";
+	private const string POST_MISSION_STORY_SCENE = "PostMissionStory15";
+
+	private static FlowController g_instance = null;
+
+	private eState m_state = eState.BOOT;
+	private string m_loadingScene = null;
+
+	/// <summary>
+	/// Creates the flow controller on first use; it survives scene loads.
+	/// </summary>
+	public static FlowController Instance()
+	{
+		if (g_instance == null)
+		{
+			GameObject go = new GameObject("FlowController");
+			DontDestroyOnLoad(go);
+			g_instance = go.AddComponent<FlowController>();
+		}
+		return g_instance;
+	}
+
+	void Awake()
+	{
+		g_instance = this;
+	}
+
+	void OnDestroy()
+	{
+		if (g_instance == this)
+		{
+			g_instance = null;
+		}
+	}
+
+	public eState GetState()
+	{
+		return m_state;
+	}
+
+	/// <summary>
+	/// Signals are registered before any Start runs. The first scene loads once the boot screen
+	/// has gone, so that it can finish and turn input back on.
+	/// </summary>
+	public void BootGame()
+	{
+		SigslotSignals.RegisterAll();
+		if (ExtractionData.Instance() == null)
+		{
+			CreateData();
+		}
+		if (Globe.Instance() == null)
+		{
+			CreateGlobe();
+		}
+		CreateServices();
+		StartCoroutine(UpdateBoot());
+	}
+
+	/// <summary>
+	/// The newest save is loaded after the data classes have started; without one the profile
+	/// starts fresh. The tutorial comes first until it has been played.
+	/// </summary>
+	private IEnumerator UpdateBoot()
+	{
+		yield return 0;
+		SaveGameManager saves = SaveGameManager.Instance();
+		saves.Refresh();
+		if (saves.GetNumSlots() == 0 || !saves.Load(saves.GetSlotDescriptorByIndex(0).m_uid))
+		{
+			ExtractionData.Instance().BroadcastMessage("Reset", SendMessageOptions.DontRequireReceiver);
+		}
+		while (FindObjectOfType(typeof(BootFrontend)) != null)
+		{
+			yield return 0;
+		}
+		if (PettyData.Instance().m_playedThroughTutorial)
+		{
+			LoadFrontEnd();
+		}
+		else
+		{
+			Load(eState.PRE_MISSION_STORY, PRE_MISSION_STORY_SCENE);
+		}
+	}
+
+	/// <summary>
+	/// False while another load is under way.
+	/// </summary>
+	public bool LoadMission()
+	{
+		return Load(eState.MISSION, MISSION_BOOT_SCENE);
+	}
+
+	/// <summary>
+	/// A campaign starts when none has been started or the last one was quit.
+	/// </summary>
+	public void LoadFrontEnd()
+	{
+		if (GameStateDataController.Instance().GetMetaGameState() == GameStateDataController.eMetaGameState.NONE)
+		{
+			ExtractionData.Instance().StartCampaign();
+		}
+		Load(eState.FRONTEND, FRONTEND_SCENE);
+	}
+
+	/// <summary>
+	/// As LoadFrontEnd, and a finished campaign is replaced by a new one.
+	/// </summary>
+	public void LoadMainMenu()
+	{
+		if (GameStateDataController.Instance().GetMetaGameState() == GameStateDataController.eMetaGameState.FINISHED)
+		{
+			ExtractionData.Instance().StartCampaign();
+		}
+		LoadFrontEnd();
+	}
+
+	public void LoadPostMissionStory()
+	{
+		Load(eState.POST_MISSION_STORY, POST_MISSION_STORY_SCENE);
+	}
+
+	private bool Load(eState state, string scene)
+	{
+		if (m_loadingScene != null)
+		{
+			return false;
+		}
+		m_loadingScene = scene;
+		m_state = state;
+		Application.LoadLevel(scene);
+		return true;
+	}
+
+	/// <summary>
+	/// Creates the loaded scene's script, as the scene held it.
+	/// </summary>
+	void OnLevelWasLoaded(int levelIndex)
+	{
+		if (Application.loadedLevelName != m_loadingScene)
+		{
+			return;
+		}
+		m_loadingScene = null;
+		if (m_state == eState.FRONTEND || m_state == eState.MISSION)
+		{
+			new GameObject("FEScreenManager", typeof(FEScreenManager));
+			new GameObject("FEFlowController", typeof(FEFlowController));
+		}
+		switch (m_state)
+		{
+		case eState.MISSION:
+			new GameObject("LevelBootup15").AddComponent<LevelBootup15>();
+			break;
+		case eState.FRONTEND:
+			new GameObject("FrontEndStateController").AddComponent<FrontEndStateController>();
+			break;
+		case eState.PRE_MISSION_STORY:
+			new GameObject("PreMissionStoryScreen").AddComponent<PreMissionStoryScreen>();
+			break;
+		case eState.POST_MISSION_STORY:
+			new GameObject("PostMissionStoryScreen").AddComponent<PostMissionStoryScreen>();
+			break;
+		}
+	}
+
+	/// <summary>
+	/// Each data class is its own child of the root, named after it, as the saves store each child
+	/// in a table of its name; child order is load order. The globe data controllers share one
+	/// child, as they look each other up, with the locations loaded before the towers.
+	/// </summary>
+	private static void CreateData()
+	{
+		GameObject root = new GameObject("ExtractionData");
+		DontDestroyOnLoad(root);
+		root.AddComponent<ExtractionData>();
+		Transform parent = root.transform;
+		AddChild<DifficultySettings>(parent);
+		AddChild<MetaGameParams>(parent);
+		AddChild<ResearchParams>(parent);
+		AddChild<WarPointParams>(parent);
+		AddChild<InventoryParams>(parent);
+		AddChild<ZomberryParams>(parent);
+		AddChild<EquipmentDatabase>(parent);
+		AddChild<MissionSpecController>(parent);
+		GameObject globeData = AddChild<GlobeDataController>(parent).gameObject;
+		globeData.AddComponent<OutbreakDataController>();
+		globeData.AddComponent<TowerLocationDataController>();
+		AddChild<PopulationNodeDataController>(parent);
+		AddChild<InfectionNodeDataPool>(parent);
+		AddChild<HelicopterDataController>(parent);
+		AddChild<GlobeSideMissionDataController>(parent);
+		AddChild<GlobeProtectionMissionDataController>(parent);
+		AddChild<SoldierRoster>(parent);
+		AddChild<PlayerData15>(parent);
+		AddChild<TimeData>(parent);
+		CreateStage(AddChild<GameStateDataController>(parent));
+		AddChild<InGameProgressionData>(parent);
+		AddChild<CurrentMissionSetup>(parent).gameObject.AddComponent<LevelSpec>();
+		AddChild<CurrentMissionResults>(parent);
+		AddChild<PlayerLocationData>(parent);
+		AddChild<PettyData>(parent);
+		AddChild<MessageData>(parent);
+		AddChild<StatsData>(parent);
+		AddChild<ZomberryPot>(parent);
+		AddChild<SpecialOfferData>(parent);
+	}
+
+	/// <summary>
+	/// The stage prefab that GameStateDataController copies for each campaign: an inactive object
+	/// under it, so its controllers never wake, holding each stage controller as a named child
+	/// (the pressure director with the potential outbreak control it looks up on itself) and one
+	/// mission spec per mode. The director needs one set of meteor params: the last set serves
+	/// every later meteor.
+	/// </summary>
+	private static void CreateStage(GameStateDataController gameState)
+	{
+		GameObject stage = new GameObject("Stage");
+		stage.SetActive(false);
+		stage.transform.parent = gameState.transform;
+		Transform parent = stage.transform;
+		AddChild<GlobalOutbreakState>(parent);
+		AddChild<SideMissionControl>(parent);
+		AddChild<ProtectionMissionControl>(parent);
+		AddChild<MissionPickupControl>(parent);
+		OutbreakPressureControl pressure = AddChild<OutbreakPressureControl>(parent);
+		pressure.m_meteorParams = new OutbreakPressureControl.MeteorParams[] { new OutbreakPressureControl.MeteorParams() };
+		pressure.gameObject.AddComponent<PotentialOutbreakControl>();
+		AddChild<LocationOutbreakLevelControl>(parent);
+		AddChild<StageStartPotentialOutbreak>(parent);
+		foreach (eMode mode in System.Enum.GetValues(typeof(eMode)))
+		{
+			MissionSpec spec = AddChild<MissionSpec>(parent);
+			spec.gameObject.name = "MissionSpec" + mode;
+			spec.m_mode = mode;
+			if (mode == eMode.REINFORCEMENT)
+			{
+				spec.gameObject.AddComponent<ReinforcementModeSpec>();
+			}
+		}
+		gameState.m_stages = new GameObject[] { stage };
+	}
+
+	/// <summary>
+	/// The globe survives scene loads with its camera and lens flare as children.
+	/// </summary>
+	private static void CreateGlobe()
+	{
+		GameObject globe = new GameObject("Globe");
+		DontDestroyOnLoad(globe);
+		globe.AddComponent<SphereCollider>();
+		globe.AddComponent<Globe>();
+		new GameObject("ProFlareSetup").transform.parent = globe.transform;
+		GameObject camera = new GameObject("GlobeCamera");
+		camera.transform.parent = globe.transform;
+		camera.AddComponent<Camera>();
+		camera.AddComponent<GlobeCamera>();
+		globe.AddComponent<GlobeController>();
+	}
+
+	private static void CreateServices()
+	{
+		GameObject services = new GameObject("Services");
+		DontDestroyOnLoad(services);
+		Transform parent = services.transform;
+		AddChild<QualitySettingsManager>(parent);
+		AddChild<TimeScaleController>(parent);
+		AddChild<AnalyticsTracker>(parent);
+		AddChild<ProfileManager>(parent);
+		AddChild<SaveGameManager>(parent);
+		AddChild<PlayerPreferences>(parent);
+		AddChild<MusicManager>(parent);
+		AddChild<GeneralAudioManager>(parent);
+		AddChild<FETimeManager>(parent);
+	}
+
+	private static T AddChild<T>(Transform parent) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name);
+		go.transform.parent = parent;
+		return go.AddComponent<T>();
+	}
+}

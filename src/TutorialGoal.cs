@@ -1,0 +1,4 @@
+public abstract class TutorialGoal
+{
+	public abstract bool Complete();
+}

@@ -1,0 +1,114 @@
+// Stand-in for the Unity engine (Mathf): written from the project's callers.
+using System;
+
+namespace UnityEngine
+{
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Infinity = float.PositiveInfinity;
+		public const float Deg2Rad = PI / 180f;
+		public const float Rad2Deg = 180f / PI;
+		public static readonly float Epsilon = float.Epsilon;
+
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float Asin(float f) { return (float)Math.Asin(f); }
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static int Abs(int i) { return Math.Abs(i); }
+		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+		public static float Floor(float f) { return (float)Math.Floor(f); }
+		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
+		public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
+
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Min(params float[] values)
+		{
+			float m = values.Length > 0 ? values[0] : 0f;
+			for (int i = 1; i < values.Length; i++) { if (values[i] < m) m = values[i]; }
+			return m;
+		}
+		public static int Min(params int[] values)
+		{
+			int m = values.Length > 0 ? values[0] : 0;
+			for (int i = 1; i < values.Length; i++) { if (values[i] < m) m = values[i]; }
+			return m;
+		}
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
+		public static float Max(params float[] values)
+		{
+			float m = values.Length > 0 ? values[0] : 0f;
+			for (int i = 1; i < values.Length; i++) { if (values[i] > m) m = values[i]; }
+			return m;
+		}
+		public static int Max(params int[] values)
+		{
+			int m = values.Length > 0 ? values[0] : 0;
+			for (int i = 1; i < values.Length; i++) { if (values[i] > m) m = values[i]; }
+			return m;
+		}
+
+		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
+		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
+		public static float Clamp01(float value) { return value < 0f ? 0f : value > 1f ? 1f : value; }
+
+		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+
+		public static float InverseLerp(float a, float b, float value)
+		{
+			return a != b ? Clamp01((value - a) / (b - a)) : 0f;
+		}
+
+		public static float MoveTowards(float current, float target, float maxDelta)
+		{
+			return Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
+		}
+
+		public static float Repeat(float t, float length) { return t - Floor(t / length) * length; }
+
+		public static float DeltaAngle(float current, float target)
+		{
+			float d = Repeat(target - current, 360f);
+			return d > 180f ? d - 360f : d;
+		}
+
+		public static float LerpAngle(float a, float b, float t)
+		{
+			return a + DeltaAngle(a, b) * Clamp01(t);
+		}
+
+		public static float MoveTowardsAngle(float current, float target, float maxDelta)
+		{
+			target = current + DeltaAngle(current, target);
+			return MoveTowards(current, target, maxDelta);
+		}
+
+		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
+		{
+			smoothTime = Max(0.0001f, smoothTime);
+			float omega = 2f / smoothTime;
+			float x = omega * deltaTime;
+			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+			float change = current - target;
+			float originalTo = target;
+			float maxChange = maxSpeed * smoothTime;
+			change = Clamp(change, -maxChange, maxChange);
+			target = current - change;
+			float temp = (currentVelocity + omega * change) * deltaTime;
+			currentVelocity = (currentVelocity - omega * temp) * exp;
+			float output = target + (change + temp) * exp;
+			if (originalTo - current > 0f == output > originalTo)
+			{
+				output = originalTo;
+				currentVelocity = (output - originalTo) / deltaTime;
+			}
+			return output;
+		}
+	}
+}
