@@ -9,7 +9,14 @@ static class Program
 	{
 		Application.LoadLevel("BootFrontEnd");
 		Engine.Step();
-		new GameObject("BootFrontEnd").AddComponent<BootFrontend>();
+		GameObject boot = new GameObject("BootFrontEnd");
+		boot.SetActive(false);
+		BootFrontend bootFrontend = boot.AddComponent<BootFrontend>();
+		bootFrontend.m_prinetiaLogo = BootChild(boot, "Logo");
+		bootFrontend.m_LoadingScreenLogo = BootChild(boot, "LoadingScreenLogo");
+		bootFrontend.m_LoadingScreenSpinner = BootChild(boot, "LoadingScreenSpinner");
+		bootFrontend.m_blackPanel = BootChild(boot, "BlackPanel");
+		boot.SetActive(true);
 
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -54,6 +61,16 @@ static class Program
 			}
 		}
 		return 0;
+	}
+
+	/// <summary>
+	/// One of the boot scene's logo and panel objects, under the boot object.
+	/// </summary>
+	static GameObject BootChild(GameObject boot, string name)
+	{
+		GameObject child = new GameObject(name);
+		child.transform.parent = boot.transform;
+		return child;
 	}
 
 	/// <summary>

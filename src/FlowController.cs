@@ -150,6 +150,7 @@ public class FlowController : MonoBehaviour
 		}
 		m_loadingScene = scene;
 		m_state = state;
+		Debug.Log("FlowController: " + state + ", loading " + scene);
 		Application.LoadLevel(scene);
 		return true;
 	}
@@ -203,7 +204,7 @@ public class FlowController : MonoBehaviour
 		AddChild<WarPointParams>(parent);
 		AddChild<InventoryParams>(parent);
 		AddChild<ZomberryParams>(parent);
-		AddChild<EquipmentDatabase>(parent);
+		CreateStarterGuns(AddChild<EquipmentDatabase>(parent));
 		AddChild<MissionSpecController>(parent);
 		GameObject globeData = AddChild<GlobeDataController>(parent).gameObject;
 		globeData.AddComponent<OutbreakDataController>();
@@ -212,8 +213,8 @@ public class FlowController : MonoBehaviour
 		AddChild<InfectionNodeDataPool>(parent);
 		AddChild<HelicopterDataController>(parent);
 		AddChild<GlobeSideMissionDataController>(parent);
-		AddChild<GlobeProtectionMissionDataController>(parent);
-		AddChild<SoldierRoster>(parent);
+		CreateProtectionMissions(parent);
+		CreateSoldierRoster(parent);
 		AddChild<PlayerData15>(parent);
 		AddChild<TimeData>(parent);
 		CreateStage(AddChild<GameStateDataController>(parent));
@@ -226,6 +227,22 @@ public class FlowController : MonoBehaviour
 		AddChild<StatsData>(parent);
 		AddChild<ZomberryPot>(parent);
 		AddChild<SpecialOfferData>(parent);
+	}
+
+	/// <summary>
+	/// The protection mission controller reads its mission slots from its children as it wakes.
+	/// A slot holds no authored data (each mission sets its rewards and hours), so there is one
+	/// per mission that the stage allows at once (ProtectionMissionControl.m_maxNumActiveMissions).
+	/// </summary>
+	private static void CreateProtectionMissions(Transform parent)
+	{
+		GameObject go = new GameObject("GlobeProtectionMissionDataController");
+		go.transform.parent = parent;
+		for (int i = 0; i < 4; ++i)
+		{
+			AddChild<GlobeProtectionMissionData>(go.transform).gameObject.name = "ProtectionMission" + i;
+		}
+		go.AddComponent<GlobeProtectionMissionDataController>();
 	}
 
 	/// <summary>
@@ -264,6 +281,55 @@ public class FlowController : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The guns that every new soldier is given by name, from the catalogue that the data scene
+	/// held: each an Equipment with its GunStats and one EquipmentStat child per gun stat, named
+	/// after it. They join the database in their Start.
+	/// </summary>
+	private static void CreateStarterGuns(EquipmentDatabase database)
+	{
+		string[] names = { "MP5", "G18", "Fallback" };
+		Equipment.eType[] types = { Equipment.eType.PRIMARY, Equipment.eType.SECONDARY, Equipment.eType.FALLBACK_GUN };
+		for (int i = 0; i < names.Length; ++i)
+		{
+			Equipment gun = AddChild<Equipment>(database.transform);
+			gun.gameObject.name = names[i];
+			gun.m_type = types[i];
+			gun.m_unlockFromStart = true;
+			for (int stat = 0; stat < (int)GunStats.eStat.NUM_STATS; ++stat)
+			{
+				AddChild<EquipmentStat>(gun.transform).gameObject.name = ((GunStats.eStat)stat).ToString();
+			}
+			gun.gameObject.AddComponent<GunStats>().m_primaryWeapon = (i == 0);
+		}
+	}
+
+	/// <summary>
+	/// The roster wakes once its soldier prefab is set: an object with SoldierData and one
+	/// SoldierStat child per stat, named after it, kept under an inactive holder so that it never
+	/// wakes while its copies do. Every stat needs an XP cost curve: one plain curve serves them all.
+	/// </summary>
+	private static void CreateSoldierRoster(Transform parent)
+	{
+		GameObject go = new GameObject("SoldierRoster");
+		go.SetActive(false);
+		go.transform.parent = parent;
+		SoldierRoster roster = go.AddComponent<SoldierRoster>();
+		GameObject holder = new GameObject("Prefabs");
+		holder.SetActive(false);
+		holder.transform.parent = go.transform;
+		SoldierData soldier = AddChild<SoldierData>(holder.transform);
+		for (int i = 0; i < (int)eSoldierStat.MAX; ++i)
+		{
+			SoldierStat stat = AddChild<SoldierStat>(soldier.transform);
+			stat.m_type = (eSoldierStat)i;
+			stat.gameObject.name = stat.m_type.ToString();
+		}
+		roster.m_soldierPrefab = soldier.gameObject;
+		roster.m_xpCostCurves = new NormalisedAnimationCurve[] { new NormalisedAnimationCurve() };
+		go.SetActive(true);
+	}
+
+	/// <summary>
 	/// The globe survives scene loads with its camera and lens flare as children.
 	/// </summary>
 	private static void CreateGlobe()
@@ -294,6 +360,10 @@ public class FlowController : MonoBehaviour
 		AddChild<MusicManager>(parent);
 		AddChild<GeneralAudioManager>(parent);
 		AddChild<FETimeManager>(parent);
+		AddChild<StatsAndAchievements>(parent);
+		AddChild<SteamLeaderboards>(parent);
+		AddChild<LeaderboardWorker>(parent);
+		AddChild<NotificationManager>(parent);
 	}
 
 	private static T AddChild<T>(Transform parent) where T : Component

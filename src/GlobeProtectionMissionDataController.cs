@@ -186,9 +186,7 @@ public class GlobeProtectionMissionDataController : MonoBehaviour
 				{
 					GlobeLocationData city = sourceLocation.GetLinkedLocationA( j );
 					
-					// The availability check is made on the source location, not on the neighbour
-					// being added.
-					if( sourceLocation.IsAvailableForProtectionMission() && 
+					if( city.IsAvailableForProtectionMission() && 
 					    city.IsInfected() == false && 
 					    city.IsOutbreakWaiting() == false && 
 					    citiesOut.Contains( city ) == false )
@@ -201,7 +199,7 @@ public class GlobeProtectionMissionDataController : MonoBehaviour
 				{
 					GlobeLocationData city = sourceLocation.GetLinkedLocationB( j );
 					
-					if( sourceLocation.IsAvailableForProtectionMission() && 
+					if( city.IsAvailableForProtectionMission() && 
 					    city.IsInfected() == false && 
 					    city.IsOutbreakWaiting() == false && 
 					    citiesOut.Contains( city ) == false )

@@ -216,7 +216,7 @@ class OspreyPickup : MonoBehaviour
                 {
                     GameObjectUtils.SetActiveRecursively(scientist.gameObject, false);
                     m_civiliansSaved++;
-                    if (m_levelSpec.m_ModeType == eMode.RESCUE)
+                    if (m_levelSpec.m_ModeType == LevelSpec.eModeType.COVERT_OPS)
                     {
                         StatsData.Instance().OnScientistSaved();
                         StatsAndAchievements.Instance().OnScientistSaved();

@@ -16,6 +16,7 @@ namespace Steamworks
 	public enum ELeaderboardSortMethod
 	{
 		k_ELeaderboardSortMethodAscending = 1,
+		k_ELeaderboardSortMethodDescending = 2,
 	}
 
 	public enum ELeaderboardDisplayType

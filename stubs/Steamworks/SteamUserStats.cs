@@ -5,8 +5,9 @@ namespace Steamworks
 {
 	/// <summary>
 	/// The local user's stats, achievements and leaderboards, kept in memory for the run. Every
-	/// stat and achievement name is accepted; a leaderboard exists once FindOrCreateLeaderboard
-	/// has made it.
+	/// stat and achievement name is accepted. The game's own boards are set up beforehand by the
+	/// developer on the real service, so FindLeaderboard finds every name, making a board
+	/// (highest score first) the first time it is asked for.
 	/// </summary>
 	public static class SteamUserStats
 	{
@@ -108,7 +109,7 @@ namespace Steamworks
 
 		public static SteamAPICall_t FindLeaderboard(string pchLeaderboardName)
 		{
-			return QueueFindResult(g_leaderboards.FindIndex(b => b.m_name == pchLeaderboardName));
+			return FindOrCreateLeaderboard(pchLeaderboardName, ELeaderboardSortMethod.k_ELeaderboardSortMethodDescending, ELeaderboardDisplayType.k_ELeaderboardDisplayTypeNumeric);
 		}
 
 		public static SteamAPICall_t FindOrCreateLeaderboard(string pchLeaderboardName, ELeaderboardSortMethod eLeaderboardSortMethod, ELeaderboardDisplayType eLeaderboardDisplayType)

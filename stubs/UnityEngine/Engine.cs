@@ -108,6 +108,7 @@ namespace UnityEngine
 			g_fixedAccumulator = 0.0f;
 			QuitRequested = false;
 			Time.Reset();
+			Random.Reset();
 			Input.Reset();
 			Application.Reset();
 			Resources.Reset();

@@ -266,7 +266,7 @@ namespace UnityEngine
 			return found;
 		}
 
-		/// <summary>Gives null serialized strings, arrays, Lists and [Serializable] objects an empty value, as a deserialized object has.</summary>
+		/// <summary>Gives null serialized strings, arrays, Lists and [Serializable] objects (also as elements) an empty value, as a deserialized object has.</summary>
 		internal static void FillNulls(object target)
 		{
 			FillNulls(target, 0);
@@ -292,6 +292,18 @@ namespace UnityEngine
 				else if (IsCustomSerializable(f.FieldType) && !f.FieldType.IsValueType)
 				{
 					FillNulls(value, depth + 1);
+				}
+				else if (ElementType(f.FieldType) != null && IsCustomSerializable(ElementType(f.FieldType)) && !ElementType(f.FieldType).IsValueType)
+				{
+					// A null element of a serialized list of [Serializable] objects deserializes as a new object.
+					System.Collections.IList list = (System.Collections.IList)value;
+					for (int i = 0; i < list.Count; i++)
+					{
+						if (list[i] == null)
+						{
+							list[i] = Blank(ElementType(f.FieldType), depth + 1);
+						}
+					}
 				}
 			}
 		}

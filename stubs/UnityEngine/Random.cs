@@ -5,6 +5,12 @@ namespace UnityEngine
 	{
 		static System.Random g_random = new System.Random();
 
+		/// <summary>The host's reset gives a fixed sequence, so that runs repeat.</summary>
+		internal static void Reset()
+		{
+			g_random = new System.Random(0);
+		}
+
 		// Integers: max is excluded (min when max <= min). Floats: both ends included.
 		public static int Range(int min, int max)
 		{

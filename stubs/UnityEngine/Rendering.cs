@@ -204,7 +204,7 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		Vector3[] m_positions = new Vector3[0];
+		Vector3[] m_positions = new Vector3[2];
 
 		float m_startWidth = 1.0f;
 		float m_endWidth = 1.0f;

@@ -1,0 +1,163 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Issue 7: the start, from the boot scene's object to the front end and a mission.
+/// </summary>
+public class StartTests : GameTest
+{
+	[Fact]
+	public void BootReachesTheFrontEnd()
+	{
+		GameObject boot = Boot(true);
+
+		Assert.NotNull(ExtractionData.Instance());
+		Assert.NotNull(GlobeDataController.Instance());
+		Assert.NotNull(Globe.Instance());
+		Assert.False(UICamera.ignoreInput);
+		Assert.True(boot == null);
+		Assert.Equal(FlowController.eState.FRONTEND, FlowController.Instance().GetState());
+		Assert.True(FEFlowController.Instance().IsAtState("MissionScreen"));
+	}
+
+	[Fact]
+	public void FreshProfileBootsToTheTutorialStory()
+	{
+		Boot(false);
+
+		Assert.Equal(FlowController.eState.PRE_MISSION_STORY, FlowController.Instance().GetState());
+		Assert.NotNull(Object.FindObjectOfType(typeof(PreMissionStoryScreen)));
+		Assert.Equal(GameStateDataController.eMetaGameState.NONE, GameStateDataController.Instance().GetMetaGameState());
+	}
+
+	[Fact]
+	public void NewCampaignStartsAndItsClockRuns()
+	{
+		Boot(true);
+		Assert.Equal(GameStateDataController.eMetaGameState.IN_PROGRESS, GameStateDataController.Instance().GetMetaGameState());
+		float time = TimeData.Instance().GetTimePassed();
+		TimeData.Instance().SkipToTimeAcceleration(30f);
+		Engine.Step(100);
+		Assert.True(TimeData.Instance().GetTimePassed() > time + 50f);
+
+		for (int i = 0; i < 900 && TotalInfection() == 0f; ++i)
+		{
+			Engine.Step();
+		}
+		float infection = TotalInfection();
+		Assert.True(infection > 0f);
+		Engine.Step(100);
+		Assert.True(TotalInfection() > infection);
+	}
+
+	[Fact]
+	public void FlowEventMovesToItsScreenAndBack()
+	{
+		Boot(true);
+		FEScreenManager screens = FEScreenManager.Instance();
+		GameObject roster = Child(screens.gameObject, "SoldierRosterScreen");
+		roster.SetActive(false);
+
+		FEFlowController.Instance().SendFlowEvent("ON_ROSTER");
+		Assert.True(FEFlowController.Instance().IsAtState("Roster"));
+		Assert.True(screens.IsAtScreen("SoldierRosterScreen"));
+		Assert.True(roster.activeSelf);
+
+		FEFlowController.Instance().SendFlowEvent("ON_DONE");
+		Assert.True(FEFlowController.Instance().IsAtState("MissionScreen"));
+		Assert.True(screens.IsAtScreen("MissionScreen"));
+		Assert.False(roster.activeSelf);
+	}
+
+	[Fact]
+	public void PauseStopsTheFrontEndClockAndClosingRestartsIt()
+	{
+		Boot(true);
+		GameObject pause = new GameObject("PauseDialog");
+		pause.SetActive(false);
+		pause.AddComponent<PauseDialog>();
+		GameObject quit = Child(pause, "QuitCampainButton");
+		Child(pause, "CloudButton");
+
+		pause.SetActive(true);
+		Assert.True(quit.activeSelf);
+		float time = TimeData.Instance().GetTimePassed();
+		Engine.Step(10);
+		Assert.False(FETimeManager.Instance().enabled);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(time, TimeData.Instance().GetTimePassed());
+
+		pause.SendMessage("OnCloseClicked");
+		Engine.Step(10);
+		Assert.True(FETimeManager.Instance().enabled);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(TimeData.Instance().GetTimePassed() > time);
+	}
+
+	[Fact]
+	public void QuittingTheStageEndsTheCampaign()
+	{
+		Boot(true);
+		Assert.True(PlayerData15.Instance().GetNumCredits() > 0);
+
+		ExtractionData.Instance().QuitStage();
+
+		Assert.Equal(0, PlayerData15.Instance().GetNumCredits());
+		Assert.Equal(GameStateDataController.eMetaGameState.NONE, GameStateDataController.Instance().GetMetaGameState());
+	}
+
+	[Fact]
+	public void LoadingAMissionStartsTheLevelBootOnce()
+	{
+		Boot(true);
+
+		Assert.True(FlowController.Instance().LoadMission());
+		Assert.False(FlowController.Instance().LoadMission());
+		Engine.Step(2);
+
+		Assert.Equal(FlowController.eState.MISSION, FlowController.Instance().GetState());
+		Assert.NotNull(Object.FindObjectOfType(typeof(LevelBootup15)));
+		Assert.True(FrontEndStateController.Instance() == null);
+	}
+
+	private static float TotalInfection()
+	{
+		float total = 0f;
+		foreach (GlobeLocationData city in GlobeDataController.Instance().GetLocations())
+		{
+			total += city.GetInfectionLevel();
+		}
+		return total;
+	}
+
+	/// <summary>
+	/// The boot scene's object as the player builds it. While the boot screen shows, the globe gets
+	/// a ring of linked cities; with the tutorial played the boot goes on to the front end and
+	/// starts a campaign there.
+	/// </summary>
+	private static GameObject Boot(bool playedTutorial)
+	{
+		GameObject boot = new GameObject("BootFrontEnd");
+		boot.SetActive(false);
+		BootFrontend bootFrontend = boot.AddComponent<BootFrontend>();
+		bootFrontend.m_prinetiaLogo = Child(boot, "Logo");
+		bootFrontend.m_LoadingScreenLogo = Child(boot, "LoadingScreenLogo");
+		bootFrontend.m_LoadingScreenSpinner = Child(boot, "LoadingScreenSpinner");
+		bootFrontend.m_blackPanel = Child(boot, "BlackPanel");
+		boot.SetActive(true);
+		Engine.Step(bootFrontend.m_yieldFrames + 3);
+		GlobeDataController globe = GlobeDataController.Instance();
+		for (int i = 0; i < 6; ++i)
+		{
+			Vector3 position = Quaternion.Euler(0f, i * 60f, 0f) * new Vector3(0f, 0f, 2160f);
+			globe.FindOrCreateGlobeLocationData(i, "City" + i, eLocale.CITY, Globe.Instance().GetLongLatFromLocal(position), position);
+		}
+		for (int i = 0; i < 6; ++i)
+		{
+			globe.FindOrCreateGlobeLocationLinkData(i, "Link" + i, i, (i + 1) % 6);
+		}
+		PettyData.Instance().m_playedThroughTutorial = playedTutorial;
+		Engine.Step(100);
+		return boot;
+	}
+}
