@@ -2,16 +2,12 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 /// <summary>
 /// Issue 8: the globe's strategy layer, driven by the front-end clock and the UI's handlers.
 /// </summary>
 public class GlobeTests : GameTest
 {
-	readonly ITestOutputHelper m_out;
-	public GlobeTests(ITestOutputHelper o) { m_out = o; }
-
 	/// <summary>Boots the game with n cities in a ring linked in order; extra places are added before the campaign starts.</summary>
 	private static GlobeLocationLinkData[] Boot(int n, Action<GlobeLocationLinkData[]> beforeStart = null)
 	{
@@ -52,13 +48,8 @@ public class GlobeTests : GameTest
 		Assert.NotEmpty(first);
 		Assert.DoesNotContain(links, l => l.IsFullyInfected());
 
-		GlobeLocationData next = null;
-		for (int i = 0; i < 150 && next == null; ++i)
-		{
-			Engine.Step();
-			next = Cities().Find(l => l.IsInfected() && !first.Contains(l));
-		}
-		Assert.NotNull(next);
+		StepUntil(() => Cities().Exists(l => l.IsInfected() && !first.Contains(l)), 150);
+		GlobeLocationData next = Cities().Find(l => l.IsInfected() && !first.Contains(l));
 		Assert.Contains(links, l => l.IsFullyInfected() && (l.GetLocationA() == next && first.Contains(l.GetLocationB()) || l.GetLocationB() == next && first.Contains(l.GetLocationA())));
 	}
 
@@ -292,21 +283,54 @@ public class GlobeTests : GameTest
 		Assert.Equal("00:00", GameObjectUtils.GetChildComponent<UILabel>(results.transform.GetChild(0), "CODE_Stat").text);
 	}
 
-	[Fact]
-	public void Probe()
+	/// <summary>A research node under the parent that unlocks a new piece of equipment in the database.</summary>
+	private static Researchable ResearchNode(GameObject parent, string item)
 	{
-		Boot(10);
-		var sw = System.Diagnostics.Stopwatch.StartNew();
-		for (int k = 0; k < 10; ++k)
+		Researchable node = Child(parent, item + "Research").AddComponent<Researchable>();
+		node.m_itemToResearch = Child(EquipmentDatabase.Instance().gameObject, item);
+		node.m_itemToResearch.AddComponent<Equipment>();
+		node.m_auxiliaryUnlocks = new Researchable[0];
+		return node;
+	}
+
+	[Fact]
+	public void ResearchClickSpendsPointsUnlocksTheItemAndOpensItsChildren()
+	{
+		Boot(3);
+		GameObject tree = Child(EquipmentDatabase.Instance().gameObject, "ResearchTree");
+		Researchable rifle = ResearchNode(tree, "Rifle");
+		Researchable shotgun = ResearchNode(rifle.gameObject, "Shotgun");
+		tree.AddComponent<ResearchTree15>().Reset();
+		GameObject widget = new GameObject("ResearchableWidget");
+		GameObject button = Child(widget, "ResearchableState");
+		foreach (string state in new[] { "Unavailable", "UpgradeButton" })
 		{
-			Engine.Step(30);
-			OutbreakDataController o = OutbreakDataController.Instance();
-			string s = "t=" + TimeData.Instance().GetTimePassed().ToString("F0") + " ms=" + sw.ElapsedMilliseconds + " state=" + GameStateDataController.Instance().GetMetaGameState() + " pot=" + o.GetNumPotentialOutbreakLocations() + " pop=" + GlobeDataController.Instance().GetGlobalPopulation().ToString("F2") + " |";
-			foreach (GlobeLocationData l in GlobeDataController.Instance().GetLocations())
-			{
-				s += " " + l.GetID() + ":" + l.GetInfectionLevel().ToString("F2") + "/" + l.GetCurrentPopulation().ToString("F2") + "/" + l.GetStartPopulation().ToString("F2")+ "/" + l.GetMaxPopulation().ToString("F2") + (l.IsOutbreakWaiting() ? "P" + l.GetOutbreakLevel().ToString("F2") : "");
-			}
-			m_out.WriteLine(s);
+			Child(Child(button, state), "RPLabel").AddComponent<UILabel>();
 		}
+		SimpleStateMachine lockState = button.AddComponent<SimpleStateMachine>();
+		Child(widget, "ResearchingState");
+		widget.AddComponent<ResearchableWidget>().Init(rifle);
+		Engine.Step();
+		PlayerData15 player = PlayerData15.Instance();
+		int points = player.GetNumResearchPoints();
+		rifle.m_researchPoints = points + 1;
+		Equipment gun = rifle.m_itemToResearch.GetComponent<Equipment>();
+		Assert.False(gun.IsUnlocked());
+
+		widget.SendMessage("OnResearchClicked");
+		Engine.Step();
+		Assert.True(lockState.IsState("Unavailable"));
+		Assert.Equal(Researchable.eState.RESEARCHABLE, rifle.GetState());
+		Assert.Equal(points, player.GetNumResearchPoints());
+
+		player.AwardResearchPoints(1);
+		Engine.Step();
+		Assert.True(lockState.IsState("UpgradeButton"));
+		widget.SendMessage("OnResearchClicked");
+		Assert.Equal(0, player.GetNumResearchPoints());
+		Assert.True(gun.IsUnlocked());
+		Assert.True(EquipmentDatabase.Instance().IsOwned(gun));
+		Assert.Equal(Researchable.eState.RESEARCHABLE, shotgun.GetState());
+		Assert.False(shotgun.m_itemToResearch.GetComponent<Equipment>().IsUnlocked());
 	}
 }
