@@ -272,7 +272,6 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { m_parameters[name] = value; }
 		public bool GetBool(string name) { return Get<bool>(name); }
 		public void SetInteger(string name, int value) { m_parameters[name] = value; }
-		public int GetInteger(string name) { return Get<int>(name); }
 		public void SetTrigger(string name) { m_parameters[name] = true; }
 		public void ResetTrigger(string name) { m_parameters[name] = false; }
 		public void Play(string stateName) { }

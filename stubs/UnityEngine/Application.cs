@@ -38,11 +38,6 @@ namespace UnityEngine
 			get { return g_loadedLevelName; }
 		}
 
-		public static int loadedLevel
-		{
-			get { return LevelIndex(g_loadedLevelName); }
-		}
-
 		public static bool isLoadingLevel
 		{
 			get { return g_pendingLoads.Count > 0; }
@@ -69,11 +64,6 @@ namespace UnityEngine
 		}
 
 		public static int targetFrameRate { get; set; } = -1;
-
-		public static string dataPath
-		{
-			get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); }
-		}
 
 		public static string persistentDataPath
 		{

@@ -11,7 +11,6 @@ namespace UnityEngine
 
 		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
-		public float farClipPlane = 1000f;
 		public bool isOrthoGraphic;
 		public float orthographicSize = 5f;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);

@@ -211,19 +211,6 @@ namespace UnityEngine
 			Vector3 l = ToLocal(p);
 			return ToWorld(new Vector3(Mathf.Clamp(l.x, -e.x, e.x), Mathf.Clamp(l.y, -e.y, e.y), Mathf.Clamp(l.z, -e.z, e.z)));
 		}
-
-		// The point of the shape (surface or inside) nearest to p.
-		public Vector3 ClosestPoint(Vector3 p)
-		{
-			if (isBox)
-			{
-				return ClosestOnBox(p);
-			}
-			Vector3 s = Geometry.ClosestOnSegment(a, b, p);
-			Vector3 d = p - s;
-			float m = d.magnitude;
-			return m <= r ? p : s + d / m * r;
-		}
 	}
 
 	internal static class Geometry

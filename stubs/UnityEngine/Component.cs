@@ -352,10 +352,5 @@ namespace UnityEngine
 		{
 			m_invokes.RemoveAll(i => i.m_method == methodName);
 		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return m_invokes.Exists(i => i.m_method == methodName);
-		}
 	}
 }

@@ -47,12 +47,6 @@ namespace UnityEngine
 			set { SetColor("_Color", value); }
 		}
 
-		public Texture mainTexture
-		{
-			get { return GetTexture("_MainTex"); }
-			set { SetTexture("_MainTex", value); }
-		}
-
 		public Vector2 mainTextureScale
 		{
 			get { return Get("_MainTex#scale", Vector2.one); }
@@ -80,9 +74,6 @@ namespace UnityEngine
 		public void SetFloat(string property, float value) { m_properties[property] = value; }
 		public float GetFloat(string property) { return Get(property, 0.0f); }
 		public void SetVector(string property, Vector4 value) { m_properties[property] = value; }
-		public Vector4 GetVector(string property) { return Get(property, default(Vector4)); }
-		public void SetTexture(string property, Texture value) { m_properties[property] = value; }
-		public Texture GetTexture(string property) { return Get<Texture>(property, null); }
 		public bool SetPass(int pass) { return true; }
 	}
 

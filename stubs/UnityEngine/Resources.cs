@@ -13,11 +13,6 @@ namespace UnityEngine
 		{
 			get { return System.Text.Encoding.UTF8.GetString(m_bytes); }
 		}
-
-		public byte[] bytes
-		{
-			get { return m_bytes; }
-		}
 	}
 
 	public static class Resources

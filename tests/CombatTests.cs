@@ -1,0 +1,648 @@
+using UnityEngine;
+using HutongGames.PlayMaker;
+using LANDANIX.GlobalOutbreak;
+using SimpleAI.Navigation;
+using Xunit;
+
+/// <summary>
+/// Issue 10: the squad, enemies and combat, driven frame by frame on objects built as the
+/// mission scene and the prefabs hold them.
+/// </summary>
+public class CombatTests : GameTest
+{
+	static readonly string[] g_guns = { "MP5", "G18", "Fallback" };
+
+	/// <summary>The mission scene's singletons and the equipment the soldiers' guns come from.</summary>
+	static GameObject Mission()
+	{
+		SigslotSignals.RegisterAll();
+		Make<GameStateDataController>();
+		GameObject mission = new GameObject("Mission");
+		mission.AddComponent<LayerManager>();
+		mission.AddComponent<WorldGrid>();
+		mission.AddComponent<AudioManager>();
+		mission.AddComponent<GlobalGunStats>();
+		mission.AddComponent<StatsData>();
+		mission.AddComponent<DifficultySettings>();
+		mission.AddComponent<LevelSpec>();
+		mission.AddComponent<CurrentMissionSetup>();
+
+		GameObject soldierPrefab = Engine.NewPrefab("Soldier");
+		soldierPrefab.AddComponent<SoldierData>();
+		for (int i = 0; i < 5; ++i)
+		{
+			Child(soldierPrefab, ((eSoldierStat)i).ToString()).AddComponent<SoldierStat>();
+		}
+		GameObject rosterGO = new GameObject("Roster");
+		rosterGO.SetActive(false);
+		SoldierRoster roster = rosterGO.AddComponent<SoldierRoster>();
+		roster.m_soldierPrefab = soldierPrefab;
+		roster.m_xpCostCurves = new NormalisedAnimationCurve[] { new NormalisedAnimationCurve(0, 10, 0, 1000) };
+		rosterGO.SetActive(true);
+
+		EquipmentDatabase database = Make<EquipmentDatabase>();
+		foreach (string gun in g_guns)
+		{
+			GameObject equipment = Child(database.gameObject, gun);
+			equipment.AddComponent<Equipment>();
+			equipment.AddComponent<AutomaticGunAccuracyStats>();
+			foreach (string stat in new[] { "Accuracy", "Ammo", "Damage", "Firerate", "Range" })
+			{
+				Child(equipment, stat).AddComponent<EquipmentStat>().m_displayStatPerLevel = new float[] { 30.0f };
+			}
+			equipment.AddComponent<GunStats>();
+			Engine.SetResource("Weapons/" + gun, GunPrefab(gun));
+		}
+
+		GameObject player = Engine.NewPrefab("LocalPlayer");
+		player.AddComponent<Rigidbody>();
+		player.AddComponent<SphereCollider>();
+		player.layer = LayerMask.NameToLayer("Player");
+		foreach (System.Type type in new[] { typeof(Player), typeof(PlayerState), typeof(LocalPlayer), typeof(PlayerGunManager), typeof(LocalPlayerMovement),
+			typeof(WaypointMarker), typeof(SimplePathRequester), typeof(Health), typeof(CanBeAttackedByEnemy), typeof(CanBeDamagedByExplosion), typeof(LocalPlayerMelee) })
+		{
+			player.AddComponent(type);
+		}
+		Engine.SetResource("Gameplay/LocalPlayer", player);
+		GameObject launcher = Engine.NewPrefab("GrenadeLauncher");
+		launcher.AddComponent<LocalGrenadeLauncher>();
+		Engine.SetResource("Weapons/GrenadeLauncher", launcher);
+
+		Engine.Step();
+		return mission;
+	}
+
+	static GameObject GunPrefab(string name)
+	{
+		GameObject gun = Engine.NewPrefab(name);
+		gun.AddComponent<AudioSource>().clip = new AudioClip { length = 0.2f };
+		foreach (System.Type type in new[] { typeof(AutomaticGunSpec), typeof(GunAmmo), typeof(SoldierGunState), typeof(AutomaticGunAccuracy), typeof(ShootSingleShot) })
+		{
+			gun.AddComponent(type);
+		}
+		Child(gun, "Muzzle").AddComponent<Muzzle>();
+		GameObject bullet = Engine.NewPrefab("Bullet");
+		bullet.AddComponent<LineRenderer>();
+		bullet.AddComponent<Bullet>();
+		Child(gun, "Bullets").AddComponent<BulletManager>().m_bulletPrefab = bullet;
+		PlayMakerFSM fsm = gun.AddComponent<PlayMakerFSM>();
+		fsm.AddState("Down", new SetGunPosition { m_setUp = false }, new BoolTest { m_name = "aim", m_event = "AIM" });
+		fsm.AddState("Up", new SetGunPosition(), new BoolTest { m_name = "shoot", m_event = "FIRE" }, new BoolTest { m_name = "aim", m_value = false, m_event = "LOWER" });
+		fsm.AddState("Fire", new SetShootSingleShot());
+		fsm.AddTransition("Down", "AIM", "Up");
+		fsm.AddTransition("Up", "LOWER", "Down");
+		fsm.AddTransition("Up", "FIRE", "Fire");
+		fsm.AddTransition("Fire", "FINISHED", "Up");
+		gun.AddComponent<UpdateFsmGunVariables>().m_fsm = fsm;
+		return gun;
+	}
+
+	/// <summary>The squad spawned from roster soldiers as LevelBootup15.CreateSoldiers does.</summary>
+	static LocalSoldierController Squad(int count)
+	{
+		Make<LocalSoldierController>();
+		SoldierCreator creator = Make<SoldierCreator>();
+		GameObject model = Engine.NewPrefab("Soldier1_Level1");
+		model.AddComponent<Animator>();
+		model.AddComponent<AnimatorEvents>().Events = new[]
+		{
+			new AnimEvent { parameter = "WantsGunUp", message = "OnGunUp" },
+			new AnimEvent { parameter = "WantsGunUp", value = false, message = "OnGunDown" },
+		};
+		Child(model, "GunBone");
+		creator.m_character1Prefabs = creator.m_character2Prefabs = creator.m_character3Prefabs = new[] { model };
+		creator.m_speedStatCurve = new NormalisedAnimationCurve(0, 1, 5, 8);
+		creator.m_armourStatCurve = new NormalisedAnimationCurve(0, 1, 1, 0.5f);
+		creator.m_reloadStatCurve = new NormalisedAnimationCurve(0, 1, 0.5f, 0.25f);
+		for (int i = 0; i < count; ++i)
+		{
+			SoldierData data = (Object.Instantiate(SoldierRoster.Instance().m_soldierPrefab) as GameObject).GetComponent<SoldierData>();
+			data.Init("Soldier" + i, i, 3, false);
+			GameObject soldier = creator.CreateSoldier(data, new Vector3(i * 2, 0, 0), Quaternion.identity, new float[5]);
+			soldier.GetComponent<LocalPlayer>().SetData(data);
+			LocalSoldierController.Instance().AddSoldier(soldier.GetComponent<LocalPlayer>());
+		}
+		LocalSoldierController.Instance().SetLeader(0);
+		Engine.Step();
+		return LocalSoldierController.Instance();
+	}
+
+	/// <summary>The mission camera looking down on the squad, and the mouse-and-keys scheme.</summary>
+	static Camera Controls()
+	{
+		InGameCamera camera = Make<InGameCamera>();
+		camera.transform.position = new Vector3(0, 30, 0);
+		camera.transform.rotation = Quaternion.Euler(90, 0, 0);
+		camera.Init();
+		GameObject controls = new GameObject("Controls");
+		foreach (System.Type type in new[] { typeof(PlayerControls), typeof(RawKeySoldierInput), typeof(RawMouseSoldierInput), typeof(MouseAndKeysControlScheme) })
+		{
+			controls.AddComponent(type);
+		}
+		return camera.GetCamera();
+	}
+
+	/// <summary>The in-mission HUD's panels as HUDPanelController looks them up; returns the revive button.</summary>
+	static GameObject Hud()
+	{
+		GameObject hud = new GameObject("HUD");
+		hud.SetActive(false);
+		Child(Child(hud, "GamePanel"), "Squad").AddComponent<UIPanel>();
+		foreach (string panel in new[] { "PausePanel", "MapPanel", "TutorialPanel" })
+		{
+			Child(hud, panel).AddComponent<UIPanel>();
+		}
+		GameObject revive = Child(hud, "RevivePanel");
+		revive.AddComponent<RevivePanel>();
+		GameObject button = Child(revive, "ReviveButton");
+		button.AddComponent<UILabel>();
+		UIButtonMessage message = button.AddComponent<UIButtonMessage>();
+		message.target = revive;
+		message.functionName = "OnReviveClicked";
+		Child(revive, "LevelLabel").AddComponent<UILabel>();
+		Child(revive, "SoldierNameLabel").AddComponent<UILabel>();
+		Child(hud, "QuitDialog").AddComponent<ConfirmQuitDialog>();
+		Child(hud, "SpendGoldDialog").AddComponent<ConfirmSpendGoldDialog>();
+		hud.AddComponent<HUDPanelController>();
+		hud.AddComponent<TimeScaleController>();
+		hud.AddComponent<ZomberryParams>();
+		hud.SetActive(true);
+		return button;
+	}
+
+	/// <summary>A shootable enemy body on the Enemy layer.</summary>
+	static Health Target(Vector3 position)
+	{
+		GameObject enemy = new GameObject("Enemy");
+		enemy.layer = LayerMask.NameToLayer("Enemy");
+		enemy.transform.position = position;
+		enemy.AddComponent<SphereCollider>();
+		enemy.AddComponent<CanBeShotByPlayer>();
+		return enemy.GetComponent<Health>();
+	}
+
+	/// <summary>An inactive enemy body 10 m ahead of the squad, with its sight and the given scripts.</summary>
+	static GameObject Monster(params System.Type[] types)
+	{
+		GameObject monster = new GameObject("Monster");
+		monster.SetActive(false);
+		monster.transform.position = new Vector3(0, 0, 10);
+		monster.AddComponent<Rigidbody>();
+		monster.AddComponent<SphereCollider>();
+		monster.AddComponent<CanBeShotByPlayer>();
+		foreach (System.Type type in types)
+		{
+			monster.AddComponent(type);
+		}
+		Child(monster, "Sight").AddComponent<EnemySight>();
+		return monster;
+	}
+
+	/// <summary>A pickup's trigger the given distance ahead of the squad.</summary>
+	static GameObject Pickup(System.Type type, float distance)
+	{
+		GameObject pickup = new GameObject(type.Name);
+		pickup.transform.position = new Vector3(0, 0, distance);
+		pickup.AddComponent<SphereCollider>().isTrigger = true;
+		pickup.AddComponent(type);
+		return pickup;
+	}
+
+	/// <summary>The HUD's popup messages; returns the secondary message's label of the kind.</summary>
+	static UILabel Popup(string kind)
+	{
+		GameObject popup = new GameObject("Popup");
+		popup.SetActive(false);
+		foreach (string display in new[] { "CODE_PrimaryMessage", "CODE_SecondaryMessage", "CODE_TertiaryMessage" })
+		{
+			GameObject root = Child(popup, display);
+			PlayMakerFSM fsm = root.AddComponent<PlayMakerFSM>();
+			fsm.AddState("Waiting");
+			fsm.AddState("Showing");
+			fsm.AddTransition("Waiting", "ON_MESSAGE", "Showing");
+			fsm.AddTransition("Showing", "FINISHED", "Waiting");
+			GameObject states = Child(root, "States");
+			states.AddComponent<SimpleStateMachine>();
+			Child(states, "POSITIVE").AddComponent<UILabel>();
+			Child(states, "NEGATIVE").AddComponent<UILabel>();
+		}
+		popup.AddComponent<HudWidget_PopupMessage>();
+		popup.SetActive(true);
+		return popup.transform.Find("CODE_SecondaryMessage/States/" + kind).GetComponent<UILabel>();
+	}
+
+	/// <summary>PlayMaker's bool test, as the gun FSM uses it to follow its variables.</summary>
+	class BoolTest : FsmStateAction
+	{
+		public string m_name;
+		public bool m_value = true;
+		public string m_event;
+
+		public override void OnUpdate()
+		{
+			if (Fsm.GetFsmBool(m_name).Value == m_value)
+			{
+				Fsm.Event(m_event);
+			}
+		}
+	}
+
+	[Fact]
+	public void SquadSpawnsFromRosterSoldiersWithTheirGuns()
+	{
+		Mission();
+		LocalSoldierController squad = Squad(2);
+
+		Assert.Equal(2, squad.GetNumSoldiers());
+		PlayerGunManager guns = squad.GetManagedSoldier(0).gunManager;
+		Assert.Equal("MP5", guns.GetEquipmentID(0));
+		Assert.Equal(30, guns.GetAmmo(0));
+		Assert.Equal(4, squad.GetNumGrenades());
+	}
+
+	[Fact]
+	public void KeysMoveTheLeaderAndTheSquadFollows()
+	{
+		Mission();
+		LocalSoldierController squad = Squad(2);
+		Controls();
+
+		Engine.SetKey(KeyCode.W, true);
+		Engine.Step(60);
+
+		Vector3 leader = squad.GetSoldier(0).transform.position;
+		Assert.True(leader.z > 5.0f);
+		Assert.InRange((squad.GetSoldier(1).transform.position - leader).magnitude, 1.0f, 8.0f);
+	}
+
+	[Fact]
+	public void DeadLeaderIsReplacedAndOfferedForReviveWhichBringsHimBack()
+	{
+		Mission();
+		LocalSoldierController squad = Squad(2);
+		GameObject reviveButton = Hud();
+		LocalPlayer first = squad.GetSoldier(0);
+
+		first.GetComponent<CanBeAttackedByEnemy>().Damage(first.transform.position, Vector3.forward, null, 5.0f);
+		Engine.Step();
+
+		Assert.NotSame(first, squad.GetSoldier(0));
+		Assert.True(first.GetSoldierData().IsDead());
+		Assert.True(HUDPanelController.Instance().IsRevivalPanelShowing());
+		Assert.Equal(0.0f, Time.timeScale);
+		Assert.Equal("Soldier0", reviveButton.transform.parent.Find("SoldierNameLabel").GetComponent<UILabel>().text);
+
+		UICamera.HostClick(reviveButton);
+		Engine.Step();
+
+		Assert.False(HUDPanelController.Instance().IsRevivalPanelShowing());
+		Assert.False(first.GetSoldierData().IsDead());
+		Assert.Equal(1.0f, first.GetComponent<Health>().GetHealth());
+		Assert.Equal(2, squad.GetNumAliveSoldiers());
+	}
+
+	[Fact]
+	public void ZombieSpotsChasesAndAttacksTheSquad()
+	{
+		GameObject mission = Mission();
+		mission.AddComponent<EnemyUpdateController>();
+		mission.AddComponent<ZombieEnemyController>();
+		LocalSoldierController squad = Squad(1);
+		GameObject zombie = Monster(typeof(CharacterSteering), typeof(Enemy), typeof(ZombieEnemy));
+		zombie.SetActive(true);
+
+		Engine.Step(150);
+
+		Assert.True(zombie.transform.position.z < 3.0f);
+		Assert.True(squad.GetSoldierHealth(0).GetHealth() < 1.0f);
+	}
+
+	[Fact]
+	public void AmmoPickupRefillsTheSquadAndShowsAMessage()
+	{
+		Mission();
+		PlayerGunManager guns = Squad(2).GetManagedSoldier(0).gunManager;
+		guns.gameObject.AddComponent<CanPickup>();
+		UILabel message = Popup("POSITIVE");
+		GameObject pickup = Pickup(typeof(AmmoPickup), 3);
+		Engine.Step();
+
+		guns.transform.position = pickup.transform.position;
+		Engine.Step(2);
+
+		Assert.False(pickup.activeSelf);
+		Assert.Equal(180 + 3 * 30, guns.GetSpareAmmo(0));
+		Assert.Equal("TEXT_Hud_Msg_Pickup_AmmoCollected", message.text);
+	}
+
+	[Fact]
+	public void LeaderShootsAnEnemyWithTheMouseAndReloadsAndSwitchesGun()
+	{
+		Mission();
+		PlayerGunManager guns = Squad(1).GetManagedSoldier(0).gunManager;
+		Camera camera = Controls();
+		Health enemy = Target(new Vector3(0, 0, 12));
+
+		Engine.SetMousePosition(camera.WorldToScreenPoint(enemy.transform.position));
+		Engine.SetKey(KeyCode.Mouse0, true);
+		Engine.Step(30);
+		Engine.SetKey(KeyCode.Mouse0, false);
+		Engine.Step(5);
+
+		Assert.True(enemy.GetHealth() < 1.0f);
+		int ammo = guns.GetAmmo(0);
+		Assert.InRange(ammo, 1, 29);
+		Assert.Equal(180, guns.GetSpareAmmo(0));
+
+		Engine.PressKey(KeyCode.R);
+		Engine.Step(3);
+		Assert.Equal(ammo, guns.GetAmmo(0));
+		Engine.Step(15);
+		Assert.Equal(30, guns.GetAmmo(0));
+		Assert.Equal(180 - (30 - ammo), guns.GetSpareAmmo(0));
+
+		Engine.PressKey(KeyCode.Alpha2);
+		Engine.Step();
+		Assert.Equal(1, guns.GetArmedIndex());
+	}
+	[Fact]
+	public void CameraCutsToAnObjectWithTimePausedAndBackToTheSquad()
+	{
+		GameObject mission = Mission();
+		mission.AddComponent<EnemyUpdateController>();
+		mission.AddComponent<TimeScaleController>();
+		Make<PlayerCamera>().m_localeOverrides = new PlayerCamera.LocaleOverrides[0];
+		ViewObjectCamera view = Make<ViewObjectCamera>();
+		Transform camera = Controls().transform;
+		Squad(1);
+		Engine.Step(40);
+		Assert.Equal(PlayerCamera.Instance().transform.position, camera.position);
+
+		GameObject crate = new GameObject("Crate");
+		crate.transform.position = new Vector3(30, 0, 30);
+		view.ViewObject(crate);
+		Engine.Step(45);
+
+		Assert.True(view.IsViewingObject());
+		Assert.Equal(0.0f, Time.timeScale);
+		Assert.Equal(view.transform.position, camera.position);
+		Assert.True((camera.position - crate.transform.position).magnitude < 30.0f);
+
+		Engine.Step(90);
+		Assert.False(view.IsViewingObject());
+		Assert.Equal(1.0f, Time.timeScale);
+		Assert.Equal(PlayerCamera.Instance().transform.position, camera.position);
+	}
+	[Fact]
+	public void GrenadeIsAimedWithTheKeyAndThrownAndItsBlastHurtsAnEnemy()
+	{
+		Mission();
+		LocalSoldierController squad = Squad(1);
+		Camera camera = Controls();
+		GameObject enemy = new GameObject("Enemy");
+		enemy.layer = LayerMask.NameToLayer("Enemy");
+		enemy.transform.position = new Vector3(1, 0, 10);
+		enemy.AddComponent<SphereCollider>();
+		Health health = enemy.AddComponent<CanBeDamagedByExplosion>().GetComponent<Health>();
+
+		Engine.SetMousePosition(camera.WorldToScreenPoint(new Vector3(0, 1.5f, 10)));
+		Engine.PressKey(KeyCode.Alpha4);
+		Engine.Step(2);
+		Assert.True(squad.GetSoldier(0).GetState().IsLaunchingGrenade());
+		Assert.Equal(2, squad.GetNumGrenades());
+
+		Engine.SetKey(KeyCode.Mouse0, true);
+		Engine.Step(2);
+		Engine.SetKey(KeyCode.Mouse0, false);
+		Assert.False(squad.GetSoldier(0).GetState().IsLaunchingGrenade());
+		Assert.Equal(1, squad.GetNumGrenades());
+		Assert.Equal(1.0f, health.GetHealth());
+
+		Engine.Step(40);
+		Assert.True(health.GetHealth() < 1.0f);
+	}
+	[Fact]
+	public void TabHandsTheLeadToEachSoldierInTurn()
+	{
+		Mission();
+		LocalSoldierController squad = Squad(3);
+		Controls();
+		LocalPlayer[] soldiers = { squad.GetSoldier(0), squad.GetSoldier(1), squad.GetSoldier(2) };
+
+		foreach (int next in new[] { 1, 2, 0 })
+		{
+			Engine.PressKey(KeyCode.Tab);
+			Engine.Step();
+			Assert.Same(soldiers[next], squad.GetSoldier(0));
+			Assert.Same(soldiers[next], LocalPlayer.Instance());
+		}
+	}
+	[Fact]
+	public void KillStreakRaisesTheXpMultiplierAndBanksBonusXpUntilTheLeaderIsHurt()
+	{
+		Mission();
+		LocalSoldierController squad = Squad(2);
+		UILabel message = Popup("POSITIVE");
+		Make<StatsAndAchievements>();
+		PlayerScore score = Make<PlayerScore>();
+		LocalPlayer leader = squad.GetSoldier(0);
+		leader.gameObject.AddComponent<CancelXpBonusOnHurtOrKilled>();
+
+		for (int i = 0; i < 11; ++i)
+		{
+			Health enemy = Target(Vector3.zero);
+			enemy.gameObject.AddComponent<RewardWhenKilled>();
+			enemy.Damage(Vector3.zero, Vector3.up, leader.gameObject, 5.0f, true);
+		}
+		Assert.Equal(1100, leader.GetXpEarnt());
+		Assert.Equal(0.1f, score.GetMultiplierValue());
+		Assert.Equal(20, score.GetBonusXpTotal());
+		Engine.Step();
+		Assert.StartsWith("TEXT_Hud_Msg_X_Combo_Up_To_X", message.text);
+
+		Engine.Step(100);
+		Assert.Equal(1120, leader.GetXpEarnt());
+		Assert.Equal(20, squad.GetSoldier(1).GetXpEarnt());
+		Assert.Equal(0, score.GetBonusXpTotal());
+
+		leader.GetComponent<Health>().Damage(leader.transform.position, Vector3.up, null, 0.1f, false);
+		Engine.Step();
+		Assert.Equal(0.0f, score.GetMultiplierValue());
+		Assert.Equal("TEXT_Hud_Msg_X_Combo_Lost", message.transform.parent.Find("NEGATIVE").GetComponent<UILabel>().text);
+	}
+	[Fact]
+	public void BombSpotsChasesAndBlowsUpNextToTheSquad()
+	{
+		GameObject mission = Mission();
+		mission.AddComponent<EnemyUpdateController>();
+		mission.AddComponent<ExplosionPoolController>();
+		LocalSoldierController squad = Squad(1);
+		GameObject bomb = Monster(typeof(Enemy), typeof(BombEnemy));
+		bomb.GetComponent<BombEnemy>().m_explosion = Engine.NewPrefab("Explosion");
+		bomb.SetActive(true);
+
+		Engine.Step(200);
+
+		Assert.True(bomb.GetComponent<Health>().IsDead());
+		Assert.True((bomb.transform.position - squad.GetSoldier(0).transform.position).magnitude < 3.0f);
+		Assert.True(squad.GetSoldierHealth(0).GetHealth() < 1.0f);
+	}
+	[Fact]
+	public void CivilianWhoSeesASoldierFollowsHim()
+	{
+		Mission();
+		Make<PlayerData15>();
+		GameObject bar = Engine.NewPrefab("CivilianHealthBar");
+		bar.AddComponent<HudWidget_FloatingHealthBar>();
+		Engine.SetResource("Extraction15/UI/CivilianHealthBar", bar);
+		GameObject body = new GameObject("Civilian");
+		body.transform.position = new Vector3(0, 0, 6);
+		foreach (System.Type type in new[] { typeof(Rigidbody), typeof(SphereCollider), typeof(CanBeAttackedByEnemy), typeof(CanOpenDoors), typeof(CharacterFollowObject), typeof(AutoUpdateCharacterSteering), typeof(Civilian) })
+		{
+			body.AddComponent(type);
+		}
+		body.GetComponent<CharacterFollowObject>().m_followObjectDistance = 2.5f;
+		Civilian civilian = body.GetComponent<Civilian>();
+		Make<CivilianController>();
+		LocalPlayer leader = Squad(1).GetSoldier(0);
+		Engine.Step(5);
+		Assert.True(civilian.IsFollowing());
+		Assert.Same(leader.transform, civilian.GetFollowObject());
+
+		leader.transform.position = new Vector3(15, 0, 0);
+		Engine.Step(150);
+		Assert.InRange((body.transform.position - leader.transform.position).magnitude, 1.0f, 5.0f);
+	}
+	[Fact]
+	public void CreditsAndResearchPickupsCountForTheMissionAndResearchGivesTheSquadXp()
+	{
+		Mission();
+		Make<PickupController>();
+		Make<PlayerScore>();
+		Make<CurrentMissionResults>();
+		Make<MetaGameParams>();
+		Make<PlayerData15>();
+		UILabel message = Popup("POSITIVE");
+		LocalSoldierController squad = Squad(2);
+		LocalPlayer leader = squad.GetSoldier(0);
+		leader.gameObject.AddComponent<CanPickup>();
+		GameObject credits = Pickup(typeof(CreditsPickup), 5);
+		GameObject research = Pickup(typeof(IntelPickup), 10);
+		Engine.Step();
+
+		leader.transform.position = credits.transform.position;
+		Engine.Step(2);
+		Assert.False(credits.activeSelf);
+		Assert.Equal(10, CurrentMissionResults.Instance().GetCreditsFromPickups());
+		Assert.StartsWith("TEXT_Hud_Msg_Pickup_Credits", message.text);
+
+		leader.transform.position = research.transform.position;
+		Engine.Step(2);
+		Assert.False(research.activeSelf);
+		Assert.Equal(5, CurrentMissionResults.Instance().GetResearchPointsFromPickups());
+		Assert.Equal(50, leader.GetXpEarnt());
+		Assert.Equal(50, squad.GetSoldier(1).GetXpEarnt());
+		Assert.Equal("TEXT_Hud_Msg_Pickup_X_Research_Points", message.text);
+		Assert.Equal(0, PickupController.Instance().GetTotalPickupsRemaining());
+	}
+	[Fact]
+	public void SquadMateShootsTheNearestEnemyItCanSeeOnItsOwn()
+	{
+		Mission();
+		LocalSoldierController squad = Squad(2);
+		Controls();
+		Health near = Target(new Vector3(2, 0, 8));
+		Health far = Target(new Vector3(2, 0, -13));
+
+		Engine.Step(60);
+
+		Assert.Equal(near.transform.position, squad.GetSoldier(1).GetState().GetTargetPosition());
+		Assert.True(near.GetHealth() < 1.0f);
+		Assert.Equal(1.0f, far.GetHealth());
+		Assert.False(squad.GetSoldier(0).GetState().IsWantingToShoot());
+	}
+	[Fact]
+	public void HudShowsTheSquadAndTheLeadersGunsAndFollowsALeaderChange()
+	{
+		Mission();
+		LocalSoldierController squad = Squad(2);
+		Controls();
+		GameObject squadHud = new GameObject("SquadHud");
+		squadHud.SetActive(false);
+		for (int i = 0; i < 3; ++i)
+		{
+			GameObject slot = Child(squadHud, "Soldier_" + i);
+			Child(slot, "Name").AddComponent<UILabel>().gameObject.AddComponent<HudWidget_SoldierName>();
+			Child(slot, "Health").AddComponent<UIProgressBar>().gameObject.AddComponent<HudWidget_SoldierHealthBar>();
+		}
+		squadHud.AddComponent<HudWidget_SoldierDataController>();
+		squadHud.SetActive(true);
+		GameObject gunHud = new GameObject("GunHud");
+		gunHud.SetActive(false);
+		PlayMakerFSM fsm = gunHud.AddComponent<PlayMakerFSM>();
+		Child(gunHud, "Ammo").AddComponent<UILabel>().gameObject.AddComponent<HudWidget_GunAmmo>();
+		gunHud.AddComponent<HudWidget_GunController>();
+		gunHud.SetActive(true);
+		squad.GetSoldierHealth(1).Damage(Vector3.zero, Vector3.up, null, 0.5f, false);
+		Engine.Step(30);
+
+		Assert.Equal("Soldier0", squadHud.transform.Find("Soldier_0/Name").GetComponent<UILabel>().text);
+		Assert.Equal("Soldier1", squadHud.transform.Find("Soldier_1/Name").GetComponent<UILabel>().text);
+		Assert.Equal(0.5f, squadHud.transform.Find("Soldier_1/Health").GetComponent<UIProgressBar>().value, 2);
+		Assert.False(squadHud.transform.Find("Soldier_2").gameObject.activeSelf);
+		Assert.Equal("30/180", gunHud.transform.Find("Ammo").GetComponent<UILabel>().text);
+
+		Engine.PressKey(KeyCode.Tab);
+		Engine.Step();
+		Engine.PressKey(KeyCode.Alpha2);
+		Engine.Step(2);
+		Assert.Equal("Soldier1", squadHud.transform.Find("Soldier_0/Name").GetComponent<UILabel>().text);
+		Assert.Equal(1, fsm.FsmVariables.FindFsmInt("weaponSelected").Value);
+		Assert.Equal(0, squad.GetSoldier(1).GetGunManager().GetArmedIndex());
+	}
+	[Fact]
+	public void DroneDropsItsSpecialWeaponsOnlyInARoomAndGoesBackToTheSquad()
+	{
+		Mission();
+		WorldGridBlockSpec spec = Make<WorldGridBlockSpec>();
+		for (int x = -5; x < 5; ++x)
+		{
+			for (int z = -5; z < 10; ++z)
+			{
+				spec.m_gridSpaceBlocks.Add(new Coords(x, z));
+			}
+		}
+		WorldGridBlock room = spec.gameObject.AddComponent<WorldGridBlock>();
+		room.m_spec = spec;
+		WorldGrid.Instance().m_blocks.Add(room);
+		WorldGrid.Instance().CreateSimplePath();
+		Squad(1);
+		Drone drone = Make<Drone>();
+		drone.m_specialWeapons = new GameObject[2];
+		foreach (DroneSpecialWeapon.eDeployType deploy in new[] { DroneSpecialWeapon.eDeployType.PLACE_ON_GROUND, DroneSpecialWeapon.eDeployType.HOVER_OVER_POINT })
+		{
+			GameObject weapon = drone.m_specialWeapons[(int)deploy] = Engine.NewPrefab("Weapon" + deploy);
+			weapon.AddComponent<DroneSpecialWeapon>().m_deployType = deploy;
+		}
+		Engine.Step(30);
+
+		Assert.False(drone.DropSpecialWeapon(1, new Vector3(50, 0, 50)));
+		Assert.True(drone.DropSpecialWeapon(1, new Vector3(2, 0, 6)));
+		Assert.Equal(1, drone.GetSpecialWeaponAmmo(1));
+		Assert.False(drone.IsIdle());
+		Engine.Step(60);
+		Assert.True(drone.IsIdle());
+		Assert.Equal(3, drone.GetTotalAmmo());
+
+		Assert.True(drone.DropSpecialWeapon(2, new Vector3(-2, 0, 6)));
+		Assert.True(drone.IsHoveringOverCustonPoint());
+		DroneSpecialWeapon[] placed = Object.FindObjectsOfType(typeof(DroneSpecialWeapon)) as DroneSpecialWeapon[];
+		Assert.Equal(2, placed.Length);
+		foreach (DroneSpecialWeapon weapon in placed)
+		{
+			weapon.gameObject.SetActive(weapon.m_deployType == DroneSpecialWeapon.eDeployType.PLACE_ON_GROUND);
+		}
+		Engine.Step();
+		Assert.True(drone.IsIdle());
+	}
+}
