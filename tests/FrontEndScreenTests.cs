@@ -125,7 +125,6 @@ public class FrontEndScreenTests : GameTest
 	{
 		BootToFrontEnd(1000);
 		UnityEngine.Screen.SetResolution(1280, 720, true);
-		QualitySettings.SetQualityLevel(3, true);
 		GameObject pause = Screen(FEScreenManager.Instance().gameObject, "PauseDialog");
 		pause.AddComponent<PauseDialog>();
 		Button(pause, "QuitCampainButton", pause, "OnQuitCampaignClicked");
@@ -342,6 +341,87 @@ public class FrontEndScreenTests : GameTest
 		UICamera.HostClick(buttons[1].gameObject);
 		Assert.Equal("Right", answer);
 		Assert.False(options.activeSelf);
+	}
+
+	[Fact]
+	public void KeysAndPadMoveTheSelectionAcrossTheScreenAndConfirmClicksIt()
+	{
+		FEScreenManager screens = Make<FEScreenManager>();
+		GameObject screen = Screen(screens.gameObject, "Menu");
+		screen.AddComponent<Camera>();
+		screen.AddComponent<UICamera>();
+		GameObject layer = Child(screen, "Layer");
+		layer.AddComponent<FELayer>();
+		foreach (string name in new[] { "Left", "Mid", "Right", "Below" })
+		{
+			GameObject button = Child(layer, name);
+			button.transform.position = new Vector3(name == "Left" ? -3f : name == "Right" ? 3f : 0f, name == "Below" ? -3f : 0f, 10f);
+			button.AddComponent<BoxCollider>();
+			button.AddComponent<UIToggle>();
+		}
+		DirectionalFrontendControl control = Make<DirectionalFrontendControl>();
+		control.m_validLayers = -1;
+		screens.PushScreen("Menu");
+		Engine.Step(10);
+
+		Engine.PressKey(KeyCode.RightArrow);
+		Engine.Step();
+		Assert.Equal("Right", control.GetSelection().name);
+		Assert.False(control.IsUsingMouseControl());
+		Engine.SetAxis("Joystick1Axis1", -1f);
+		Engine.Step();
+		Engine.SetAxis("Joystick1Axis1", 0f);
+		Assert.Equal("Mid", control.GetSelection().name);
+		Engine.PressKey(KeyCode.DownArrow);
+		Engine.Step();
+		Assert.Equal("Below", control.GetSelection().name);
+		Assert.Same(Find(layer, "Below"), UICamera.selectedObject);
+		Engine.PressKey(KeyCode.DownArrow);
+		Engine.Step();
+		Assert.Equal("Below", control.GetSelection().name);
+
+		bool before = Find(layer, "Below").GetComponent<UIToggle>().value;
+		Engine.PressKey(KeyCode.Return);
+		Engine.Step();
+		Assert.NotEqual(before, Find(layer, "Below").GetComponent<UIToggle>().value);
+	}
+
+	[Fact]
+	public void BattleLogCyclesItsNewsAndGotoOpensTheSoldierItNames()
+	{
+		HelicopterData heli = BootToFrontEnd(0);
+		Vector3 position = new Vector3(0f, 0f, 2160f);
+		GlobeDataController.Instance().FindOrCreateGlobeLocationData(0, "City0", eLocale.CITY, Globe.Instance().GetLongLatFromLocal(position), position);
+		Screen(FEScreenManager.Instance().gameObject, "SoldierTrainingScreen");
+		GameObject log = Screen(FEScreenManager.Instance().gameObject, "BattleLog");
+		log.AddComponent<AnimatedAlpha>();
+		GameObject ticker = Child(log, "Ticker");
+		ticker.AddComponent<ShowHideWidget>();
+		GameObject label = Child(ticker, "BattleLogLabel");
+		label.AddComponent<UILabel>();
+		label.AddComponent<UILabelTicker>();
+		Child(log, "Character").AddComponent<CharacterDialog>();
+		Button(ticker, "GotoButton", log, "OnGotoClicked");
+		BattleLogWidget widget = log.AddComponent<BattleLogWidget>();
+		SoldierData soldier = SoldierRoster.Instance().m_soldiers[0];
+		widget.QueueTickerText("Alpha is back.", heli);
+		widget.QueueTickerText("Bob can train.", soldier);
+
+		FEScreenManager.Instance().PushScreen("BattleLog");
+		StepUntil(() => label.GetComponent<UILabel>().text == "Alpha is back.");
+		StepUntil(() => label.GetComponent<UILabel>().text == "Bob can train.");
+		Click(Find(ticker, "GotoButton"));
+		Assert.Same(soldier, FrontEndStateController.Instance().GetSelectedSoldier());
+		Assert.True(FEScreenManager.Instance().IsScreenOnStack("SoldierTrainingScreen"));
+	}
+
+	private static void StepUntil(System.Func<bool> done)
+	{
+		for (int i = 0; i < 1000 && !done(); ++i)
+		{
+			Engine.Step();
+		}
+		Assert.True(done());
 	}
 
 	/// <summary>

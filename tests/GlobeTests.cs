@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Steamworks;
 using UnityEngine;
 using Xunit;
 
@@ -205,6 +206,185 @@ public class GlobeTests : GameTest
 		Assert.Equal(heli.m_maxFuel, heli.GetFuel());
 	}
 
+	/// <summary>Stocks an outpost tower and a squadless helicopter, then buys both through the tower and helicopter purchase lists at the pole site.</summary>
+	private static HelicopterData BuyOutpostAndHelicopter()
+	{
+		Boot(10, links =>
+		{
+			Site(GlobeLocationData.eLocationType.TOWER);
+			TowerLocationDataController.Instance().FindOrCreateGlobeTowerLocationData(10);
+		});
+		HelicopterDataController.Instance().m_extraCostPerInstance = new[] { 50, 80 };
+		GameObject database = EquipmentDatabase.Instance().gameObject;
+		GameObject outpostData = Engine.NewPrefab("OutpostData");
+		outpostData.AddComponent<GlobeTowerData>();
+		outpostData.AddComponent<GlobeOutPostTowerData>();
+		Equipment outpost = Child(database, "OutpostTower").AddComponent<Equipment>();
+		outpost.m_sellingPrice = 30;
+		outpost.gameObject.AddComponent<TowerEquipment>().m_towerDataPrefab = outpostData;
+		GameObject heliData = Engine.NewPrefab("LittlebirdData");
+		heliData.AddComponent<HelicopterData>().m_capacity = 0;
+		Equipment heli = Child(database, "Littlebird").AddComponent<Equipment>();
+		heli.m_type = Equipment.eType.HELICOPTER;
+		heli.m_cost = 200;
+		heli.m_sellingPrice = 100;
+		heli.gameObject.AddComponent<HelicopterEquipment>().m_helicopterDataPrefab = heliData;
+
+		GameObject item = Engine.NewPrefab("HelicopterItem");
+		Child(item, "NameLabel").AddComponent<UILabel>();
+		GameObject stats = Child(item, "Stats");
+		foreach (string node in new[] { "0_Speed", "1_Firepower", "2_Fuel", "3_Capacity" })
+		{
+			Child(stats, node);
+		}
+		Child(stats, "CapacityLabel").AddComponent<UILabel>();
+		foreach (string slider in new[] { "FirepowerSlider", "FuelSlider", "SpeedSlider" })
+		{
+			Child(stats, slider).AddComponent<UISlider>();
+		}
+		Child(stats, "Grid").AddComponent<SRUIGrid>();
+		stats.AddComponent<HelicopterStatsWidget>();
+		GameObject buyState = Child(item, "CODE_PurchaseState");
+		foreach (string state in new[] { "LOCKED", "ALL_OWNED", "CANT_AFFORD", "AVAILABLE" })
+		{
+			Child(buyState, state);
+		}
+		buyState.AddComponent<SimpleStateMachine>();
+		item.AddComponent<HelicopterSelectListItem>();
+		GameObject screen = Child(FEScreenManager.Instance().gameObject, "HelicopterSelectScreen");
+		screen.AddComponent<HelicopterPurchaseScreen>();
+		GameObject list = Child(screen, "List");
+		list.AddComponent<SRUIGrid>();
+		list.AddComponent<HelicopterSelectList>().m_helicopterListItem = item;
+		screen.SetActive(false);
+		OutpostPurchaseListItem outpostItem = Make<OutpostPurchaseListItem>();
+		outpostItem.SendMessage("OnSetEquipment", outpost);
+		Engine.Step();
+		PlayerData15.Instance().SetCredits(1000);
+		FEFlowController.Instance().SendFlowEvent("ON_BUILD");
+		FEFlowController.Instance().SendFlowEvent("ON_BUY");
+		FrontEndStateController.Instance().SetPotentialTowerLocation(10);
+
+		outpostItem.SendMessage("OnBuyClicked");
+		Assert.True(FEFlowController.Instance().IsAtState("HelicopterPurchase"));
+		HelicopterSelectListItem heliItem = screen.GetComponentInChildren<HelicopterSelectListItem>();
+		Assert.True(heliItem.GetComponentInChildren<SimpleStateMachine>().IsState("AVAILABLE"));
+		heliItem.SendMessage("OnBuyClicked");
+		Engine.Step();
+		return FrontEndStateController.Instance().GetSelectedHelicopter();
+	}
+
+	[Fact]
+	public void BuyingAnOutpostAndHelicopterBuildsThemAndSpendsTheirPrice()
+	{
+		HelicopterData heli = BuyOutpostAndHelicopter();
+
+		Assert.Equal(750, PlayerData15.Instance().GetNumCredits());
+		Assert.True(FEFlowController.Instance().IsAtState("MissionScreen"));
+		Assert.Equal(1, TowerLocationDataController.Instance().GetInstancesOfTowerType("OutpostTower"));
+		Assert.Equal(1, HelicopterDataController.Instance().GetInstancesOfHelicopterType("Littlebird"));
+		Assert.Equal(10, heli.GetOutpostLocationID());
+		Assert.True(heli.IsAtBase());
+		Assert.Equal(80, HelicopterDataController.Instance().GetExtraCost());
+	}
+
+	[Fact]
+	public void SellingAnOutpostRefundsItAndItsHelicopter()
+	{
+		BuyOutpostAndHelicopter();
+		GameObject dialog = Child(FEScreenManager.Instance().gameObject, "YesNoDialog");
+		dialog.AddComponent<YesNoDialog>();
+		Child(dialog, "MessageLabel").AddComponent<UILabel>();
+		dialog.SetActive(false);
+		Make<DialogManager>();
+		BuildScreen build = Make<BuildScreen>("Build");
+		Engine.Step();
+
+		build.SendMessage("OnOutpostNodeSelected", GlobeDataController.Instance().GetLocationData(10));
+		Assert.True(FEScreenManager.Instance().IsAtScreen("YesNoDialog"));
+		dialog.SendMessage("OnYesClicked");
+
+		Assert.Equal(880, PlayerData15.Instance().GetNumCredits());
+		Assert.False(TowerLocationDataController.Instance().GetTowerLocation(10).HasTowerInstalled());
+		Assert.Equal(0, HelicopterDataController.Instance().GetInstancesOfHelicopterType("Littlebird"));
+		Assert.Null(FrontEndStateController.Instance().GetSelectedHelicopter());
+	}
+
+	[Fact]
+	public void SideMissionAppearsOnceAHelicopterIsOwnedAndExpiresUnflown()
+	{
+		GlobeSideMissionData spec = null;
+		Boot(10, links =>
+		{
+			Site(GlobeLocationData.eLocationType.SIDE_MISSION);
+			SideMissionControl control = GameStateDataController.Instance().m_stages[0].GetComponentsInChildren<SideMissionControl>(true)[0];
+			control.m_firstMissionHour = 0f;
+			control.m_creditsPot.m_allocationOverStage = new NormalisedAnimationCurve(0f, 1f, 0f, 1000000f);
+			control.m_creditsForMission = new NormalisedAnimationCurve(0f, 1f, 100f, 100f);
+			GameObject specs = GlobeSideMissionDataController.Instance().gameObject;
+			spec = Child(specs, "Rescue").AddComponent<GlobeSideMissionData>();
+			spec.m_primaryReward = GlobeSideMissionData.ePrimaryRewardType.CREDITS;
+			spec.m_expireHours = 0.02f;
+			UnityEngine.Object.DestroyImmediate(GlobeSideMissionDataController.Instance());
+			specs.AddComponent<GlobeSideMissionDataController>().m_progToMaxMissionAngle = new FloatCurveProgression(180f, 180f, 0f, 1f);
+		});
+		GlobeSideMissionDataController missions = GlobeSideMissionDataController.Instance();
+		GlobeLocationData site = GlobeDataController.Instance().GetLocationData(10);
+		Engine.Step(120);
+		Assert.Equal(0, missions.GetNumActiveMissions());
+
+		GameObject prefab = Engine.NewPrefab("Littlebird");
+		prefab.AddComponent<HelicopterData>();
+		HelicopterDataController.Instance().CreateHelicopter("Alpha", 0, Cities()[0].GetCoords(), prefab, Make<Equipment>("Littlebird"));
+		Engine.Step(2);
+		Assert.Equal(1, missions.GetNumActiveMissions());
+		Assert.True(site.IsSideMissionActive());
+		Assert.Equal(10, spec.GetLocationID());
+		Assert.Equal(100, spec.m_rewards.GetCredits());
+
+		StepUntil(() => !site.IsSideMissionActive(), 90);
+		Assert.InRange(spec.GetRemainingTime(), -1.01f, -0.99f);
+		Assert.Equal(0, missions.GetNumActiveMissions());
+	}
+
+	[Fact]
+	public void FastForwardSpeedsTheDoomsdayClockUntilAnOutbreakInterruptsIt()
+	{
+		Boot(10);
+		TimeData time = TimeData.Instance();
+		time.StopTimeAcceleration();
+		GameObject widget = new GameObject("FastForward");
+		SimpleStateMachine[] buttons = new SimpleStateMachine[2];
+		for (int i = 0; i < 2; ++i)
+		{
+			GameObject button = Child(widget, i == 0 ? "CODE_FastForwardWidget_Medium" : "CODE_FastForwardWidget_Fast");
+			Child(button, "NORMAL");
+			Child(button, "FAST");
+			buttons[i] = button.AddComponent<SimpleStateMachine>();
+		}
+		widget.AddComponent<FastForwardWidget>();
+		float doomsday = time.GetTimeToDoomsday();
+		Engine.Step(30);
+		Assert.InRange(doomsday - time.GetTimeToDoomsday(), 0.9f, 1.1f);
+
+		widget.SendMessage("SetMediumSpeed");
+		Assert.True(buttons[0].IsState("FAST"));
+		doomsday = time.GetTimeToDoomsday();
+		Engine.Step(30);
+		Assert.InRange(doomsday - time.GetTimeToDoomsday(), 9.5f, 10.5f);
+
+		widget.SendMessage("SetFastSpeed");
+		Assert.True(buttons[0].IsState("NORMAL") && buttons[1].IsState("FAST"));
+		StepUntil(() => !time.IsAccelerating(), 100);
+		Assert.True(OutbreakDataController.Instance().IsOutbreakInProgress());
+		Assert.True(buttons[1].IsState("NORMAL"));
+		widget.SendMessage("SetFastSpeed");
+		Assert.False(time.IsAccelerating());
+		Engine.Step(31);
+		widget.SendMessage("SetFastSpeed");
+		Assert.True(time.IsAccelerating());
+	}
+
 	private static void StepUntil(Func<bool> done, int maxFrames)
 	{
 		for (int i = 0; i < maxFrames && !done(); ++i)
@@ -255,13 +435,12 @@ public class GlobeTests : GameTest
 		}
 	}
 
-	[Fact]
-	public void ReachingDoomsdayLosesTheStageAndShowsTheFailedResults()
+	/// <summary>The mission screen that watches for the end, and a hidden results screen with its twelve stat rows.</summary>
+	private static GameObject ResultsScreen(string name)
 	{
-		Boot(10, links => GameStateDataController.Instance().m_stages[0].GetComponentsInChildren<GlobalOutbreakState>(true)[0].m_startDoomsdayDays = 0.01f);
 		GameObject screens = FEScreenManager.Instance().gameObject;
 		Child(screens, "MissionScreen").AddComponent<CheckForGameEnd>();
-		GameObject results = Child(screens, "StageResultsFailed");
+		GameObject results = Child(screens, name);
 		results.AddComponent<PlayMakerFSM>();
 		results.AddComponent<UIDataDictionary>();
 		results.AddComponent<StageResultsScreen>();
@@ -270,6 +449,50 @@ public class GlobeTests : GameTest
 			Child(Child(results, i.ToString("00") + "_Stat"), "CODE_Stat").AddComponent<UILabel>();
 		}
 		results.SetActive(false);
+		return results;
+	}
+
+	[Fact]
+	public void ClearingTheLastZompodWinsTheStageAndPostsTheScore()
+	{
+		Boot(10);
+		GameObject results = ResultsScreen("StageResultsSuccess");
+		PlayMakerFSM fsm = results.GetComponent<PlayMakerFSM>();
+		results.GetComponent<StageResultsScreen>().m_successFsm = fsm;
+		StatsData.Instance().OnXPEarnt(1000000);
+		StepUntil(() => OutbreakDataController.Instance().GetNumPotentialOutbreakLocations() == 0, 150);
+		Engine.Step(5);
+		Assert.Equal(GameStateDataController.eMetaGameState.IN_PROGRESS, GameStateDataController.Instance().GetMetaGameState());
+		List<GlobeLocationData> zompods = new List<GlobeLocationData>(OutbreakDataController.Instance().GetZompodLocations());
+		Assert.NotEmpty(zompods);
+
+		zompods.ForEach(z => z.SetInfectionLevelFromMission(0f));
+		Engine.Step(5);
+
+		Assert.True(FEFlowController.Instance().IsAtState("StageSuccess"));
+		Assert.True(fsm.FsmVariables.GetFsmBool("isSuccess").Value);
+		int score = fsm.FsmVariables.GetFsmInt("totalScore").Value;
+		Assert.InRange(score, 500000, 1000000);
+		Assert.Equal(GameStateDataController.eMetaGameState.FINISHED, GameStateDataController.Instance().GetMetaGameState());
+		SteamLeaderboard_t board = new SteamLeaderboard_t(0);
+		int posted = 0;
+		new CallResult<LeaderboardFindResult_t>((found, io) => board = found.m_hSteamLeaderboard).Set(SteamUserStats.FindLeaderboard("Top Scores"));
+		SteamAPI.RunCallbacks();
+		new CallResult<LeaderboardScoresDownloaded_t>((got, io) =>
+		{
+			LeaderboardEntry_t entry;
+			SteamUserStats.GetDownloadedLeaderboardEntry(got.m_hSteamLeaderboardEntries, 0, out entry, null, 0);
+			posted = entry.m_nScore;
+		}).Set(SteamUserStats.DownloadLeaderboardEntries(board, ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal, 1, 1));
+		SteamAPI.RunCallbacks();
+		Assert.Equal(score, posted);
+	}
+
+	[Fact]
+	public void ReachingDoomsdayLosesTheStageAndShowsTheFailedResults()
+	{
+		Boot(10, links => GameStateDataController.Instance().m_stages[0].GetComponentsInChildren<GlobalOutbreakState>(true)[0].m_startDoomsdayDays = 0.01f);
+		GameObject results = ResultsScreen("StageResultsFailed");
 		Engine.Step(20);
 		Assert.Equal(GameStateDataController.eMetaGameState.IN_PROGRESS, GameStateDataController.Instance().GetMetaGameState());
 
@@ -293,6 +516,21 @@ public class GlobeTests : GameTest
 		return node;
 	}
 
+	/// <summary>The research button of a tree node with its lock states, as the research screens hold it.</summary>
+	private static GameObject ResearchButton(Researchable node)
+	{
+		GameObject widget = new GameObject("ResearchableWidget");
+		GameObject button = Child(widget, "ResearchableState");
+		foreach (string state in new[] { "Unavailable", "UpgradeButton" })
+		{
+			Child(Child(button, state), "RPLabel").AddComponent<UILabel>();
+		}
+		button.AddComponent<SimpleStateMachine>();
+		Child(widget, "ResearchingState");
+		widget.AddComponent<ResearchableWidget>().Init(node);
+		return widget;
+	}
+
 	[Fact]
 	public void ResearchClickSpendsPointsUnlocksTheItemAndOpensItsChildren()
 	{
@@ -301,15 +539,8 @@ public class GlobeTests : GameTest
 		Researchable rifle = ResearchNode(tree, "Rifle");
 		Researchable shotgun = ResearchNode(rifle.gameObject, "Shotgun");
 		tree.AddComponent<ResearchTree15>().Reset();
-		GameObject widget = new GameObject("ResearchableWidget");
-		GameObject button = Child(widget, "ResearchableState");
-		foreach (string state in new[] { "Unavailable", "UpgradeButton" })
-		{
-			Child(Child(button, state), "RPLabel").AddComponent<UILabel>();
-		}
-		SimpleStateMachine lockState = button.AddComponent<SimpleStateMachine>();
-		Child(widget, "ResearchingState");
-		widget.AddComponent<ResearchableWidget>().Init(rifle);
+		GameObject widget = ResearchButton(rifle);
+		SimpleStateMachine lockState = widget.GetComponentInChildren<SimpleStateMachine>();
 		Engine.Step();
 		PlayerData15 player = PlayerData15.Instance();
 		int points = player.GetNumResearchPoints();
@@ -332,5 +563,85 @@ public class GlobeTests : GameTest
 		Assert.True(EquipmentDatabase.Instance().IsOwned(gun));
 		Assert.Equal(Researchable.eState.RESEARCHABLE, shotgun.GetState());
 		Assert.False(shotgun.m_itemToResearch.GetComponent<Equipment>().IsUnlocked());
+	}
+
+	[Fact]
+	public void UpgradingAnEquipmentStatSpendsPointsAndRaisesItsLevel()
+	{
+		Boot(3);
+		Equipment rifle = Child(EquipmentDatabase.Instance().gameObject, "Rifle").AddComponent<Equipment>();
+		EquipmentStat damage = Child(rifle.gameObject, "Damage").AddComponent<EquipmentStat>();
+		damage.m_displayStatPerLevel = new[] { 1f, 2f, 3f };
+		GameObject tree = Child(rifle.gameObject, "ResearchTree");
+		Researchable first = Child(tree, "Damage1").AddComponent<Researchable>();
+		Researchable second = Child(first.gameObject, "Damage2").AddComponent<Researchable>();
+		foreach (Researchable node in new[] { first, second })
+		{
+			node.m_itemToResearch = damage.gameObject;
+			node.m_auxiliaryUnlocks = new Researchable[0];
+		}
+		tree.AddComponent<ResearchTree15>();
+		Engine.Step();
+		PlayerData15 player = PlayerData15.Instance();
+		player.AwardResearchPoints(20 - player.GetNumResearchPoints());
+		first.m_researchPoints = 5;
+		second.m_researchPoints = 10;
+		Assert.Equal(Researchable.eState.RESEARCHABLE, first.GetState());
+		Assert.Equal(Researchable.eState.LOCKED, second.GetState());
+
+		ResearchButton(first).SendMessage("OnResearchClicked");
+		Assert.Equal(15, player.GetNumResearchPoints());
+		Assert.Equal(1, damage.GetLevel());
+		Assert.Equal(1, rifle.GetLevel());
+		Assert.Equal(2f, damage.GetDisplayValue());
+		Assert.Equal(Researchable.eState.RESEARCHABLE, second.GetState());
+
+		ResearchButton(second).SendMessage("OnResearchClicked");
+		Assert.Equal(5, player.GetNumResearchPoints());
+		Assert.True(damage.IsMaxedOut());
+		Assert.Equal(2, rifle.GetLevel());
+		Assert.True(tree.GetComponent<ResearchTree15>().IsFullyUnlocked());
+	}
+
+	[Fact]
+	public void QuickLinksCountPotentialsZompodsAndNewlyInfectedCities()
+	{
+		Boot(10);
+		GameObject log = new GameObject("BattleLog");
+		UILabel ticker = Child(log, "BattleLogLabel").AddComponent<UILabel>();
+		ticker.gameObject.AddComponent<UILabelTicker>();
+		Child(log, "CharacterDialog").AddComponent<CharacterDialog>();
+		ShowHideWidget shown = log.AddComponent<ShowHideWidget>();
+		log.AddComponent<BattleLogWidget>();
+		UILabel counter = QuickLink<BadNewsQuickLinkWidget>();
+		UILabel potentials = QuickLink<PotentialOutbreakQuickLinkWidget>();
+		UILabel zompods = QuickLink<ZompodQuickLinkWidget>();
+		Assert.Equal("3", potentials.text);
+		Assert.Equal("0", zompods.text);
+		List<GlobeLocationData> before = Cities().FindAll(l => l.IsInfected());
+		Engine.Step(250);
+		List<GlobeLocationData> infected = Cities().FindAll(l => l.IsInfected() && !l.IsZompod() && !before.Contains(l));
+		Assert.NotEmpty(infected);
+		Assert.Equal(infected.Count.ToString(), counter.text);
+		Assert.Equal("0", potentials.text);
+		Assert.Equal("3", zompods.text);
+
+		counter.transform.parent.SendMessage("OnClick");
+		Assert.Equal((infected.Count - 1).ToString(), counter.text);
+		Assert.False(shown.IsHidden());
+		Engine.Step(90);
+		Assert.NotEmpty(ticker.text);
+		OutbreakDataController.Instance().GetZompodLocations()[0].SetInfectionLevelFromMission(0f);
+		Engine.Step();
+		Assert.Equal("2", zompods.text);
+	}
+
+	/// <summary>A quick-link widget with its counter label; returns the label.</summary>
+	private static UILabel QuickLink<T>() where T : Component
+	{
+		GameObject widget = new GameObject(typeof(T).Name);
+		UILabel counter = Child(widget, "MessageCounterLabel").AddComponent<UILabel>();
+		widget.AddComponent<T>();
+		return counter;
 	}
 }

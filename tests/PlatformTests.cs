@@ -36,18 +36,19 @@ public class PlatformTests : GameTest
 		LeaderboardWorker worker = steam.AddComponent<LeaderboardWorker>();
 		Engine.Step();
 
-		worker.UploadScore("Top Scores", 754);
-		worker.UploadScore("Top Scores", 900);
+		// A board of its own, as Steam keeps every board's scores for the whole run.
+		worker.UploadScore("Platform Scores", 754);
+		worker.UploadScore("Platform Scores", 900);
 		Engine.Step(3);
 
-		Assert.Equal(new[] { 754 }, TopScores());
+		Assert.Equal(new[] { 754 }, Scores("Platform Scores"));
 	}
 
-	private static int[] TopScores()
+	private static int[] Scores(string boardName)
 	{
 		SteamLeaderboard_t board = new SteamLeaderboard_t(0);
 		List<int> scores = new List<int>();
-		new CallResult<LeaderboardFindResult_t>((found, io) => board = found.m_hSteamLeaderboard).Set(SteamUserStats.FindLeaderboard("Top Scores"));
+		new CallResult<LeaderboardFindResult_t>((found, io) => board = found.m_hSteamLeaderboard).Set(SteamUserStats.FindLeaderboard(boardName));
 		SteamAPI.RunCallbacks();
 		new CallResult<LeaderboardScoresDownloaded_t>((got, io) =>
 		{

@@ -113,6 +113,8 @@ namespace UnityEngine
 			Application.Reset();
 			Resources.Reset();
 			PlayerPrefs.Reset();
+			Screen.SetResolution(1280, 720, false);
+			QualitySettings.SetQualityLevel(3, false);
 		}
 
 		/// <summary>A key (or mouse button, KeyCode.Mouse0...) goes down for the next frame and up the frame after.</summary>
