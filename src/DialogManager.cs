@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Screen-based dialog front; only ShowYesNo and ShowPause open a screen, the other methods only log an error.
+/// Screen-based dialog front; ShowYesNo, ShowContinue and ShowPause open a screen, the other methods only log an error.
 /// </summary>
 internal class DialogManager : MonoBehaviour {
 	private static DialogManager g_instance = null;
@@ -46,12 +46,13 @@ internal class DialogManager : MonoBehaviour {
 
 	public void ShowContinue(string message, string buttonString, ContinueCallback callback )
 	{
-        Debug.LogError("ShowContinue");
+        ShowContinue(message, callback);
 	}
 
 	public void ShowContinue(string message, ContinueCallback callback )
 	{
-        Debug.LogError("ShowContinue");
+        ContinueDialog.InitScreen(message, callback);
+        FEScreenManager.Instance().PushScreen("ContinueDialog");
 	}
 
     public void ShowCharacter(string message, bool tickerText = true, float autoContinueAfterTime = 0f)

@@ -176,6 +176,7 @@ public class FlowController : MonoBehaviour
 			new GameObject("LevelBootup15").AddComponent<LevelBootup15>();
 			break;
 		case eState.FRONTEND:
+			new GameObject("DialogManager").AddComponent<DialogManager>();
 			new GameObject("FrontEndStateController").AddComponent<FrontEndStateController>();
 			break;
 		case eState.PRE_MISSION_STORY:

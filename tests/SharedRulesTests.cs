@@ -42,10 +42,11 @@ public class SharedRulesTests : GameTest
 		GameObject dialog = Child(screens.gameObject, "ContinueDialog");
 		dialog.AddComponent<ContinueDialog>();
 		UILabel label = Child(dialog, "MessageLabel").AddComponent<UILabel>();
+		Make<DialogManager>();
+		Engine.Step();
 		bool continued = false;
 
-		ContinueDialog.InitScreen("Mission complete", () => continued = true);
-		screens.PushScreen("ContinueDialog");
+		DialogManager.Instance().ShowContinue("Mission complete", () => continued = true);
 		Assert.Equal("Mission complete", label.text);
 
 		UICamera.HostClick(dialog);
