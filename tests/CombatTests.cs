@@ -645,4 +645,114 @@ public class CombatTests : GameTest
 		Engine.Step();
 		Assert.True(drone.IsIdle());
 	}
+	[Fact]
+	public void BullTurnsWindsUpAndChargesIntoTheSquad()
+	{
+		GameObject mission = Mission();
+		mission.AddComponent<EnemyUpdateController>();
+		LocalSoldierController squad = Squad(1);
+		GameObject bull = Monster(typeof(Enemy), typeof(BullEnemy));
+		bull.transform.position = new Vector3(4, 0, 10);
+		bull.transform.rotation = Quaternion.Euler(0, 180, 0);
+		Animator animator = Child(bull, "Model").AddComponent<Animator>();
+		animator.gameObject.AddComponent<BullAnimator>();
+		bull.SetActive(true);
+		mission.AddComponent<BullEnemyController>();
+		Assert.Same(mission.transform, bull.transform.parent);
+
+		Engine.Step(30);
+		Assert.True(Vector3.Dot(bull.transform.forward, (squad.GetSoldier(0).transform.position - bull.transform.position).normalized) > 0.99f);
+		Assert.Equal(Vector3.zero, bull.rigidbody.velocity);
+		Assert.Equal(1.0f, squad.GetSoldierHealth(0).GetHealth());
+
+		Engine.Step(150);
+		Assert.True(squad.GetSoldierHealth(0).GetHealth() < 1.0f);
+		Assert.True((bull.transform.position - squad.GetSoldier(0).transform.position).magnitude < 4.0f);
+	}
+	[Fact]
+	public void BlenderSpotsChasesAndDiesHittingTheSquad()
+	{
+		GameObject mission = Mission();
+		mission.AddComponent<EnemyUpdateController>();
+		mission.AddComponent<ExplosionPoolController>();
+		LocalSoldierController squad = Squad(1);
+		GameObject blender = Monster(typeof(Enemy), typeof(BlenderEnemy));
+		blender.transform.rotation = Quaternion.Euler(0, 180, 0);
+		blender.GetComponent<BlenderEnemy>().m_explosion = Engine.NewPrefab("Explosion");
+		blender.SetActive(true);
+		mission.AddComponent<BlenderEnemyController>();
+		Assert.Same(mission.transform, blender.transform.parent);
+
+		Engine.Step(30);
+		Assert.True(blender.transform.position.z < 9.0f);
+		Engine.Step(150);
+		Assert.False(blender.activeSelf);
+		Assert.True(squad.GetSoldierHealth(0).GetHealth() < 1.0f);
+	}
+	[Fact]
+	public void EscorteeFollowsTheSquadThenLeadsOffAndTakesLessDamageOnceHurt()
+	{
+		Mission();
+		GameObject bar = Engine.NewPrefab("CivilianHealthBar");
+		bar.AddComponent<HudWidget_FloatingHealthBar>();
+		Engine.SetResource("Extraction15/UI/CivilianHealthBar", bar);
+		GameObject body = new GameObject("Escortee");
+		body.transform.position = new Vector3(0, 0, -3);
+		foreach (System.Type type in new[] { typeof(Rigidbody), typeof(SphereCollider), typeof(CanBeAttackedByEnemy), typeof(CharacterFollowObject), typeof(AutoUpdateCharacterSteering), typeof(Escortee) })
+		{
+			body.AddComponent(type);
+		}
+		Escortee escortee = body.GetComponent<Escortee>();
+		LocalPlayer leader = Squad(1).GetSoldier(0);
+		escortee.Follow(leader.transform);
+
+		leader.transform.position = new Vector3(15, 0, 0);
+		Engine.Step(150);
+		Assert.InRange((body.transform.position - leader.transform.position).magnitude, 1.5f, 4.0f);
+
+		escortee.Lead(new Vector3(15, 0, 20));
+		Engine.Step(150);
+		Assert.False(body.GetComponent<CharacterFollowObject>().IsFollowing());
+		Assert.True((body.transform.position - new Vector3(15, 0, 20)).magnitude < 2.0f);
+
+		CanBeAttackedByEnemy attackable = body.GetComponent<CanBeAttackedByEnemy>();
+		attackable.Damage(body.transform.position, Vector3.up, null, 0.5f);
+		attackable.Damage(body.transform.position, Vector3.up, null, 0.2f);
+		Assert.Equal(0.75f - 0.2f * Mathf.Lerp(0.35f, 0.5f, 0.75f), body.GetComponent<Health>().GetHealth(), 3);
+	}
+	[Fact]
+	public void ShotBarrelExplodesAndKillsWhatIsNearIt()
+	{
+		GameObject mission = Mission();
+		mission.AddComponent<ExplosionPoolController>();
+		Make<StatsAndAchievements>();
+		UILabel message = Popup("POSITIVE");
+		LocalSoldierController squad = Squad(1);
+		Camera camera = Controls();
+		GameObject barrel = new GameObject("Barrel");
+		barrel.SetActive(false);
+		barrel.layer = LayerMask.NameToLayer("ShootableWorld");
+		barrel.transform.position = new Vector3(0, 0, 12);
+		barrel.AddComponent<SphereCollider>();
+		barrel.AddComponent<CanBeShotByPlayer>().m_damageScale = 10.0f;
+		ExplodingObject exploding = barrel.AddComponent<ExplodingObject>();
+		exploding.m_activeModel = Child(barrel, "Active");
+		exploding.m_destroyedModel = Child(barrel, "Destroyed");
+		exploding.m_explosion = Engine.NewPrefab("Explosion");
+		exploding.m_explosion.AddComponent<DeadlyExplosion>().m_damage = 2.0f;
+		barrel.SetActive(true);
+		Health near = Target(new Vector3(2, 0, 14));
+		near.gameObject.AddComponent<CanBeDamagedByExplosion>();
+
+		Engine.SetMousePosition(camera.WorldToScreenPoint(barrel.transform.position));
+		Engine.SetKey(KeyCode.Mouse0, true);
+		Engine.Step(30);
+
+		Assert.True(barrel.GetComponent<Health>().IsDead());
+		Assert.False(exploding.m_activeModel.activeSelf);
+		Assert.True(exploding.m_destroyedModel.activeSelf);
+		Assert.True(near.IsDead());
+		Assert.Equal(1.0f, squad.GetSoldierHealth(0).GetHealth());
+		Assert.StartsWith("TEXT_Hud_Msg_Explosive_Kill", message.text);
+	}
 }
