@@ -150,6 +150,11 @@ public class FlowController : MonoBehaviour
 		}
 		m_loadingScene = scene;
 		m_state = state;
+		// The globe's collider sits at the origin, so it is shown in the front end only.
+		if (Globe.Instance() != null)
+		{
+			Globe.Instance().gameObject.SetActive(state == eState.FRONTEND);
+		}
 		Debug.Log("FlowController: " + state + ", loading " + scene);
 		Application.LoadLevel(scene);
 		return true;

@@ -159,6 +159,22 @@ public class MissionTests : GameTest
 		Assert.Equal(FlowController.eState.FRONTEND, FlowController.Instance().GetState());
 	}
 
+	/// <summary>A block of the grid with an extraction area of radius 6 and its safe point at the centre.</summary>
+	static WorldGridBlock ExtractionBlock(string name, Vector3 position)
+	{
+		GameObject block = Child(WorldGrid.Instance().gameObject, name);
+		block.SetActive(false);
+		WorldGridBlock gridBlock = block.AddComponent<WorldGridBlock>();
+		gridBlock.m_spec = block.AddComponent<WorldGridBlockSpec>();
+		GameObject area = Child(block, "ExtractionArea");
+		area.AddComponent<SphereCollider>().isTrigger = true;
+		area.GetComponent<SphereCollider>().radius = 6.0f;
+		area.AddComponent<ExtractionArea>().m_safePoint = Child(area, "SafePoint").transform;
+		block.transform.position = position;
+		block.SetActive(true);
+		return gridBlock;
+	}
+
 	/// <summary>A mission under way: one soldier with his guns, pods, the spawn block with its extraction area, the helicopters' prefabs, and the mode.</summary>
 	static void Mission(int numPods)
 	{
@@ -172,16 +188,9 @@ public class MissionTests : GameTest
 		Child(compass, "Marker");
 		compass.AddComponent<CompassWidget>();
 		Make<Camera>("InGameCamera").gameObject.AddComponent<InGameCamera>();
-		GameObject block = Child(Make<WorldGrid>().gameObject, "SpawnBlock");
-		block.SetActive(false);
-		WorldGridBlock spawnBlock = block.AddComponent<WorldGridBlock>();
-		spawnBlock.m_spec = block.AddComponent<WorldGridBlockSpec>();
-		Child(block, "SpawnPoint").AddComponent<PlayerSpawnPoint>();
-		GameObject area = Child(block, "ExtractionArea");
-		area.AddComponent<SphereCollider>().isTrigger = true;
-		area.GetComponent<SphereCollider>().radius = 6.0f;
-		area.AddComponent<ExtractionArea>();
-		block.SetActive(true);
+		Make<WorldGrid>();
+		WorldGridBlock spawnBlock = ExtractionBlock("SpawnBlock", Vector3.zero);
+		Child(spawnBlock.gameObject, "SpawnPoint").AddComponent<PlayerSpawnPoint>();
 		WorldGrid.Instance().m_playerSpawnBlocks.Add(spawnBlock);
 		foreach (string path in new string[] { "IntroOutro/LandingOsprey", "IntroOutro/OutroOsprey" })
 		{
@@ -403,5 +412,343 @@ public class MissionTests : GameTest
 
 		Assert.Equal("Done", fsm.ActiveStateName);
 		Assert.Equal(xp + 120, squad[0].GetAvailableXP());
+	}
+
+	/// <summary>The in-game cameras and controls that the modes look up, on a built grid.</summary>
+	static void Cameras()
+	{
+		Make<PlayerControls>();
+		Make<PlayerCamera>();
+		Make<ViewObjectCamera>();
+		Make<TimeScaleController>();
+		Make<Camera>("HUDCamera").gameObject.AddComponent<HUDCamera>();
+		GameObject map = new GameObject("MapCamera");
+		map.SetActive(false);
+		map.AddComponent<Camera>();
+		map.AddComponent<InGameMapCamera>();
+		WorldGrid.Instance().SetReady();
+	}
+
+	/// <summary>A zombie prefab as the enemy specs hold it.</summary>
+	static GameObject Zombie()
+	{
+		GameObject zombie = Engine.NewPrefab("Zombie");
+		zombie.AddComponent<Rigidbody>();
+		zombie.AddComponent<SphereCollider>();
+		foreach (System.Type type in new[] { typeof(CanBeShotByPlayer), typeof(CharacterSteering), typeof(Enemy), typeof(ZombieEnemy) })
+		{
+			zombie.AddComponent(type);
+		}
+		Child(zombie, "Sight").AddComponent<EnemySight>();
+		return zombie;
+	}
+
+	[Fact]
+	public void EngineerRepairsTheInstallationWhileEnemyWavesSpawn()
+	{
+		Mission(0);
+		Cameras();
+		Make<EnemyUpdateController>().gameObject.AddComponent<ZombieEnemyController>();
+		Make<Drone>().enabled = false;
+		Make<SearchAndRepairModeSpec>();
+		GameObject engineer = Engine.NewPrefab("Engineer");
+		engineer.AddComponent<Health>();
+		Engine.SetResource("Characters/Engineer", Scientist(engineer));
+		GameObject installation = new GameObject("Installation");
+		installation.SetActive(false);
+		GameObject body = Child(installation, "Body");
+		body.layer = LayerMask.NameToLayer("World");
+		body.AddComponent<BoxCollider>();
+		installation.transform.position = new Vector3(3.0f, 0.0f, 0.0f);
+		RepairableObject repairable = installation.AddComponent<RepairableObject>();
+		repairable.m_effects = new GameObject[] { Engine.NewPrefab("Sparks"), Engine.NewPrefab("Smoke") };
+		installation.SetActive(true);
+		Child(WorldGrid.Instance().gameObject, "WayPoint").AddComponent<AIWayPoint>().transform.position = new Vector3(3.0f, 0.0f, -15.0f);
+		Make<AIController>();
+		EnemySpawner spawner = Make<EnemySpawner>();
+		spawner.transform.position = new Vector3(3.0f, 0.0f, -20.0f);
+		repairable.AddSpawner(spawner, Vector3.forward);
+		Make<EnemySpawnPool>().AddEnemyType(Zombie(), 20);
+		SearchAndRepairMode mode = Make<SearchAndRepairMode>();
+		Engine.Step(3);
+		((OspreyDropOff)Object.FindObjectOfType(typeof(OspreyDropOff))).SendMessage("OnLanded");
+		Engine.Step(600);
+
+		Assert.True(repairable.GetRepairLevel() > 0.0f);
+		Assert.False(repairable.IsRepaired());
+		Assert.NotEmpty(Object.FindObjectsOfType(typeof(ZombieEnemy)));
+		Engine.Step(1500);
+
+		Assert.True(repairable.IsRepaired());
+		Assert.Equal(1, mode.GetObjectsRepaired());
+		Assert.True(mode.GetComponent<GameModeExtractionLogic>().IsObjectiveComplete());
+	}
+
+	[Fact]
+	public void EscorteesWalkBehindTheSquadIntoTheBunker()
+	{
+		Mission(0);
+		Cameras();
+		foreach (float z in new float[] { 20.0f, 28.0f })
+		{
+			Child(WorldGrid.Instance().gameObject, "WayPoint").AddComponent<AIWayPoint>().transform.position = new Vector3(2.0f, 0.0f, z);
+		}
+		Make<AIController>();
+		Make<EnemyUpdateController>();
+		Make<MaintainSoldierFormation>();
+		GameObject soldier = LocalPlayer.Instance().gameObject;
+		soldier.AddComponent<LocalPlayerMovement>().enabled = false;
+		soldier.AddComponent<CanBeDamagedByExplosion>();
+		WorldGrid.Instance().m_playerSpawnBlocks[0].GetComponentInChildren<ExtractionArea>().gameObject.SetActive(false);
+		WorldGridBlock bunker = ExtractionBlock("Bunker", new Vector3(0.0f, 0.0f, 30.0f));
+		WorldGrid.Instance().m_escortEndBlocks.Add(bunker);
+		Child(bunker.gameObject, "Flare").AddComponent<RescueFlare>().transform.position = bunker.transform.position;
+		CurrentMissionSetup.Instance().GetLevelSpec().m_numEscortees = 2;
+		GameObject escortee = Engine.NewPrefab("Escortee");
+		foreach (System.Type type in new[] { typeof(Rigidbody), typeof(SphereCollider), typeof(Health), typeof(CanBeAttackedByEnemy), typeof(CanOpenDoors), typeof(CharacterSteering), typeof(CharacterFollowObject), typeof(AutoUpdateCharacterSteering), typeof(CanPerformAction), typeof(Escortee) })
+		{
+			escortee.AddComponent(type);
+		}
+		escortee.GetComponent<CanPerformAction>().m_wantingAction = true;
+		Engine.SetResource("Characters/Escortee", escortee);
+		EscortMode mode = Make<EscortMode>();
+		Engine.Step(3);
+		soldier.transform.position = new Vector3(4.0f, 0.0f, 15.0f);
+		((OspreyDropOff)Object.FindObjectOfType(typeof(OspreyDropOff))).SendMessage("OnLanded");
+		soldier.rigidbody.velocity = Vector3.forward;
+		Engine.Step(60);
+		soldier.rigidbody.velocity = Vector3.zero;
+		Assert.True(mode.GetLeader().transform.position.z > 3.0f);
+		Assert.Equal(0, mode.GetNumCiviliansSaved());
+		soldier.transform.position = new Vector3(4.0f, 0.0f, 26.0f);
+		Engine.Step(600);
+
+		Assert.Equal(2, mode.GetNumCiviliansSaved());
+		Assert.True(FEFlowController.Instance().IsAtState("Results"));
+		RescueResults results = (RescueResults)CurrentMissionResults.Instance().m_modeResults;
+		Assert.Equal(2, results.GetProgress());
+		Assert.True(CurrentMissionResults.Instance().m_teamExtracted);
+	}
+
+	[Fact]
+	public void ReinforcementAlternatesThreeKindsOfWaveFromBothDirectionsThenExtracts()
+	{
+		Mission(0);
+		Cameras();
+		Make<EnemyUpdateController>().gameObject.AddComponent<ZombieEnemyController>();
+		Make<Drone>().enabled = false;
+		ReinforcementModeSpec spec = MissionSpecController.Instance().GetSpecForMode(eMode.REINFORCEMENT).GetComponentInChildren<ReinforcementModeSpec>();
+		spec.m_numOfSoldiers = new IntLinearProgression(2, 2, 0, 1);
+		spec.m_numOfWaves = new IntLinearProgression(6, 6, 0, 1);
+		spec.m_numEnemiesPerWaves = new IntLinearProgression(4, 4, 0, 1);
+		spec.m_timeBetweenSpawns = new FloatLinearProgression(0.25f, 0.25f, 0, 1);
+		GameObject grid = WorldGrid.Instance().gameObject;
+		for (int i = 0; i < 2; ++i)
+		{
+			GameObject prefab = Engine.NewPrefab("Reinforcement");
+			foreach (System.Type type in new[] { typeof(Rigidbody), typeof(SphereCollider), typeof(Health), typeof(CanBeAttackedByEnemy), typeof(CharacterSteering), typeof(ReinforcementSoldier) })
+			{
+				prefab.AddComponent(type);
+			}
+			Engine.SetResource("Characters/Reinforcement_Soldier_" + (i + 1), prefab);
+			Child(grid, "Marker").AddComponent<ReinforcementSoldierMarker>().transform.position = new Vector3(i * 3.0f, 0.0f, 5.0f);
+			GameObject direction = Child(grid, "Direction" + i);
+			for (int j = 0; j < 2; ++j)
+			{
+				Child(direction, "Spawner").AddComponent<EnemySpawner>().transform.position = new Vector3(30.0f * i + j, 0.0f, 30.0f * (1 - i));
+			}
+		}
+		Make<EnemySpawnPool>().AddEnemyType(Zombie(), 12);
+		GameObject popup = new GameObject("Popup");
+		popup.SetActive(false);
+		foreach (string display in new[] { "CODE_PrimaryMessage", "CODE_SecondaryMessage", "CODE_TertiaryMessage" })
+		{
+			GameObject root = Child(popup, display);
+			root.AddComponent<PlayMakerFSM>().AddState("Waiting");
+			GameObject states = Child(root, "States");
+			states.AddComponent<SimpleStateMachine>();
+			Child(states, "NEUTRAL").AddComponent<UILabel>();
+		}
+		popup.AddComponent<HudWidget_PopupMessage>();
+		popup.SetActive(true);
+		GameObject help = new GameObject("Help");
+		help.SetActive(false);
+		UILabel helpText = Child(help, "CODE_MessageText").AddComponent<UILabel>();
+		help.AddComponent<HudWidget_HelpMessage>();
+		help.SetActive(true);
+		ReinforcementMode mode = Make<ReinforcementMode>();
+		Engine.Step(3);
+		((OspreyDropOff)Object.FindObjectOfType(typeof(OspreyDropOff))).SendMessage("OnLanded");
+		GameModeExtractionLogic extraction = mode.GetComponent<GameModeExtractionLogic>();
+		bool[] attacked = new bool[2];
+		List<string> waveTypes = new List<string>();
+		for (int frame = 0; frame < 1200 && !extraction.IsExtractionCalled(); ++frame)
+		{
+			Engine.Step(10);
+			if (helpText.text.StartsWith("TEXT_ReinforcementWave"))
+			{
+				waveTypes.Add(helpText.text);
+				helpText.text = "";
+			}
+			foreach (ZombieEnemy zombie in Object.FindObjectsOfType(typeof(ZombieEnemy)))
+			{
+				attacked[zombie.transform.position.x > 20.0f ? 1 : 0] = true;
+				zombie.GetComponent<Health>().Suicide();
+			}
+		}
+
+		Assert.True(extraction.IsExtractionCalled());
+		Assert.Equal(6, mode.GetWaveNum());
+		Assert.Equal(3, new HashSet<string>(waveTypes).Count);
+		for (int i = 1; i < waveTypes.Count; ++i)
+		{
+			Assert.NotEqual(waveTypes[i - 1], waveTypes[i]);
+		}
+		Assert.Equal(new bool[] { true, true }, attacked);
+		Assert.Equal(2, mode.GetNumSoldiersAlive());
+		((OspreyPickup)Object.FindObjectOfType(typeof(OspreyPickup))).SendMessage("OnLanded");
+		Engine.Step(200);
+		Assert.True(FEFlowController.Instance().IsAtState("Results"));
+		ExterminationResults results = (ExterminationResults)CurrentMissionResults.Instance().m_modeResults;
+		Assert.Equal(6, results.GetProgress());
+		Assert.Equal(6, results.GetTarget());
+	}
+
+	[Fact]
+	public void TutorialTeachesShootingWhenAnEnemyNearsThenOpensTheExtractionOnceThePodsDie()
+	{
+		Mission(2);
+		Cameras();
+		Make<EnemyUpdateController>().gameObject.AddComponent<ZombieEnemyController>();
+		LocalSoldierController.Instance().gameObject.AddComponent<Hints>();
+		GameObject hud = new GameObject("HUD");
+		hud.SetActive(false);
+		Child(hud, "GamePanel");
+		foreach (string panel in new[] { "PausePanel", "MapPanel", "TutorialPanel" })
+		{
+			Child(hud, panel).AddComponent<UIPanel>();
+		}
+		Child(hud, "RevivePanel").AddComponent<RevivePanel>();
+		Child(hud, "QuitDialog").AddComponent<ConfirmQuitDialog>();
+		Child(hud, "SpendGoldDialog").AddComponent<ConfirmSpendGoldDialog>();
+		TutorialWidget lessons = Child(hud, "Tutorials").AddComponent<TutorialWidget>();
+		lessons.m_targetingPrefab = Engine.NewPrefab("TargetingLesson");
+		lessons.m_movingTargetingPrefab = Engine.NewPrefab("MovingTargetingLesson");
+		hud.AddComponent<HUDPanelController>();
+		hud.SetActive(true);
+		TutorialMode mode = Make<TutorialMode>();
+		Engine.Step(3);
+		((OspreyDropOff)Object.FindObjectOfType(typeof(OspreyDropOff))).SendMessage("OnLanded");
+		Engine.Step(60);
+		Assert.False(lessons.IsShowingTutorial());
+
+		GameObject zombie = Object.Instantiate(Zombie(), new Vector3(0.0f, 0.0f, 8.0f), Quaternion.identity) as GameObject;
+		Engine.Step(10);
+		Assert.True(lessons.IsShowingTutorial());
+		Assert.Equal(0.0f, Time.timeScale);
+		zombie.GetComponent<Health>().Suicide();
+		lessons.CloseTutorial();
+		Engine.Step(900);
+		ExtractionArea area = mode.GetComponent<GameModeExtractionLogic>().GetExtractionArea();
+		ZomPod[] pods = ZomPodController.Instance().m_zomPods.ToArray();
+		pods[0].SendMessage("OnKilled", true);
+		Engine.Step(300);
+		Assert.True(lessons.IsShowingTutorial());
+		lessons.CloseTutorial();
+		Engine.Step(40);
+		Assert.Equal(1.0f, Time.timeScale);
+		Assert.False(area.enabled);
+
+		pods[1].SendMessage("OnKilled", true);
+		Engine.Step(120);
+		Assert.True(area.enabled);
+	}
+
+	[Fact]
+	public void EquipmentPayoutAddsTheInventoryUnlockThenOwnsTheUnlockedItem()
+	{
+		SigslotSignals.RegisterAll();
+		EquipmentDatabase database = Make<EquipmentDatabase>();
+		Equipment tower = Child(database.gameObject, "Tower").AddComponent<Equipment>();
+		tower.m_researchPointCost = 5;
+		tower.m_startInstances = 1;
+		tower.m_niceName = "Sentry";
+		CurrentMissionSetup setup = Make<CurrentMissionSetup>();
+		setup.m_rewards = new MissionRewards();
+		setup.m_rewards.SetRewards(0, 0, new List<MissionRewards.InventoryUnlock> { new MissionRewards.InventoryUnlock("Tower", 3) });
+		Make<CurrentMissionResults>().m_modeResults = new RescueResults(1, 1);
+		GameObject widget = new GameObject("UnlockedEquipment");
+		widget.SetActive(false);
+		GameObject states = Child(widget, "UNLOCK_STATES");
+		states.AddComponent<SimpleStateMachine>();
+		GameObject item = Child(states, "ITEM");
+		Child(item, "CODE_UnlockedItem").AddComponent<UILabel>();
+		Child(item, "CODE_IconNode").AddComponent<EquipmentIconWidget>();
+		GameObject unlockStates = Child(Child(states, "INVENTRY"), "UnlockState");
+		unlockStates.AddComponent<SimpleStateMachine>();
+		UILabel count = Child(Child(unlockStates, "TOWER"), "CODE_InventoryLabel").AddComponent<UILabel>();
+		widget.AddComponent<ResultsWidget_UnlockedEquipment>();
+		Engine.Step();
+
+		widget.SetActive(true);
+		Engine.Step(2);
+		Assert.Equal("+3 Sentry", count.text);
+		Assert.True(count.gameObject.activeInHierarchy);
+		Assert.Equal(4, tower.GetMaxAllowedInstances());
+		Assert.False(database.IsOwned(tower));
+
+		setup.m_rewards.m_equipmentUnlock = "Tower";
+		widget.SetActive(false);
+		widget.SetActive(true);
+		Engine.Step(2);
+		Assert.Equal("Sentry", item.transform.Find("CODE_UnlockedItem").GetComponent<UILabel>().text);
+		Assert.False(count.gameObject.activeInHierarchy);
+		Assert.True(database.IsOwned(tower));
+	}
+
+	[Fact]
+	public void BootSpawnsTheSquadAtTheSpawnPointThenAddsTheModeAndIsReady()
+	{
+		SoldierData soldier = FrontEndWithSquad()[0];
+		FrontEndStateController.Instance().StartMission();
+		Engine.Step();
+		SoldierCreator creator = Engine.NewPrefab("SoldierCreator").AddComponent<SoldierCreator>();
+		GameObject model = Engine.NewPrefab("Model");
+		Child(model, "GunBone");
+		creator.m_character1Prefabs = creator.m_character2Prefabs = creator.m_character3Prefabs = creator.m_character4Prefabs = new[] { model };
+		creator.m_character5Prefabs = creator.m_character6Prefabs = creator.m_character7Prefabs = creator.m_character8Prefabs = new[] { model };
+		Engine.SetResource("Gameplay/SoldierCreator", creator.gameObject);
+		Engine.SetResource("Extraction15/Management/LocalPlayerController", Engine.NewPrefab("Squad").AddComponent<LocalSoldierController>().gameObject);
+		GameObject player = Engine.NewPrefab("LocalPlayer");
+		foreach (System.Type type in new[] { typeof(Rigidbody), typeof(SphereCollider), typeof(Player), typeof(PlayerState), typeof(LocalPlayer), typeof(PlayerGunManager), typeof(LocalPlayerMovement),
+			typeof(WaypointMarker), typeof(SimpleAI.Navigation.SimplePathRequester), typeof(Health), typeof(CanBeAttackedByEnemy), typeof(CanBeDamagedByExplosion), typeof(LocalPlayerMelee) })
+		{
+			player.AddComponent(type);
+		}
+		Engine.SetResource("Gameplay/LocalPlayer", player);
+		foreach (string gun in new[] { "MP5", "G18" })
+		{
+			GameObject prefab = Engine.NewPrefab(gun);
+			prefab.AddComponent<AutomaticGunSpec>();
+			prefab.AddComponent<GunAmmo>();
+			prefab.AddComponent<SoldierGunState>();
+			Engine.SetResource("Weapons/" + gun, prefab);
+		}
+		Engine.SetResource("Weapons/GrenadeLauncher", Engine.NewPrefab("GrenadeLauncher").AddComponent<LocalGrenadeLauncher>().gameObject);
+		Engine.SetResource("Gameplay/InGameCamera", Engine.NewPrefab("InGameCamera").AddComponent<InGameCamera>().gameObject);
+		Engine.SetResource("Gameplay/PlayerCamera", Engine.NewPrefab("PlayerCamera").AddComponent<PlayerCamera>().gameObject);
+		Engine.SetResource("Gameplay/AudioManager", Engine.NewPrefab("AudioManager").AddComponent<AudioManager>().gameObject);
+		Engine.SetResource("SpecialWeapons/Drone", Engine.NewPrefab("Drone").AddComponent<Drone>().gameObject);
+		Assert.False(LevelBootup15.Instance().IsReady());
+		LocaleScene();
+
+		Engine.Step(3);
+		Assert.True(LevelBootup15.Instance().IsReady());
+		LocalPlayer leader = LocalSoldierController.Instance().GetManagedSoldier(0).soldier;
+		Assert.Same(soldier, leader.GetSoldierData());
+		Assert.Equal(WorldGrid.Instance().m_playerSpawnBlocks[0].GetComponentInChildren<PlayerSpawnPoint>().transform.position, leader.transform.position);
+		Assert.NotNull(LevelBootup15.Instance().GetComponent<ExterminateMode>());
+		Assert.NotNull(Drone.Instance());
+		Assert.Same(InGameCamera.Instance().camera, Camera.main);
 	}
 }
