@@ -333,13 +333,7 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			m_invokes.Add(new Engine.PendingInvoke(methodName, Time.time + time, -1.0f));
-			Engine.NoteInvoke(this);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			m_invokes.Add(new Engine.PendingInvoke(methodName, Time.time + time, repeatRate));
+			m_invokes.Add(new Engine.PendingInvoke(methodName, Time.time + time));
 			Engine.NoteInvoke(this);
 		}
 

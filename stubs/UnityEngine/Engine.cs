@@ -11,14 +11,12 @@ namespace UnityEngine
 		internal sealed class PendingInvoke
 		{
 			public readonly string m_method;
-			public float m_time;
-			public readonly float m_repeat;
+			public readonly float m_time;
 
-			public PendingInvoke(string method, float time, float repeat)
+			public PendingInvoke(string method, float time)
 			{
 				m_method = method;
 				m_time = time;
-				m_repeat = repeat;
 			}
 		}
 
@@ -129,11 +127,6 @@ namespace UnityEngine
 			Input.SetKey(key, held);
 		}
 
-		public static void SetMouseButton(int button, bool held)
-		{
-			Input.SetKey(KeyCode.Mouse0 + button, held);
-		}
-
 		public static void SetMousePosition(Vector3 position)
 		{
 			Input.mousePosition = position;
@@ -142,12 +135,6 @@ namespace UnityEngine
 		public static void SetAxis(string axisName, float value)
 		{
 			Input.SetAxis(axisName, value);
-		}
-
-		/// <summary>Text typed during the next frame (Input.inputString).</summary>
-		public static void TypeText(string text)
-		{
-			Input.AddText(text);
 		}
 
 		/// <summary>A GameObject held as a prefab: out of the scene and never woken; Instantiate makes live copies.</summary>
@@ -380,14 +367,7 @@ namespace UnityEngine
 					{
 						continue;
 					}
-					if (inv.m_repeat > 0.0f)
-					{
-						inv.m_time += inv.m_repeat;
-					}
-					else
-					{
-						mb.m_invokes.Remove(inv);
-					}
+					mb.m_invokes.Remove(inv);
 					Messages.CallByName(mb, inv.m_method);
 					if (mb.m_destroyed)
 					{

@@ -76,13 +76,13 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> g_up = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> g_releaseNext = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> g_axes = new Dictionary<string, float>();
-		static string g_inputString = "";
 
 		public static Vector3 mousePosition { get; internal set; }
 
+		/// <summary>The host types no text.</summary>
 		public static string inputString
 		{
-			get { return g_inputString; }
+			get { return ""; }
 		}
 
 		public static int touchCount
@@ -164,17 +164,11 @@ namespace UnityEngine
 			g_axes[axisName] = value;
 		}
 
-		internal static void AddText(string text)
-		{
-			g_inputString += text;
-		}
-
 		/// <summary>Clears the one-frame states; keys pressed for one frame are released for the next.</summary>
 		internal static void EndFrame()
 		{
 			g_down.Clear();
 			g_up.Clear();
-			g_inputString = "";
 			foreach (KeyCode key in g_releaseNext)
 			{
 				SetKey(key, false);
@@ -189,7 +183,6 @@ namespace UnityEngine
 			g_up.Clear();
 			g_releaseNext.Clear();
 			g_axes.Clear();
-			g_inputString = "";
 			mousePosition = Vector3.zero;
 		}
 	}
