@@ -118,11 +118,15 @@ public class FEScreenManager : MonoBehaviour
 		return false;
 	}
 
+	/// <summary>
+	/// To the top screen's own object only: its lists pass a message on to their items themselves.
+	/// </summary>
 	public void SendMessageToScreen(string message, object value)
 	{
-		if (m_stack.Count > 0)
+		GameObject screen = (m_stack.Count > 0) ? FindScreen(m_stack[m_stack.Count - 1]) : null;
+		if (screen != null)
 		{
-			Broadcast(FindScreen(m_stack[m_stack.Count - 1]), message, value);
+			screen.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

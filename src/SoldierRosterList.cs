@@ -119,8 +119,8 @@ class SoldierRosterList : MonoBehaviour
 
         m_populator.Populate(filteredSoldiers.ToArray());
 
-        // The list hears this broadcast too, so it is sent the selection, which it keeps.
-        FEScreenManager.Instance().SendMessageToScreen("OnSoldierSelected", m_selectedSoldier);
+        // Null is sent; the screen reads the selection from GetSelectedSoldier.
+        FEScreenManager.Instance().SendMessageToScreen("OnSoldierSelected", null);
     }
 
     void OnFilterChanged(eFilter filter)
