@@ -33,8 +33,7 @@ public class SearchAndRescueMode : MonoBehaviour
 	{
 		m_extractionLogic = gameObject.AddComponent<GameModeExtractionLogic>();
 		m_gameState = gameObject.AddComponent<GameState>();
-		// m_timer was never set, so the time limit was dead; nothing else gives a mission its
-		// time, so it gets GameModeTimer's default of 5 minutes.
+		// The mission's time limit: GameModeTimer's default of 5 minutes.
 		m_timer = gameObject.AddComponent<GameModeTimer>();
 		m_timer.SetTime(5.0f * 60.0f);
 	}
