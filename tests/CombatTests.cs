@@ -127,15 +127,15 @@ public class CombatTests : GameTest
 		return LocalSoldierController.Instance();
 	}
 
-	/// <summary>The mission camera looking down on the squad, and the mouse-and-keys scheme.</summary>
-	static Camera Controls()
+	/// <summary>The mission camera looking down on the squad, and the control scheme (mouse and keys by default).</summary>
+	static Camera Controls(System.Type scheme = null)
 	{
 		InGameCamera camera = Make<InGameCamera>();
 		camera.transform.position = new Vector3(0, 30, 0);
 		camera.transform.rotation = Quaternion.Euler(90, 0, 0);
 		camera.Init();
 		GameObject controls = new GameObject("Controls");
-		foreach (System.Type type in new[] { typeof(PlayerControls), typeof(RawKeySoldierInput), typeof(RawMouseSoldierInput), typeof(MouseAndKeysControlScheme) })
+		foreach (System.Type type in new[] { typeof(PlayerControls), typeof(RawKeySoldierInput), typeof(RawMouseSoldierInput), scheme ?? typeof(MouseAndKeysControlScheme) })
 		{
 			controls.AddComponent(type);
 		}
@@ -161,7 +161,9 @@ public class CombatTests : GameTest
 		message.functionName = "OnReviveClicked";
 		Child(revive, "LevelLabel").AddComponent<UILabel>();
 		Child(revive, "SoldierNameLabel").AddComponent<UILabel>();
-		Child(hud, "QuitDialog").AddComponent<ConfirmQuitDialog>();
+		Child(Child(hud, "QuitDialog"), "MessageLabel").AddComponent<UILabel>().transform.parent.gameObject.AddComponent<ConfirmQuitDialog>();
+		Child(hud, "Tutorials").AddComponent<TutorialWidget>();
+		Child(hud, "HelpPopUp").AddComponent<HudHelpPopUp>();
 		Child(hud, "SpendGoldDialog").AddComponent<ConfirmSpendGoldDialog>();
 		hud.AddComponent<HUDPanelController>();
 		hud.AddComponent<TimeScaleController>();
@@ -229,6 +231,22 @@ public class CombatTests : GameTest
 		popup.AddComponent<HudWidget_PopupMessage>();
 		popup.SetActive(true);
 		return popup.transform.Find("CODE_SecondaryMessage/States/" + kind).GetComponent<UILabel>();
+	}
+
+	/// <summary>A loaded mission's screen flow over the squad and the key controls; returns the named inactive screen.</summary>
+	static GameObject MissionFlow(string screen)
+	{
+		FlowController.Instance().LoadMission();
+		Engine.Step();
+		Object.DestroyImmediate(Object.FindObjectOfType(typeof(LevelBootup15)));
+		Mission().AddComponent<TimeScaleController>();
+		Make<PickupController>();
+		Squad(1);
+		Controls();
+		Child(FEScreenManager.Instance().gameObject, "HudScreen");
+		GameObject found = Child(FEScreenManager.Instance().gameObject, screen);
+		found.SetActive(false);
+		return found;
 	}
 
 	/// <summary>PlayMaker's bool test, as the gun FSM uses it to follow its variables.</summary>
@@ -754,5 +772,119 @@ public class CombatTests : GameTest
 		Assert.True(near.IsDead());
 		Assert.Equal(1.0f, squad.GetSoldierHealth(0).GetHealth());
 		Assert.StartsWith("TEXT_Hud_Msg_Explosive_Kill", message.text);
+	}
+	[Fact]
+	public void KilledIntelCarrierDropsAResearchPickupTheLeaderCollects()
+	{
+		Mission();
+		Make<PickupController>();
+		Make<PlayerScore>();
+		Make<CurrentMissionResults>();
+		Make<MetaGameParams>();
+		Make<PlayerData15>();
+		Popup("POSITIVE");
+		LocalPlayer leader = Squad(1).GetSoldier(0);
+		GameObject intel = Engine.NewPrefab("ResearchPickup");
+		intel.AddComponent<SphereCollider>().isTrigger = true;
+		intel.AddComponent<IntelPickup>();
+		Engine.SetResource("Extraction15/PickUps/ResearchPickup", intel);
+		Health carrier = Target(new Vector3(0, 0, 8));
+		Child(carrier.gameObject, "Mesh").AddComponent<MeshRenderer>();
+		carrier.gameObject.AddComponent<DropIntelWhenKilled>();
+		Engine.Step();
+		Assert.Null(GameObject.Find("IntelDrop Enemy"));
+
+		carrier.Damage(carrier.transform.position, Vector3.up, leader.gameObject, 5.0f, true);
+		Engine.Step();
+		GameObject drop = GameObject.Find("IntelDrop Enemy");
+		Assert.Equal(carrier.transform.position, drop.transform.position);
+
+		leader.transform.position = drop.transform.position;
+		Engine.Step(2);
+		Assert.False(drop.activeSelf);
+		Assert.Equal(5, CurrentMissionResults.Instance().GetResearchPointsFromPickups());
+		Assert.Equal(0, PickupController.Instance().GetTotalPickupsRemaining());
+	}
+	[Fact]
+	public void PadStickMovesTheLeader()
+	{
+		Mission();
+		LocalSoldierController squad = Squad(1);
+		Make<InGameMap>();
+		Controls(typeof(CompoundControlScheme));
+
+		Engine.SetAxis("Joystick1Axis1", 1.0f);
+		Engine.Step(60);
+
+		Vector3 leader = squad.GetSoldier(0).transform.position;
+		Assert.True(leader.x > 5.0f);
+		Assert.InRange(leader.z, -1.0f, 1.0f);
+	}
+	[Fact]
+	public void MapKeyOpensTheMapWithTimePausedAndClosesIt()
+	{
+		GameObject mapScreen = MissionFlow("MapScreen");
+		mapScreen.AddComponent<HudWidget_InGameMap>();
+		Make<InGameMap>().gameObject.AddComponent<InGameMapIcons>();
+		Engine.Step();
+		Assert.True(FEFlowController.Instance().IsAtState("Playing"));
+
+		Engine.PressKey(KeyCode.M);
+		Engine.Step();
+		Assert.True(FEFlowController.Instance().IsAtState("Map"));
+		Assert.True(InGameMap.Instance().IsShowing());
+		Assert.Equal(0.0f, Time.timeScale);
+
+		Engine.PressKey(KeyCode.M);
+		Engine.Step();
+		Assert.True(FEFlowController.Instance().IsAtState("Playing"));
+		Assert.False(mapScreen.activeSelf);
+		Assert.False(InGameMap.Instance().IsShowing());
+		Assert.Equal(1.0f, Time.timeScale);
+	}
+	[Fact]
+	public void PauseButtonPausesTheMissionUntilBack()
+	{
+		GameObject pauseScreen = MissionFlow("PauseScreen");
+		pauseScreen.AddComponent<SendFlowEventOnBackButton>().m_event = "ON_RESUMED";
+		GameObject button = Make<OverlayPauseButton>().gameObject;
+		Engine.Step();
+
+		UICamera.HostClick(button);
+		Engine.Step();
+		Assert.True(FEFlowController.Instance().IsAtState("Paused"));
+		Assert.True(pauseScreen.activeSelf);
+		Assert.Equal(0.0f, Time.timeScale);
+
+		Engine.PressKey(KeyCode.Escape);
+		Engine.Step();
+		Assert.True(FEFlowController.Instance().IsAtState("Playing"));
+		Assert.False(pauseScreen.activeSelf);
+		Assert.Equal(1.0f, Time.timeScale);
+	}
+	[Fact]
+	public void BackKeyInAMissionAsksToQuitWithTimePausedAndYesSavesAndQuits()
+	{
+		Mission();
+		Make<ExtractionData>();
+		SaveGameManager saves = Make<SaveGameManager>();
+		GameObject quit = Hud().transform.parent.parent.Find("QuitDialog").gameObject;
+		Engine.Step();
+
+		Engine.PressKey(KeyCode.Escape);
+		Engine.Step();
+		Assert.True(quit.activeSelf);
+		Assert.Equal("TEXT_Confirm_Quit", quit.transform.Find("MessageLabel").GetComponent<UILabel>().text);
+		Assert.Equal(0.0f, Time.timeScale);
+		quit.SendMessage("OnNoClicked");
+		Assert.False(quit.activeSelf);
+		Assert.Equal(1.0f, Time.timeScale);
+
+		Engine.PressKey(KeyCode.Escape);
+		Engine.Step();
+		quit.SendMessage("OnYesClicked");
+		Engine.Step(4);
+		Assert.True(Engine.QuitRequested);
+		Assert.Equal(1, saves.GetNumSlots());
 	}
 }
