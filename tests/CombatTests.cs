@@ -383,6 +383,7 @@ public class CombatTests : GameTest
 		Engine.Step();
 		Assert.Equal(1, guns.GetArmedIndex());
 	}
+
 	[Fact]
 	public void CameraCutsToAnObjectWithTimePausedAndBackToTheSquad()
 	{
@@ -411,6 +412,7 @@ public class CombatTests : GameTest
 		Assert.Equal(1.0f, Time.timeScale);
 		Assert.Equal(PlayerCamera.Instance().transform.position, camera.position);
 	}
+
 	[Fact]
 	public void GrenadeIsAimedWithTheKeyAndThrownAndItsBlastHurtsAnEnemy()
 	{
@@ -439,6 +441,7 @@ public class CombatTests : GameTest
 		Engine.Step(40);
 		Assert.True(health.GetHealth() < 1.0f);
 	}
+
 	[Fact]
 	public void TabHandsTheLeadToEachSoldierInTurn()
 	{
@@ -455,6 +458,7 @@ public class CombatTests : GameTest
 			Assert.Same(soldiers[next], LocalPlayer.Instance());
 		}
 	}
+
 	[Fact]
 	public void KillStreakRaisesTheXpMultiplierAndBanksBonusXpUntilTheLeaderIsHurt()
 	{
@@ -488,6 +492,7 @@ public class CombatTests : GameTest
 		Assert.Equal(0.0f, score.GetMultiplierValue());
 		Assert.Equal("TEXT_Hud_Msg_X_Combo_Lost", message.transform.parent.Find("NEGATIVE").GetComponent<UILabel>().text);
 	}
+
 	[Fact]
 	public void BombSpotsChasesAndBlowsUpNextToTheSquad()
 	{
@@ -505,6 +510,7 @@ public class CombatTests : GameTest
 		Assert.True((bomb.transform.position - squad.GetSoldier(0).transform.position).magnitude < 3.0f);
 		Assert.True(squad.GetSoldierHealth(0).GetHealth() < 1.0f);
 	}
+
 	[Fact]
 	public void CivilianWhoSeesASoldierFollowsHim()
 	{
@@ -531,6 +537,7 @@ public class CombatTests : GameTest
 		Engine.Step(150);
 		Assert.InRange((body.transform.position - leader.transform.position).magnitude, 1.0f, 5.0f);
 	}
+
 	[Fact]
 	public void CreditsAndResearchPickupsCountForTheMissionAndResearchGivesTheSquadXp()
 	{
@@ -563,6 +570,7 @@ public class CombatTests : GameTest
 		Assert.Equal("TEXT_Hud_Msg_Pickup_X_Research_Points", message.text);
 		Assert.Equal(0, PickupController.Instance().GetTotalPickupsRemaining());
 	}
+
 	[Fact]
 	public void SquadMateShootsTheNearestEnemyItCanSeeOnItsOwn()
 	{
@@ -579,6 +587,7 @@ public class CombatTests : GameTest
 		Assert.Equal(1.0f, far.GetHealth());
 		Assert.False(squad.GetSoldier(0).GetState().IsWantingToShoot());
 	}
+
 	[Fact]
 	public void HudShowsTheSquadAndTheLeadersGunsAndFollowsALeaderChange()
 	{
@@ -618,6 +627,7 @@ public class CombatTests : GameTest
 		Assert.Equal(1, fsm.FsmVariables.FindFsmInt("weaponSelected").Value);
 		Assert.Equal(0, squad.GetSoldier(1).GetGunManager().GetArmedIndex());
 	}
+
 	[Fact]
 	public void DroneDropsItsSpecialWeaponsOnlyInARoomAndGoesBackToTheSquad()
 	{
@@ -663,6 +673,7 @@ public class CombatTests : GameTest
 		Engine.Step();
 		Assert.True(drone.IsIdle());
 	}
+
 	[Fact]
 	public void BullTurnsWindsUpAndChargesIntoTheSquad()
 	{
@@ -687,6 +698,7 @@ public class CombatTests : GameTest
 		Assert.True(squad.GetSoldierHealth(0).GetHealth() < 1.0f);
 		Assert.True((bull.transform.position - squad.GetSoldier(0).transform.position).magnitude < 4.0f);
 	}
+
 	[Fact]
 	public void BlenderSpotsChasesAndDiesHittingTheSquad()
 	{
@@ -707,6 +719,7 @@ public class CombatTests : GameTest
 		Assert.False(blender.activeSelf);
 		Assert.True(squad.GetSoldierHealth(0).GetHealth() < 1.0f);
 	}
+
 	[Fact]
 	public void EscorteeFollowsTheSquadThenLeadsOffAndTakesLessDamageOnceHurt()
 	{
@@ -738,6 +751,7 @@ public class CombatTests : GameTest
 		attackable.Damage(body.transform.position, Vector3.up, null, 0.2f);
 		Assert.Equal(0.75f - 0.2f * Mathf.Lerp(0.35f, 0.5f, 0.75f), body.GetComponent<Health>().GetHealth(), 3);
 	}
+
 	[Fact]
 	public void ShotBarrelExplodesAndKillsWhatIsNearIt()
 	{
@@ -773,6 +787,7 @@ public class CombatTests : GameTest
 		Assert.Equal(1.0f, squad.GetSoldierHealth(0).GetHealth());
 		Assert.StartsWith("TEXT_Hud_Msg_Explosive_Kill", message.text);
 	}
+
 	[Fact]
 	public void KilledIntelCarrierDropsAResearchPickupTheLeaderCollects()
 	{
@@ -805,6 +820,7 @@ public class CombatTests : GameTest
 		Assert.Equal(5, CurrentMissionResults.Instance().GetResearchPointsFromPickups());
 		Assert.Equal(0, PickupController.Instance().GetTotalPickupsRemaining());
 	}
+
 	[Fact]
 	public void PadStickMovesTheLeader()
 	{
@@ -820,6 +836,7 @@ public class CombatTests : GameTest
 		Assert.True(leader.x > 5.0f);
 		Assert.InRange(leader.z, -1.0f, 1.0f);
 	}
+
 	[Fact]
 	public void MapKeyOpensTheMapWithTimePausedAndClosesIt()
 	{
@@ -842,6 +859,7 @@ public class CombatTests : GameTest
 		Assert.False(InGameMap.Instance().IsShowing());
 		Assert.Equal(1.0f, Time.timeScale);
 	}
+
 	[Fact]
 	public void PauseButtonPausesTheMissionUntilBack()
 	{
@@ -862,6 +880,7 @@ public class CombatTests : GameTest
 		Assert.False(pauseScreen.activeSelf);
 		Assert.Equal(1.0f, Time.timeScale);
 	}
+
 	[Fact]
 	public void BackKeyInAMissionAsksToQuitWithTimePausedAndYesSavesAndQuits()
 	{
