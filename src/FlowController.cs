@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -25,7 +26,8 @@ public class FlowController : MonoBehaviour
 	private static FlowController g_instance = null;
 
 	private eState m_state = eState.BOOT;
-	private string m_loadingScene = null;
+	private string m_scene = null;
+	private bool m_loading = false;
 
 	/// <summary>
 	/// Creates the flow controller on first use; it survives scene loads.
@@ -144,11 +146,12 @@ public class FlowController : MonoBehaviour
 
 	private bool Load(eState state, string scene)
 	{
-		if (m_loadingScene != null)
+		if (m_loading)
 		{
 			return false;
 		}
-		m_loadingScene = scene;
+		m_loading = true;
+		m_scene = scene;
 		m_state = state;
 		// The globe's collider sits at the origin, so it is shown in the front end only.
 		if (Globe.Instance() != null)
@@ -161,15 +164,17 @@ public class FlowController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Creates the loaded scene's script, as the scene held it.
+	/// Creates the loaded scene's script, as the scene held it, also when the scene is loaded again
+	/// (a mission reloads its level after a squad wipe). An additive load (a mission's locale)
+	/// leaves the loaded level as it was.
 	/// </summary>
 	void OnLevelWasLoaded(int levelIndex)
 	{
-		if (Application.loadedLevelName != m_loadingScene)
+		if (levelIndex != Application.loadedLevel || Application.loadedLevelName != m_scene)
 		{
 			return;
 		}
-		m_loadingScene = null;
+		m_loading = false;
 		if (m_state == eState.FRONTEND || m_state == eState.MISSION)
 		{
 			new GameObject("FEScreenManager", typeof(FEScreenManager));
@@ -183,6 +188,7 @@ public class FlowController : MonoBehaviour
 		case eState.FRONTEND:
 			new GameObject("DialogManager").AddComponent<DialogManager>();
 			new GameObject("FrontEndStateController").AddComponent<FrontEndStateController>();
+			new GameObject("FEMusicManager").AddComponent<FEMusicManager>();
 			break;
 		case eState.PRE_MISSION_STORY:
 			new GameObject("PreMissionStoryScreen").AddComponent<PreMissionStoryScreen>();
@@ -210,8 +216,16 @@ public class FlowController : MonoBehaviour
 		AddChild<WarPointParams>(parent);
 		AddChild<InventoryParams>(parent);
 		AddChild<ZomberryParams>(parent);
-		CreateStarterGuns(AddChild<EquipmentDatabase>(parent));
-		AddChild<MissionSpecController>(parent);
+		CreateCatalogue(AddChild<EquipmentDatabase>(parent));
+		// Before any campaign (the tutorial) there is no stage to hand out credit and research
+		// pickups.
+		MissionSpecController missionSpecs = AddChild<MissionSpecController>(parent);
+		CreateMissionSpecs(missionSpecs.transform);
+		foreach (MissionSpec spec in missionSpecs.GetComponentsInChildren<MissionSpec>())
+		{
+			spec.m_allowCreditPickups = false;
+			spec.m_allowResearchPickups = false;
+		}
 		GameObject globeData = AddChild<GlobeDataController>(parent).gameObject;
 		globeData.AddComponent<OutbreakDataController>();
 		globeData.AddComponent<TowerLocationDataController>();
@@ -273,6 +287,15 @@ public class FlowController : MonoBehaviour
 		pressure.gameObject.AddComponent<PotentialOutbreakControl>();
 		AddChild<LocationOutbreakLevelControl>(parent);
 		AddChild<StageStartPotentialOutbreak>(parent);
+		CreateMissionSpecs(parent);
+		gameState.m_stages = new GameObject[] { stage };
+	}
+
+	/// <summary>
+	/// One mission spec per mode, named after it, as the data scene and the stage prefab hold them.
+	/// </summary>
+	private static void CreateMissionSpecs(Transform parent)
+	{
 		foreach (eMode mode in System.Enum.GetValues(typeof(eMode)))
 		{
 			MissionSpec spec = AddChild<MissionSpec>(parent);
@@ -283,30 +306,52 @@ public class FlowController : MonoBehaviour
 				spec.gameObject.AddComponent<ReinforcementModeSpec>();
 			}
 		}
-		gameState.m_stages = new GameObject[] { stage };
 	}
 
 	/// <summary>
-	/// The guns that every new soldier is given by name, from the catalogue that the data scene
-	/// held: each an Equipment with its GunStats and one EquipmentStat child per gun stat, named
-	/// after it. They join the database in their Start.
+	/// The catalogue that the data scene held, with each item that the code looks up by name: the
+	/// guns (each an Equipment with its GunStats, its accuracy stats and one EquipmentStat child per
+	/// gun stat, named after it; the Ammo stat's value is the clip size), the grenade that every
+	/// soldier carries, the outpost tower and the helicopter. They join the database in their Start.
+	/// The tower's and the helicopter's data prefabs sit under an inactive holder, so they never wake.
 	/// </summary>
-	private static void CreateStarterGuns(EquipmentDatabase database)
+	private static void CreateCatalogue(EquipmentDatabase database)
 	{
-		string[] names = { "MP5", "G18", "Fallback" };
-		Equipment.eType[] types = { Equipment.eType.PRIMARY, Equipment.eType.SECONDARY, Equipment.eType.FALLBACK_GUN };
+		string[] names = { "MP5", "G18", "Fallback", "M60", "SPAS12", "M4A1", "MiniUzi" };
+		Equipment.eType[] types = { Equipment.eType.PRIMARY, Equipment.eType.SECONDARY, Equipment.eType.FALLBACK_GUN,
+			Equipment.eType.PRIMARY, Equipment.eType.SECONDARY, Equipment.eType.PRIMARY, Equipment.eType.SECONDARY };
 		for (int i = 0; i < names.Length; ++i)
 		{
-			Equipment gun = AddChild<Equipment>(database.transform);
-			gun.gameObject.name = names[i];
-			gun.m_type = types[i];
-			gun.m_unlockFromStart = true;
+			Equipment gun = AddEquipment(database, names[i], types[i]);
 			for (int stat = 0; stat < (int)GunStats.eStat.NUM_STATS; ++stat)
 			{
 				AddChild<EquipmentStat>(gun.transform).gameObject.name = ((GunStats.eStat)stat).ToString();
 			}
-			gun.gameObject.AddComponent<GunStats>().m_primaryWeapon = (i == 0);
+			GunStats gunStats = gun.gameObject.AddComponent<GunStats>();
+			gunStats.m_primaryWeapon = (types[i] == Equipment.eType.PRIMARY);
+			gunStats.GetStat(GunStats.eStat.Ammo).m_displayStatPerLevel = new float[] { gunStats.m_clipSizeUpgrades[0] };
+			gun.gameObject.AddComponent<AutomaticGunAccuracyStats>();
 		}
+		AddEquipment(database, "StandardGrenade", Equipment.eType.OTHER);
+
+		GameObject holder = new GameObject("Prefabs");
+		holder.SetActive(false);
+		holder.transform.parent = database.transform;
+		TowerEquipment outpost = AddEquipment(database, "OutpostTower", Equipment.eType.TOWER).gameObject.AddComponent<TowerEquipment>();
+		outpost.m_towerType = TowerEquipment.eTowerType.OUTPOST;
+		outpost.m_towerDataPrefab = AddChild<GlobeTowerData>(holder.transform).gameObject;
+		outpost.m_towerDataPrefab.AddComponent<GlobeOutPostTowerData>();
+		HelicopterEquipment helicopter = AddEquipment(database, "JetRanger", Equipment.eType.HELICOPTER).gameObject.AddComponent<HelicopterEquipment>();
+		helicopter.m_helicopterDataPrefab = AddChild<HelicopterData>(holder.transform).gameObject;
+	}
+
+	private static Equipment AddEquipment(EquipmentDatabase database, string name, Equipment.eType type)
+	{
+		Equipment equipment = AddChild<Equipment>(database.transform);
+		equipment.gameObject.name = name;
+		equipment.m_type = type;
+		equipment.m_unlockFromStart = true;
+		return equipment;
 	}
 
 	/// <summary>
@@ -363,13 +408,35 @@ public class FlowController : MonoBehaviour
 		AddChild<ProfileManager>(parent);
 		AddChild<SaveGameManager>(parent);
 		AddChild<PlayerPreferences>(parent);
-		AddChild<MusicManager>(parent);
+		CreateMusic(parent);
 		AddChild<GeneralAudioManager>(parent);
 		AddChild<FETimeManager>(parent);
 		AddChild<StatsAndAchievements>(parent);
 		AddChild<SteamLeaderboards>(parent);
 		AddChild<LeaderboardWorker>(parent);
 		AddChild<NotificationManager>(parent);
+	}
+
+	/// <summary>
+	/// The music manager plays its clips from its first frame; each clip field, art that the scene
+	/// set, gets a blank placeholder before it wakes.
+	/// </summary>
+	private static void CreateMusic(Transform parent)
+	{
+		GameObject go = new GameObject("MusicManager");
+		go.SetActive(false);
+		go.transform.parent = parent;
+		MusicManager music = go.AddComponent<MusicManager>();
+		foreach (FieldInfo field in typeof(MusicManager).GetFields())
+		{
+			if (field.FieldType == typeof(AudioClip))
+			{
+				AudioClip clip = new AudioClip();
+				clip.name = field.Name;
+				field.SetValue(music, clip);
+			}
+		}
+		go.SetActive(true);
 	}
 
 	private static T AddChild<T>(Transform parent) where T : Component

@@ -17,11 +17,7 @@ public class CombatTests : GameTest
 	{
 		SigslotSignals.RegisterAll();
 		Make<GameStateDataController>();
-		GameObject mission = new GameObject("Mission");
-		mission.AddComponent<LayerManager>();
-		mission.AddComponent<WorldGrid>();
-		mission.AddComponent<AudioManager>();
-		mission.AddComponent<GlobalGunStats>();
+		GameObject mission = MissionScene();
 		mission.AddComponent<StatsData>();
 		mission.AddComponent<DifficultySettings>();
 		mission.AddComponent<LevelSpec>();
@@ -51,9 +47,23 @@ public class CombatTests : GameTest
 				Child(equipment, stat).AddComponent<EquipmentStat>().m_displayStatPerLevel = new float[] { 30.0f };
 			}
 			equipment.AddComponent<GunStats>();
+		}
+		Engine.Step();
+		return mission;
+	}
+
+	/// <summary>The mission scene's own objects and the prefabs of the squad and its guns.</summary>
+	static GameObject MissionScene()
+	{
+		GameObject mission = new GameObject("Mission");
+		mission.AddComponent<LayerManager>();
+		mission.AddComponent<WorldGrid>();
+		mission.AddComponent<AudioManager>();
+		mission.AddComponent<GlobalGunStats>();
+		foreach (string gun in g_guns)
+		{
 			Engine.SetResource("Weapons/" + gun, GunPrefab(gun));
 		}
-
 		GameObject player = Engine.NewPrefab("LocalPlayer");
 		player.AddComponent<Rigidbody>();
 		player.AddComponent<SphereCollider>();
@@ -67,8 +77,6 @@ public class CombatTests : GameTest
 		GameObject launcher = Engine.NewPrefab("GrenadeLauncher");
 		launcher.AddComponent<LocalGrenadeLauncher>();
 		Engine.SetResource("Weapons/GrenadeLauncher", launcher);
-
-		Engine.Step();
 		return mission;
 	}
 
@@ -356,7 +364,9 @@ public class CombatTests : GameTest
 	[Fact]
 	public void LeaderShootsAnEnemyWithTheMouseAndReloadsAndSwitchesGun()
 	{
-		Mission();
+		FlowController.Instance().BootGame();
+		Engine.Step(3);
+		MissionScene();
 		PlayerGunManager guns = Squad(1).GetManagedSoldier(0).gunManager;
 		Camera camera = Controls();
 		Health enemy = Target(new Vector3(0, 0, 12));

@@ -266,9 +266,7 @@ public class FrontEndScreenTests : GameTest
 	public void SquadInventoryShowsTheSquadBuysAmmoAndGrenadesAndUnassigns()
 	{
 		HelicopterData heli = BootToFrontEnd(1000);
-		Equipment grenade = Child(EquipmentDatabase.Instance().gameObject, "StandardGrenade").AddComponent<Equipment>();
-		grenade.m_cost = 100;
-		Engine.Step();
+		EquipmentDatabase.Instance().FindEquipment("StandardGrenade").m_cost = 100;
 		SoldierData soldier = SoldierRoster.Instance().m_soldiers[0];
 		soldier.AssignToHelicopter(heli.GetID());
 		soldier.MissionFinished(1f, 0, 0, 0);

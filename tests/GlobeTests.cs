@@ -206,7 +206,7 @@ public class GlobeTests : GameTest
 		Assert.Equal(heli.m_maxFuel, heli.GetFuel());
 	}
 
-	/// <summary>Stocks an outpost tower and a squadless helicopter, then buys both through the tower and helicopter purchase lists at the pole site.</summary>
+	/// <summary>Prices the start's outpost tower and stocks a squadless helicopter, then buys both through the tower and helicopter purchase lists at the pole site.</summary>
 	private static HelicopterData BuyOutpostAndHelicopter()
 	{
 		Boot(10, links =>
@@ -216,12 +216,8 @@ public class GlobeTests : GameTest
 		});
 		HelicopterDataController.Instance().m_extraCostPerInstance = new[] { 50, 80 };
 		GameObject database = EquipmentDatabase.Instance().gameObject;
-		GameObject outpostData = Engine.NewPrefab("OutpostData");
-		outpostData.AddComponent<GlobeTowerData>();
-		outpostData.AddComponent<GlobeOutPostTowerData>();
-		Equipment outpost = Child(database, "OutpostTower").AddComponent<Equipment>();
+		Equipment outpost = EquipmentDatabase.Instance().FindEquipment("OutpostTower");
 		outpost.m_sellingPrice = 30;
-		outpost.gameObject.AddComponent<TowerEquipment>().m_towerDataPrefab = outpostData;
 		GameObject heliData = Engine.NewPrefab("LittlebirdData");
 		heliData.AddComponent<HelicopterData>().m_capacity = 0;
 		Equipment heli = Child(database, "Littlebird").AddComponent<Equipment>();

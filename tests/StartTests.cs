@@ -31,6 +31,43 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void EscapeOnTheStoryStartsTheTutorialMissionWithItsSquad()
+	{
+		Boot(false);
+
+		Engine.PressKey(KeyCode.Escape);
+		Engine.Step(3);
+
+		Assert.Equal(FlowController.eState.MISSION, FlowController.Instance().GetState());
+		Assert.NotNull(Object.FindObjectOfType(typeof(LevelBootup15)));
+		CurrentMissionSetup setup = CurrentMissionSetup.Instance();
+		Assert.Equal(eMode.TUTORIAL, setup.GetMode());
+		Assert.Equal(2, setup.GetNumSoldiers());
+		Assert.Equal(40, setup.GetSoldier(0).GetLevel());
+		Assert.Equal("M60", setup.GetSoldier(0).GetPrimaryWeaponID());
+		Assert.Equal("SPAS12", setup.GetSoldier(0).GetSecondaryWeaponID());
+		Assert.Equal("MiniUzi", setup.GetSoldier(1).GetSecondaryWeapon().GetEquipmentID());
+		Assert.True(setup.GetSoldier(1).GetPrimaryWeapon().GetAmmo() > 0);
+	}
+
+	[Fact]
+	public void AnOutbreakFadesTheFrontEndMusicToItsTrack()
+	{
+		Boot(true);
+		TimeData.Instance().SkipToTimeAcceleration(30f);
+		for (int i = 0; i < 900 && !OutbreakDataController.Instance().IsOutbreakInProgress(); ++i)
+		{
+			Engine.Step();
+		}
+		Engine.Step(60);
+
+		MusicManager music = MusicManager.Instance();
+		AudioSource playing = System.Array.Find(music.GetComponents<AudioSource>(), source => source.isPlaying);
+		Assert.Same(music.m_intensity3, playing.clip);
+		Assert.Equal(1f, playing.volume);
+	}
+
+	[Fact]
 	public void NewCampaignStartsAndItsClockRuns()
 	{
 		Boot(true);
@@ -116,8 +153,14 @@ public class StartTests : GameTest
 		Engine.Step(2);
 
 		Assert.Equal(FlowController.eState.MISSION, FlowController.Instance().GetState());
-		Assert.NotNull(Object.FindObjectOfType(typeof(LevelBootup15)));
+		LevelBootup15 boot = Object.FindObjectOfType(typeof(LevelBootup15)) as LevelBootup15;
+		Assert.NotNull(boot);
 		Assert.True(FrontEndStateController.Instance() == null);
+
+		Application.LoadLevel(Application.loadedLevelName);
+		Engine.Step(2);
+		Assert.True(boot == null);
+		Assert.Single(Object.FindObjectsOfType(typeof(LevelBootup15)));
 	}
 
 	private static float TotalInfection()

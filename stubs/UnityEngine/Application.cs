@@ -38,6 +38,12 @@ namespace UnityEngine
 			get { return g_loadedLevelName; }
 		}
 
+		/// <summary>The index of the last level loaded; an additive load leaves it as it was.</summary>
+		public static int loadedLevel
+		{
+			get { return LevelIndex(g_loadedLevelName); }
+		}
+
 		public static bool isLoadingLevel
 		{
 			get { return g_pendingLoads.Count > 0; }
