@@ -54,12 +54,14 @@ static class Program
 				PrintScreen();
 				break;
 			case "quit":
-				return 0;
+				Application.Quit();
+				break;
 			default:
 				Console.WriteLine("unknown command: " + line);
 				break;
 			}
 		}
+		Engine.Quit();
 		return 0;
 	}
 

@@ -163,6 +163,34 @@ public class StartTests : GameTest
 		Assert.Single(Object.FindObjectsOfType(typeof(LevelBootup15)));
 	}
 
+	[Fact]
+	public void SettingsAndBindingsAreKeptFromOneRunToTheNext()
+	{
+		Boot(true);
+		PlayerPreferences.Instance().musicVolume = 0.3f;
+		PlayerPreferences.Instance().sfxVolume = 0.45f;
+		ButtonConfig.Instance().m_players[0].mappingLookup[ButtonConfig.ControlOperation.SelectionUp].input[0].SetControls(KeyCode.W);
+		ButtonConfig.Instance().Save();
+		QualitySettings.SetQualityLevel(2, true);
+		Screen.SetResolution(1600, 900, false);
+		GameObject dialog = new GameObject("QuitDialog");
+		Child(dialog, "MessageLabel").AddComponent<UILabel>();
+		dialog.AddComponent<ConfirmQuitDialog>().SendMessage("OnYesClicked");
+		int frame = Time.frameCount;
+		Engine.Step(10);
+		Assert.Equal(frame + 3, Time.frameCount);
+		Engine.Quit();
+
+		Engine.Reset();
+		Boot(true);
+		Assert.Equal(0.3f, PlayerPreferences.Instance().musicVolume);
+		Assert.Equal(0.45f, PlayerPreferences.Instance().sfxVolume);
+		Assert.Equal(KeyCode.W, ButtonConfig.Instance().m_players[0].mappingLookup[ButtonConfig.ControlOperation.SelectionUp].input[0].m_key);
+		Assert.Equal(2, QualitySettings.GetQualityLevel());
+		Assert.Equal(1600, Screen.width);
+		Assert.Equal(900, Screen.height);
+	}
+
 	private static float TotalInfection()
 	{
 		float total = 0f;

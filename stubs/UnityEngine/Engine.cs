@@ -36,6 +36,12 @@ namespace UnityEngine
 		/// <summary>Set by Application.Quit.</summary>
 		public static bool QuitRequested { get; internal set; }
 
+		/// <summary>The player starts with the settings that it kept at its last quit.</summary>
+		static Engine()
+		{
+			LoadPlayerSettings();
+		}
+
 		/// <summary>Runs one frame: fixed updates and physics, Start, Update, invokes, coroutines, LateUpdate, end of frame, destroys.</summary>
 		public static void Step()
 		{
@@ -74,10 +80,10 @@ namespace UnityEngine
 			Compact();
 		}
 
-		/// <summary>Runs n frames.</summary>
+		/// <summary>Runs n frames, or up to the one that ends with Application.Quit.</summary>
 		public static void Step(int frames)
 		{
-			for (int i = 0; i < frames; ++i)
+			for (int i = 0; i < frames && !QuitRequested; ++i)
 			{
 				Step();
 			}
@@ -111,8 +117,27 @@ namespace UnityEngine
 			Application.Reset();
 			Resources.Reset();
 			PlayerPrefs.Reset();
-			Screen.SetResolution(1280, 720, false);
-			QualitySettings.SetQualityLevel(3, false);
+			LoadPlayerSettings();
+		}
+
+		/// <summary>What the player does at quit: OnApplicationQuit to every active script, then its quality level, its resolution and the PlayerPrefs written.</summary>
+		public static void Quit()
+		{
+			Broadcast("OnApplicationQuit", null);
+			PlayerPrefs.SetFloat("UnityGraphicsQuality", QualitySettings.GetQualityLevel());
+			PlayerPrefs.SetFloat("Screenmanager Resolution Width", Screen.width);
+			PlayerPrefs.SetFloat("Screenmanager Resolution Height", Screen.height);
+			PlayerPrefs.SetFloat("Screenmanager Is Fullscreen mode", Screen.fullScreen ? 1.0f : 0.0f);
+			PlayerPrefs.Save();
+		}
+
+		/// <summary>The quality level and resolution that the player stored at its last quit, as Unity's player keeps them.</summary>
+		static void LoadPlayerSettings()
+		{
+			int width = (int)PlayerPrefs.GetFloat("Screenmanager Resolution Width", 1280.0f);
+			int height = (int)PlayerPrefs.GetFloat("Screenmanager Resolution Height", 720.0f);
+			Screen.SetResolution(width, height, PlayerPrefs.GetFloat("Screenmanager Is Fullscreen mode", 0.0f) != 0.0f);
+			QualitySettings.SetQualityLevel((int)PlayerPrefs.GetFloat("UnityGraphicsQuality", 3.0f), false);
 		}
 
 		/// <summary>A key (or mouse button, KeyCode.Mouse0...) goes down for the next frame and up the frame after.</summary>
