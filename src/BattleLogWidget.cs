@@ -211,8 +211,8 @@ class BattleLogWidget : MonoBehaviour
 
     bool CheckSoldiers()
     {
-        // Soldier checks return early once Time.time passes m_timeToCheckSoldier.
-        if (Time.time > m_timeToCheckSoldier)
+        // Soldier checks return early until Time.time passes m_timeToCheckSoldier.
+        if (Time.time < m_timeToCheckSoldier)
         {
             return false;
         }

@@ -2104,7 +2104,7 @@ public class GlobeLocationData : MonoBehaviour
 
     /// <summary>
     /// Can only lower the level and never raise it. Reaching zero ends zompod status and cuts
-    /// feeding. Note that m_infectionLevel itself is not assigned here.
+    /// feeding.
     /// </summary>
     public void SetInfectionLevelFromMission(float newLevel)
     {       
@@ -2112,6 +2112,7 @@ public class GlobeLocationData : MonoBehaviour
         {
             return;
         }
+        m_infectionLevel = newLevel;
 
         if(newLevel <= 0f)
         {

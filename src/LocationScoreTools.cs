@@ -125,13 +125,12 @@ public class LocationScoreTools
 		{
 			GlobeDataController gdc = GlobeDataController.Instance();
 			List<GlobeLocationData> locations = gdc.GetLocations();
+			m_infectedLocations.Clear();
 			foreach( GlobeLocationData location in locations )
 			{
 				if ( location.IsLinkedToZomPod() ||
 					location.IsOutbreakWaitingOrInProgress() )
 				{
-					// The list is never cleared, so each further pass appends the same locations
-					// again; duplicates do not change the minimum angle.
 					m_infectedLocations.Add(location);
 				}
 			}

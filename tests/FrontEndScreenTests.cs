@@ -403,11 +403,11 @@ public class FrontEndScreenTests : GameTest
 		BattleLogWidget widget = log.AddComponent<BattleLogWidget>();
 		SoldierData soldier = SoldierRoster.Instance().m_soldiers[0];
 		widget.QueueTickerText("Alpha is back.", heli);
-		widget.QueueTickerText("Bob can train.", soldier);
+		soldier.AwardXP(1500);
 
 		FEScreenManager.Instance().PushScreen("BattleLog");
 		StepUntil(() => label.GetComponent<UILabel>().text == "Alpha is back.");
-		StepUntil(() => label.GetComponent<UILabel>().text == "Bob can train.");
+		StepUntil(() => label.GetComponent<UILabel>().text == "TEXT_Soldier_To_Train");
 		Click(Find(ticker, "GotoButton"));
 		Assert.Same(soldier, FrontEndStateController.Instance().GetSelectedSoldier());
 		Assert.True(FEScreenManager.Instance().IsScreenOnStack("SoldierTrainingScreen"));

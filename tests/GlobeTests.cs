@@ -485,6 +485,22 @@ public class GlobeTests : GameTest
 	}
 
 	[Fact]
+	public void NukedZompodsNoLongerCountAsInfectionWhenPotentialOutbreakSitesAreScored()
+	{
+		Boot(10);
+		StepUntil(() => OutbreakDataController.Instance().GetNumPotentialOutbreakLocations() == 0, 150);
+		LocationScoreTools.ScoreLocationsByInfectionDistance score = OutbreakPressureControl.Instance().GetComponent<PotentialOutbreakControl>().m_params.m_infectionDistanceScore;
+		List<GlobeLocationData> sites = Cities();
+		score.ReduceToBestLocations(ref sites);
+		Assert.True(sites.Count < 10);
+
+		new List<GlobeLocationData>(OutbreakDataController.Instance().GetZompodLocations()).ForEach(z => z.Nuke());
+		sites = Cities();
+		score.ReduceToBestLocations(ref sites);
+		Assert.Equal(10, sites.Count);
+	}
+
+	[Fact]
 	public void ReachingDoomsdayLosesTheStageAndShowsTheFailedResults()
 	{
 		Boot(10, links => GameStateDataController.Instance().m_stages[0].GetComponentsInChildren<GlobalOutbreakState>(true)[0].m_startDoomsdayDays = 0.01f);

@@ -138,6 +138,8 @@ public class MissionTests : GameTest
 		FrontEndStateController.Instance().StartMission();
 		Engine.Step();
 		CurrentMissionResults results = CurrentMissionResults.Instance();
+		GlobeLocationData city = CurrentMissionSetup.Instance().GetLocation();
+		city.Infect();
 		results.AddSoldierResult(squad[0], -0.1f, 50, 0, 0, 0, 0.0f);
 		results.AddSoldierResult(squad[1], 0.5f, 50, 1, 0, 0, 0.2f);
 		results.MissionFinished(new ExterminationResults(0.8f, 0.0f), true);
@@ -153,6 +155,7 @@ public class MissionTests : GameTest
 		Engine.Step();
 
 		Assert.True(squad[0].IsDead());
+		Assert.False(city.IsInfected());
 		Assert.DoesNotContain(squad[0], SoldierRoster.Instance().m_soldiers);
 		Assert.Equal(0, CurrentMissionSetup.Instance().GetNumSoldiers());
 		Assert.Null(results.m_modeResults);
