@@ -60,9 +60,12 @@ public class InfectionNodeDataPool : MonoBehaviour
 	
 	public InfectionNodeData CreateInfection( int linkID, float speed, float startHealth, int startLocationID, Vector3 startCoords, int targetLocationID, Vector3 targetCoords, bool createdByZomPod )
 	{
-		// linkID is not used. Returns a node from the first free slot; if the pool is full, Init
-		// is called on null.
+		// linkID is not used. Returns a node from the first free slot, or null if the pool is full.
 		InfectionNodeData node = CreateInfection();
+		if( node == null )
+		{
+			return null;
+		}
 		node.Init( speed, startHealth, startLocationID, startCoords, targetLocationID, targetCoords, createdByZomPod );	
 		return node;
 	}

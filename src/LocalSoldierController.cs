@@ -139,13 +139,13 @@ class LocalSoldierController : MonoBehaviour
     }
 
     /// <summary>
-    /// Revive state is not checked, so this is true as soon as every soldier is dead.
+    /// A dead soldier still counts until his revive is abandoned on the revive panel.
     /// </summary>
     public bool AreAllDeadAndNotRevivable()
     {
         for (int i = 0; i < m_soldiers.Count; i++)
         {
-            if (!m_soldiers[i].IsDead())
+            if (!m_soldiers[i].IsDead() || !m_soldiers[i].shownRevive)
                 return false;
         }
         return true;

@@ -37,8 +37,9 @@ public class ResultsWidget_PlayerResources : MonoBehaviour
 			CurrentMissionResults results	= CurrentMissionResults.Instance();
 			MissionRewards rewards			= CurrentMissionSetup.Instance().m_rewards;
 
-			// Pickup rewards count only if the team extracted; otherwise the bonus keeps its value
-			// from an earlier enable, since it is never reset here.
+			// Pickup rewards count only if the team extracted.
+			m_bonusCredits					= 0;
+			m_bonusResearch					= 0;
 			if ( CurrentMissionResults.Instance().m_teamExtracted )
 			{
 				m_bonusCredits				= results.GetCreditsFromPickups();

@@ -66,6 +66,18 @@ public class GlobeTests : GameTest
 		Assert.Contains(Cities(), l => l.IsInfected() && l.GetCurrentPopulation() < l.GetStartPopulation() - 0.02f);
 	}
 
+	[Fact]
+	public void AFullNodePoolLeavesTheLinkWithoutANewNode()
+	{
+		GlobeLocationLinkData[] links = Boot(10);
+		for (int i = 0; i < InfectionNodeDataPool.Instance().GetMaxNumNodes(); ++i)
+		{
+			links[0].CreateInfectionNode(0, 1, 1f, 0.01f, false);
+		}
+
+		Assert.False(links[0].CreateInfectionNode(0, 1, 1f, 0.01f, false));
+	}
+
 	/// <summary>Location 10, at the pole, of the given type.</summary>
 	private static GlobeLocationData Site(GlobeLocationData.eLocationType type)
 	{

@@ -257,6 +257,9 @@ public class MissionTests : GameTest
 		Assert.True(FEFlowController.Instance().IsAtState("Playing"));
 
 		LocalSoldierController.Instance().GetSoldierHealth(0).Suicide();
+		Engine.Step(100);
+		Assert.True(FEFlowController.Instance().IsAtState("Playing"));
+		LocalSoldierController.Instance().SoldierNotRevived(0);
 		Engine.Step(80);
 		Assert.True(FEFlowController.Instance().IsAtState("Playing"));
 		Engine.Step(20);
@@ -332,6 +335,10 @@ public class MissionTests : GameTest
 		Assert.Equal("Done", fsm.ActiveStateName);
 		Assert.Equal(credits + 750, player.GetNumCredits());
 		Assert.Equal(research + 3, player.GetNumResearchPoints());
+
+		widget.SetActive(false);
+		widget.SetActive(true);
+		Assert.Equal("+3", widget.transform.Find("CODE_BonusResearchPoints").GetComponent<UILabel>().text);
 	}
 
 	[Fact]
