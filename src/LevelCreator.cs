@@ -596,6 +596,10 @@ public class LevelCreator : MonoBehaviour
 		{
 			controller = new GameObject("EnemyUpdateController").AddComponent<EnemyUpdateController>();
 		}
+		if (ZombieEnemyController.Instance() == null)
+		{
+			new GameObject("ZombieEnemyController").AddComponent<ZombieEnemyController>();
+		}
 		foreach (WorldGridBlock room in m_rooms)
 		{
 			int count = Mathf.Min(Mathf.RoundToInt(room.m_spec.m_maxNumEnemies * m_spec.m_enemyCoverage), room.GetOverridenMaxNumEnemies());

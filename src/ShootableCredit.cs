@@ -16,13 +16,13 @@ class ShootableCredit : MonoBehaviour
     }
 
     /// <summary>
-    /// Hides the credit and then starts its death animation.
+    /// Starts the credit's death animation and then hides it.
     /// </summary>
     private void OnKilled(bool killedByPlayer)
     {
-        gameObject.SetActive(false);
-
         PlayDeathAnimation();
+
+        gameObject.SetActive(false);
     }
 
     private void PlayDeathAnimation()

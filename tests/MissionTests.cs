@@ -85,6 +85,7 @@ public class MissionTests : GameTest
 		Assert.Equal(2, grid.m_civilianHideouts.Count);
 		Assert.Equal(2, Object.FindObjectsOfType(typeof(Civilian)).Length);
 		Assert.Equal(2, ZomPodController.Instance().GetTotalNumZomPods());
+		Assert.True(ZombieEnemyController.Instance() != null);
 		Assert.Equal(grid.m_playerSpawnBlocks[0], grid.m_blockJoins[0].m_blockA);
 	}
 

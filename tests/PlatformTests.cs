@@ -137,12 +137,15 @@ public class PlatformTests : GameTest
 		GameObject creditObject = Child(credits.gameObject, "Credit");
 		creditObject.AddComponent<CanBeShotByPlayer>();
 		ShootableCredit credit = creditObject.AddComponent<ShootableCredit>();
+		Animation death = Child(creditObject, "Model").AddComponent<Animation>();
+		death.AddClip(new AnimationClip { length = 1.0f }, "Death_SR");
 		credit.m_cameraPosition = Child(credits.gameObject, "CreditCamera").transform;
 		Engine.Step();
 
 		credit.GetComponent<Health>().Damage(Vector3.zero, Vector3.forward, null, 1.0f, true);
 		Engine.Step(2);
 		Assert.False(credit.gameObject.activeSelf);
+		Assert.True(death.IsPlaying("Death_SR"));
 		Assert.Equal(0.2f, Time.timeScale);
 
 		Engine.Step(600);
