@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// StatsData's achievements. None is unlocked on Steam from here: the Steam achievements are
+/// Stands in for the platform's achievements that StatsData unlocks, which are not rebuilt: kept in
+/// memory and logged. None is unlocked on Steam from here: the Steam achievements are
 /// StatsAndAchievements' own, evaluated with their own thresholds from the same game events, which
 /// each call site also sends to it. So an unlock is only kept in g_unlocked and logged the first
 /// time; later calls that re-assert it change nothing.

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// StatsData's leaderboards. The only Steam leaderboard the code names is "Top Scores"
+/// Stands in for the platform's leaderboards that StatsData posts to, which are not rebuilt: kept
+/// in memory and logged. The only Steam leaderboard the code names is "Top Scores"
 /// (StageResultsScreen, through LeaderboardWorker), so none of these boards has a Steam
 /// counterpart: the last score posted to each is kept in g_scores, and the first post to a board
 /// is logged.

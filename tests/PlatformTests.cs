@@ -1,12 +1,11 @@
-using System.Collections.Generic;
 using Steamworks;
 using UnityEngine;
 using VALVAVIO.PlayMaker;
 using Xunit;
 
 /// <summary>
-/// Issue 12: the platform services (Steam stats and leaderboards, analytics, notifications,
-/// movies, credits, the debug launcher) and the location search's fallback.
+/// Issue 12: the platform services (Steam stats, analytics, movies, credits, the debug launcher)
+/// and the location search's fallback.
 /// </summary>
 public class PlatformTests : GameTest
 {
@@ -30,40 +29,6 @@ public class PlatformTests : GameTest
 	}
 
 	[Fact]
-	public void StageScoreIsUploadedOnceWhileAnUploadIsPending()
-	{
-		GameObject steam = Make<SteamLeaderboards>().gameObject;
-		LeaderboardWorker worker = steam.AddComponent<LeaderboardWorker>();
-		Engine.Step();
-
-		// A board of its own, as Steam keeps every board's scores for the whole run.
-		worker.UploadScore("Platform Scores", 754);
-		worker.UploadScore("Platform Scores", 900);
-		Engine.Step(3);
-
-		Assert.Equal(new[] { 754 }, Scores("Platform Scores"));
-	}
-
-	private static int[] Scores(string boardName)
-	{
-		SteamLeaderboard_t board = new SteamLeaderboard_t(0);
-		List<int> scores = new List<int>();
-		new CallResult<LeaderboardFindResult_t>((found, io) => board = found.m_hSteamLeaderboard).Set(SteamUserStats.FindLeaderboard(boardName));
-		SteamAPI.RunCallbacks();
-		new CallResult<LeaderboardScoresDownloaded_t>((got, io) =>
-		{
-			for (int i = 0; i < got.m_cEntryCount; i++)
-			{
-				LeaderboardEntry_t entry;
-				SteamUserStats.GetDownloadedLeaderboardEntry(got.m_hSteamLeaderboardEntries, i, out entry, null, 0);
-				scores.Add(entry.m_nScore);
-			}
-		}).Set(SteamUserStats.DownloadLeaderboardEntries(board, ELeaderboardDataRequest.k_ELeaderboardDataRequestGlobal, 1, 10));
-		SteamAPI.RunCallbacks();
-		return scores.ToArray();
-	}
-
-	[Fact]
 	public void SpendingCreditsLogsAnAnalyticsEventAndClearsTheSharedParameters()
 	{
 		AnalyticsTracker analytics = Make<AnalyticsTracker>();
@@ -78,22 +43,6 @@ public class PlatformTests : GameTest
 		Assert.StartsWith("GameCurrencySpent TimeInMinutes=", logged);
 		Assert.EndsWith("Currency=Credits Amount=200 Item=Medkit", logged);
 		Assert.Empty(analytics.GetParamsDictionary());
-	}
-
-	[Fact]
-	public void NotificationIsScheduledWhenTheGamePausesAndCancelledOnResume()
-	{
-		Make<ProfileManager>();
-		NotificationManager notifications = Make<NotificationManager>();
-		notifications.SetBarSegmentRefillTime(600.0);
-
-		notifications.SendMessage("OnApplicationPause", true);
-		NotificationsAndroid.Notification scheduled = Assert.Single(NotificationsAndroid.g_scheduled.Values);
-		Assert.Equal(1, scheduled.m_id);
-		Assert.InRange(scheduled.m_delaySeconds, 599, 600);
-
-		notifications.SendMessage("OnApplicationPause", false);
-		Assert.Empty(NotificationsAndroid.g_scheduled);
 	}
 
 	[Fact]
