@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Sends m_event to the front-end flow when the back button reaches this screen; disabled, it lets
-/// the button through unanswered.
+/// Sends m_event to the front-end flow when the back button reaches this screen, and uses the key up
+/// for the frame, so that nothing else answers the same press; disabled, it lets the button through
+/// unanswered.
 /// </summary>
 public class SendFlowEventOnBackButton : MonoBehaviour
 {
@@ -13,6 +14,7 @@ public class SendFlowEventOnBackButton : MonoBehaviour
 		if (enabled)
 		{
 			FEFlowController.Instance().SendFlowEvent(m_event);
+			Input.ResetInputAxes();
 		}
 	}
 }

@@ -875,6 +875,7 @@ public class CombatTests : GameTest
 	{
 		GameObject pauseScreen = MissionFlow("PauseScreen");
 		pauseScreen.AddComponent<SendFlowEventOnBackButton>().m_event = "ON_RESUMED";
+		GameObject quit = Hud().transform.parent.parent.Find("QuitDialog").gameObject;
 		GameObject button = Make<OverlayPauseButton>().gameObject;
 		Engine.Step();
 
@@ -888,6 +889,7 @@ public class CombatTests : GameTest
 		Engine.Step();
 		Assert.True(FEFlowController.Instance().IsAtState("Playing"));
 		Assert.False(pauseScreen.activeSelf);
+		Assert.False(quit.activeSelf);
 		Assert.Equal(1.0f, Time.timeScale);
 	}
 

@@ -95,6 +95,13 @@ namespace UnityEngine
 			get { return g_down.Count > 0; }
 		}
 
+		/// <summary>The frame's presses and releases are dropped for the rest of the frame.</summary>
+		public static void ResetInputAxes()
+		{
+			g_down.Clear();
+			g_up.Clear();
+		}
+
 		public static bool GetKey(KeyCode key)
 		{
 			return g_held.Contains(key);
