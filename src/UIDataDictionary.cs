@@ -3,7 +3,9 @@ using UnityEngine;
 
 /// <summary>
 /// Named values for the objects under it: UpdateVariables puts each value on the objects named
-/// after its variable, as the text of a UILabel and as the state of a SimpleStateMachine.
+/// after its variable, as the text of a UILabel and as the state of a SimpleStateMachine. A value
+/// that changes is also sent to them at once, with the variable's name between On and Changed and
+/// without its underscores: Infection_State calls OnInfectionStateChanged(value).
 /// </summary>
 public class UIDataDictionary : MonoBehaviour
 {
@@ -11,7 +13,13 @@ public class UIDataDictionary : MonoBehaviour
 
 	public void SetVariable(string variableName, object value, bool updateNow = false)
 	{
-		m_variables[variableName] = value != null ? value.ToString() : string.Empty;
+		string text = value != null ? value.ToString() : string.Empty;
+		string old;
+		if (!m_variables.TryGetValue(variableName, out old) || old != text)
+		{
+			m_variables[variableName] = text;
+			BroadcastMessage("On" + variableName.Replace("_", "") + "Changed", text, SendMessageOptions.DontRequireReceiver);
+		}
 		if (updateNow)
 		{
 			UpdateVariables();

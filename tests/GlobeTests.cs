@@ -443,6 +443,74 @@ public class GlobeTests : GameTest
 		}
 	}
 
+	/// <summary>The selected location's panel with its parts and their named children, as the mission screen holds it; returns the city part's infection state.</summary>
+	private static SimpleStateMachine StatusPanel()
+	{
+		GameObject status = new GameObject("LocationStatus");
+		status.SetActive(false);
+		status.AddComponent<UIDataDictionary>();
+		GameObject title = Child(status, "Title");
+		Child(title, "CODE_LocationLabel").AddComponent<UILabel>();
+		GameObject types = Child(title, "HELICOPTER_TYPES");
+		for (LocationMissionUtils.eHelicopterTypes type = 0; type < LocationMissionUtils.eHelicopterTypes.NUM_TYPES; ++type)
+		{
+			Child(types, type.ToString());
+		}
+		title.AddComponent<LocationStatusTitleWidget>();
+		GameObject city = Child(status, "CityStatus");
+		city.AddComponent<UIDataDictionary>();
+		GameObject state = Child(city, "CODE_InfectionState");
+		SimpleStateMachine infection = state.AddComponent<SimpleStateMachine>();
+		GameObject threat = Child(Child(state, "INFECTED"), "THREAT_LEVEL");
+		threat.AddComponent<SimpleStateMachine>();
+		foreach (string level in new[] { "1", "2", "3", "DYING" })
+		{
+			Child(threat, level);
+		}
+		Child(state, "UNINFECTED");
+		state.AddComponent<CityStatusInfectedWidget>();
+		GameObject population = Child(city, "POPULATION");
+		Child(population, "CODE_PopulationStatus").AddComponent<UILabel>();
+		GameObject capacity = Child(population, "Capacity");
+		capacity.AddComponent<SimpleStateMachine>();
+		foreach (string size in new[] { "Capacity_Large", "Capacity_Mid", "Capacity_Small" })
+		{
+			GameObject sizeState = Child(capacity, size);
+			Child(sizeState, "CODE_PopulationPercentage").AddComponent<UILabel>();
+			Child(sizeState, "CODE_PopulationSlider").AddComponent<UISprite>();
+		}
+		population.AddComponent<CityStatusPopulationWidget>();
+		city.AddComponent<CityStatusWidget>();
+		Child(status, "SideMission").AddComponent<SideMissionStatusWidget>();
+		Child(status, "Protection").AddComponent<ProtectionCityStatusWidget>();
+		Child(status, "Meteor").AddComponent<MeteorStatusWidget>();
+		Child(status, "Health").AddComponent<CityInfectionHealthWidget>();
+		foreach (Transform part in status.transform)
+		{
+			part.gameObject.AddComponent<ShowHideWidget>();
+		}
+		status.AddComponent<LocationStatusWidget>();
+		status.SetActive(true);
+		return infection;
+	}
+
+	[Fact]
+	public void TheCityPanelSwitchesToInfectedWhenTheShownCityIsInfected()
+	{
+		Boot(10);
+		SimpleStateMachine infection = StatusPanel();
+		GlobeLocationData city = Cities().Find(l => !l.IsInfected() && !l.IsOutbreakWaitingOrInProgress());
+		Engine.Step();
+
+		LocationStatusWidget.Instance().Init(city);
+		Engine.Step(20);
+		Assert.True(infection.IsState("UNINFECTED"));
+
+		city.Infect();
+		Engine.Step(20);
+		Assert.True(infection.IsState("INFECTED"));
+	}
+
 	/// <summary>The mission screen that watches for the end, and a hidden results screen with its twelve stat rows.</summary>
 	private static GameObject ResultsScreen(string name)
 	{
