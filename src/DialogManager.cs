@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Screen-based dialog front; ShowYesNo, ShowContinue and ShowPause open a screen, the other methods only log an error.
+/// Screen-based dialog front; ShowYesNo, ShowContinue and ShowPause open a screen; ShowCharacter opens the
+/// CharacterDialog, found by its screen name but not stacked, as it hides itself, and IsShowing says whether it
+/// is still up; the other methods only log an error.
 /// </summary>
 internal class DialogManager : MonoBehaviour {
 	private static DialogManager g_instance = null;
@@ -26,8 +28,7 @@ internal class DialogManager : MonoBehaviour {
 
 	public bool IsShowing()
 	{
-        Debug.LogError("IsShowing");
-        return false;
+        return FEScreenManager.Instance().GetComponentOnScreen<CharacterDialog>("CharacterDialog").gameObject.activeSelf;
 	}
 
 	public void ShowPause()
@@ -57,7 +58,7 @@ internal class DialogManager : MonoBehaviour {
 
     public void ShowCharacter(string message, bool tickerText = true, float autoContinueAfterTime = 0f)
     {
-        Debug.LogError("ShowCharacter");
+        FEScreenManager.Instance().GetComponentOnScreen<CharacterDialog>("CharacterDialog").Init(message, tickerText, autoContinueAfterTime);
     }
 
     public void ShowCharacterSmall(string message, bool tickerText = true, float autoContinueAfterTime = 0f)

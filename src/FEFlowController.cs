@@ -13,10 +13,14 @@ public class FEFlowController : MonoBehaviour
 	private static FEFlowController g_instance;
 
 	/// <summary>
-	/// From, event, to; ON_MISSION_SCREEN also leads from every front-end state to MissionScreen.
+	/// From, event, to. ON_MISSION_SCREEN also leads from every front-end state to MissionScreen;
+	/// a state takes its first transition for an event, and those come after these, so the start's
+	/// ON_MISSION_SCREEN leads from Initiated to the briefing.
 	/// </summary>
 	private static readonly string[] g_frontEndTransitions =
 	{
+		"Initiated", "ON_MISSION_SCREEN", "StageIntro",
+		"StageIntro", "FINISHED", "MissionScreen",
 		"MissionScreen", "ON_BUILD", "Build",
 		"MissionScreen", "ON_ROSTER", "Roster",
 		"MissionScreen", "ON_RESEARCH", "Research",
@@ -121,6 +125,7 @@ public class FEFlowController : MonoBehaviour
 	private void BuildFrontEndFlow()
 	{
 		AddState("Initiated", null);
+		AddState("StageIntro", "StageIntroScreen", new WaitForStageIntro());
 		AddState("MissionScreen", "MissionScreen");
 		AddState("Build", "BuildScreen");
 		AddState("TowerPurchase", "TowerPurchaseScreen");
@@ -178,6 +183,29 @@ public class FEFlowController : MonoBehaviour
 		for (int i = 0; i < transitions.Length; i += 3)
 		{
 			m_fsm.AddTransition(transitions[i], transitions[i + 1], transitions[i + 2]);
+		}
+	}
+
+	/// <summary>
+	/// Ends once StageIntroScreen has pushed MissionScreen after its briefing; a scene without the
+	/// screen goes on to MissionScreen at once.
+	/// </summary>
+	private class WaitForStageIntro : FsmStateAction
+	{
+		public override void OnEnter()
+		{
+			if (FEScreenManager.Instance().GetComponentOnScreen<StageIntroScreen>("StageIntroScreen") == null)
+			{
+				Finish();
+			}
+		}
+
+		public override void OnUpdate()
+		{
+			if (FEScreenManager.Instance().IsAtScreen("MissionScreen"))
+			{
+				Finish();
+			}
 		}
 	}
 

@@ -107,6 +107,38 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void TheBriefingWaitsForTheAdvisorThenReachesTheMissionScreen()
+	{
+		Boot(true);
+		// The front end loads again, as after a mission; its screens are built before it starts.
+		FlowController.Instance().LoadFrontEnd();
+		Engine.Step();
+		GameObject screens = FEScreenManager.Instance().gameObject;
+		GameObject intro = Child(screens, "StageIntroScreen");
+		intro.SetActive(false);
+		intro.AddComponent<StageIntroScreen>();
+		Make<RandomZomberryRewardWidget>();
+		GameObject dialog = Child(screens, "CharacterDialog");
+		dialog.SetActive(false);
+		UILabel message = Child(dialog, "MessageLabel").AddComponent<UILabel>();
+		UIButtonMessage next = Child(dialog, "ContinueButton").AddComponent<UIButtonMessage>();
+		next.target = dialog;
+		next.functionName = "OnContinueClicked";
+		Child(dialog, "GotoButton");
+		dialog.AddComponent<CharacterDialog>();
+
+		Engine.Step(200);
+		Assert.Equal("TEXT_Number_Of_New_Locations", message.text);
+		Assert.True(FEFlowController.Instance().IsAtState("StageIntro"));
+		Assert.True(UICamera.HostClick(next.gameObject));
+		Engine.Step(100);
+		Assert.Equal("TEXT_Clock_Is_Ticking", message.text);
+		Assert.True(FEFlowController.Instance().IsAtState("MissionScreen"));
+		FEFlowController.Instance().SendFlowEvent("ON_ROSTER");
+		Assert.True(FEFlowController.Instance().IsAtState("Roster"));
+	}
+
+	[Fact]
 	public void PauseStopsTheFrontEndClockAndClosingRestartsIt()
 	{
 		Boot(true);
