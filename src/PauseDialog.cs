@@ -48,6 +48,7 @@ internal class PauseDialog : MonoBehaviour
 
 	private void OnCloseClicked()
 	{
+		FEScreenManager.Instance().RemoveScreen(base.name);
 		GameObjectUtils.SetActiveRecursively(base.gameObject, false);
 	}
 

@@ -177,6 +177,22 @@ public class FrontEndScreenTests : GameTest
 	}
 
 	[Fact]
+	public void ClosingThePauseLeavesTheStackAsItWas()
+	{
+		BootToFrontEnd(0);
+		GameObject pause = Screen(FEScreenManager.Instance().gameObject, "PauseDialog");
+		pause.AddComponent<PauseDialog>();
+		Child(pause, "QuitCampainButton");
+		Child(pause, "CloudButton");
+		Button(pause, "CloseButton", pause, "OnCloseClicked");
+
+		DialogManager.Instance().ShowPause();
+		Click(Find(pause, "CloseButton"));
+		Assert.True(FEScreenManager.Instance().IsAtScreen("MissionScreen"));
+		Assert.False(FEScreenManager.Instance().IsScreenOnStack("PauseDialog"));
+	}
+
+	[Fact]
 	public void RebindingAControlSavesItAndTheSchemeUsesIt()
 	{
 		GameObject screen = Make<SendFlowEventOnBackButton>().gameObject;
