@@ -61,7 +61,9 @@ public class FEScreenManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Goes back down to a screen on the stack, removing those above it, or pushes it.
+	/// Goes back down to a screen on the stack, removing those above it, or pushes it. A screen gone
+	/// back to transitions in again, as the screens draw their data then; the top screen is left as
+	/// it is.
 	/// </summary>
 	public void GoToScreen(string screenName)
 	{
@@ -70,10 +72,15 @@ public class FEScreenManager : MonoBehaviour
 			PushScreen(screenName);
 			return;
 		}
+		if (IsAtScreen(screenName))
+		{
+			return;
+		}
 		while (!IsAtScreen(screenName))
 		{
 			RemoveScreen(m_stack[m_stack.Count - 1], m_stack[m_stack.Count - 2] == screenName);
 		}
+		SendToLayers(FindScreen(screenName), "OnTransitionInStarted");
 	}
 
 	/// <summary>

@@ -286,15 +286,7 @@ public class FrontEndScreenTests : GameTest
 		SoldierData soldier = SoldierRoster.Instance().m_soldiers[0];
 		soldier.AssignToHelicopter(heli.GetID());
 		soldier.MissionFinished(1f, 0, 0, 0);
-		heli.m_capacity = 2;
-		GameObject model = Engine.NewPrefab("Model");
-		model.AddComponent<Animator>();
-		Engine.SetResource("FrontEnd15/SoldierModels/Soldier" + soldier.GetModelID() + "_Level" + soldier.GetModelLevel(), model);
-		GameObject screen = Screen(FEScreenManager.Instance().gameObject, "SquadInventryScreen");
-		Child(screen, "ConfirmButton");
-		SquadInventryScreen squad = screen.AddComponent<SquadInventryScreen>();
-		squad.m_soldiers = new[] { SquadSlot(screen, "Slot0"), SquadSlot(screen, "Slot1") };
-		FrontEndStateController.Instance().SetSelectedHelicopter(heli);
+		SquadInventryScreen squad = SquadScreen(heli, soldier);
 
 		FEFlowController.Instance().SendFlowEvent("ON_SQUAD_INVENTRY");
 		Assert.True(IsState(squad.m_soldiers[0].m_uiRoot, "ASSIGNED"));
@@ -318,6 +310,22 @@ public class FrontEndScreenTests : GameTest
 		Click(Find(squad.m_soldiers[0].m_uiRoot, "UnassignButton"));
 		Assert.False(soldier.IsAssignedToHelicopter(heli.GetID()));
 		Assert.True(IsState(squad.m_soldiers[0].m_uiRoot, "RECRUIT"));
+	}
+
+	[Fact]
+	public void BackFromTheRosterTheSquadScreenShowsTheSoldierJustAssigned()
+	{
+		HelicopterData heli = BootToFrontEnd(0);
+		SquadInventryScreen squad = SquadScreen(heli, SoldierRoster.Instance().m_soldiers[0]);
+		GameObject actions = Find(RosterScreenObject(), "Actions");
+		FEFlowController.Instance().SendFlowEvent("ON_SQUAD_INVENTRY");
+		Assert.True(IsState(squad.m_soldiers[0].m_uiRoot, "RECRUIT"));
+
+		squad.OnSelectSquad();
+		UICamera.HostClick(Find(actions, "AssignButton"));
+		FEFlowController.Instance().SendFlowEvent("ON_DONE");
+		Assert.True(FEScreenManager.Instance().IsAtScreen("SquadInventryScreen"));
+		Assert.True(IsState(squad.m_soldiers[0].m_uiRoot, "ASSIGNED"));
 	}
 
 	[Fact]
@@ -534,6 +542,24 @@ public class FrontEndScreenTests : GameTest
 		Child(dialog, "MessageLabel").AddComponent<UILabel>();
 		Button(dialog, "YesButton", dialog, "OnYesClicked");
 		return dialog;
+	}
+
+	/// <summary>
+	/// The squad screen with two slots, showing the helicopter's squad, with the soldier's model
+	/// among the resources.
+	/// </summary>
+	private static SquadInventryScreen SquadScreen(HelicopterData heli, SoldierData soldier)
+	{
+		heli.m_capacity = 2;
+		GameObject model = Engine.NewPrefab("Model");
+		model.AddComponent<Animator>();
+		Engine.SetResource("FrontEnd15/SoldierModels/Soldier" + soldier.GetModelID() + "_Level" + soldier.GetModelLevel(), model);
+		GameObject screen = Screen(FEScreenManager.Instance().gameObject, "SquadInventryScreen");
+		Child(screen, "ConfirmButton");
+		SquadInventryScreen squad = screen.AddComponent<SquadInventryScreen>();
+		squad.m_soldiers = new[] { SquadSlot(screen, "Slot0"), SquadSlot(screen, "Slot1") };
+		FrontEndStateController.Instance().SetSelectedHelicopter(heli);
+		return squad;
 	}
 
 	private static SquadInventryScreen.SoldierWidgets SquadSlot(GameObject screen, string name)
