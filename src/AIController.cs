@@ -348,6 +348,7 @@ public class AIController : MonoBehaviour {
 	{
 		// Only the start must be visible; the end is simply the nearest waypoint.
 		AIWayPoint f = GetClosestVisibleWayPoint(from);
+		if (f == null) return null;
 		AIWayPoint t = GetClosestWayPoint(to);
 		return AstarRouteBetween(f,t,maxPreferredDistance);
 	}
