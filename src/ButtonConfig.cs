@@ -610,7 +610,7 @@ public class ButtonConfig : MonoBehaviour
             int joystickIndex = 1;
             // The digit right after "Joystick" gives the controller; only one digit is read, so
             // controller 10 and above would be read as 1. If parsing fails, TryParse sets the
-            // index to 0, which the lookup below then indexes at -1.
+            // index to 0, which the lookup below then skips.
             int.TryParse(name.Substring("Joystick".Length, 1), out joystickIndex);
             string indexString = string.Empty;
             if (includeControllerIndex)
@@ -623,7 +623,7 @@ public class ButtonConfig : MonoBehaviour
             string[] joystickNames = Input.GetJoystickNames();
             // Friendly names apply only when a controller is connected at that index and it
             // reports one of these two names; otherwise the raw part of the name is shown.
-            if (joystickNames.Length >= joystickIndex)
+            if (joystickIndex >= 1 && joystickNames.Length >= joystickIndex)
             {
                 if (joystickNames[joystickIndex - 1] == "XBOX 360 For Windows (Controller)" || joystickNames[joystickIndex-1] == "Controller (XBOX 360 For Windows)")
                 {
