@@ -91,14 +91,14 @@ public class Civilian : MonoBehaviour
     }
 	
     /// <summary>
-    /// Drops the follow target yet still marks the state as following, so IsFollowing stays false
-    /// until a target is set.
+    /// Drops the follow target and marks the state as following a path, so the civilian counts as
+    /// rescued while IsFollowing stays false until a target is set.
     /// </summary>
     public void FollowPath()
     {
         m_followObjectComponent.StopFollowing();
         m_followObjectComponent.GetSteering().LookInVelocityDirection();
-        m_state = eState.FOLLOWING_TRANSFORM;
+        m_state = eState.FOLLOWING_PATH;
 
         m_canBeAttackedByEnemy.enabled = true;
         this.gameObject.GetComponent<CanOpenDoors>().enabled = true;
@@ -242,7 +242,8 @@ public class Civilian : MonoBehaviour
     {
         STILL,
         FOLLOWING_TRANSFORM,
-        FIXING_OBJECT
+        FIXING_OBJECT,
+        FOLLOWING_PATH
     }
 
     void SwitchAnimation(eAnimState animState)
