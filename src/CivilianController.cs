@@ -142,8 +142,8 @@ public class CivilianController : MonoBehaviour
                             int numFoundCivilians = GetNumFollowingCivilians();
 
                             // The new civilian is already in this count, so equality means every
-                            // tracked civilian follows.
-                            if (numFoundCivilians == m_civilians.Count)
+                            // living civilian follows.
+                            if (numFoundCivilians == GetNumCiviliansAlive())
                             {
                                 // player has found all civilians
                                 if (m_civilians.Count > 1)
@@ -176,11 +176,11 @@ public class CivilianController : MonoBehaviour
                                 {
                                     // The hint text is filled with how many remain, e.g. 3
                                     // civilians with 1 found gives 2.
-                                    HintBar.Instance().ShowHelp(string.Format(Localization.Get("TEXT_Find_More_Scientist"), m_civilians.Count - numFoundCivilians), 5.0f);
+                                    HintBar.Instance().ShowHelp(string.Format(Localization.Get("TEXT_Find_More_Scientist"), GetNumCiviliansAlive() - numFoundCivilians), 5.0f);
                                 }
                                 else if( HudWidget_HelpMessage.Instance() != null )
                                 {
-                                    HudWidget_HelpMessage.Instance().ShowMessage(string.Format(Localization.Get("TEXT_Find_More_Scientist"), m_civilians.Count - numFoundCivilians), 5.0f);
+                                    HudWidget_HelpMessage.Instance().ShowMessage(string.Format(Localization.Get("TEXT_Find_More_Scientist"), GetNumCiviliansAlive() - numFoundCivilians), 5.0f);
                                 }
                             }
 
