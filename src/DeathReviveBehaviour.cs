@@ -17,6 +17,8 @@ public class DeathReviveBehaviour : MonoBehaviour
 	void OnEnable()
 	{
 		StopAllCoroutines();
+		if ( m_lives <= 0 )
+			m_lives = 3;
 	}
 
 	void OnStartDeathSequence( string animationName )
