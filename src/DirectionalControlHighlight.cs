@@ -58,8 +58,8 @@ public class DirectionalControlHighlight : MonoBehaviour
         if (m_replaceNow)
         {
             m_replaceNow = false;
-            foreach (Transform t in transform)
-            { DestroyImmediate(t.gameObject); }
+            for (int i = transform.childCount - 1; i >= 0; i--)
+            { DestroyImmediate(transform.GetChild(i).gameObject); }
             GameObjectUtils.InstanitateUnderParent(transform, m_replaceWithPrefab);
         }
     }
