@@ -152,7 +152,7 @@ public class DirectionalFrontendControl : MonoBehaviour
         // Otherwise picks the remaining candidate whose centre is closest in viewport space to the
         // lost selection.
         Camera camera = m_selection.transform.FindComponentInParents<Camera>();
-        Vector3 sourcePosition = camera.WorldToViewportPoint(m_selection.bounds.center);
+        Vector3 sourcePosition = camera.WorldToViewportPoint(m_selection.transform.position);
 
         SetUpColliderList(sourcePosition);
         if (colliders.Count == 0)
