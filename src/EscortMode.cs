@@ -86,7 +86,7 @@ public class EscortMode : MonoBehaviour
 			// Each block's route starts from the last path point, or from the player for the first
 			// block, so the segments join into one chain.
 			Vector3		blockEntrance			=	m_path.Count > 0 ? m_path[m_path.Count - 1] : player.transform.position;
-			Vector3		blockExit				=	nextPos;
+			Vector3		blockExit				=	doorPosition - (doorDirection * 2.0f);
 
 			// A* is only run when a straight line is blocked; on failure only the door points are
 			// added, leaving a straight hop the leader may not manage.
@@ -106,8 +106,8 @@ public class EscortMode : MonoBehaviour
 
 			// Two points are added per door, 2 units either side of it along the exit direction,
 			// so the path crosses the doorway straight on.
+			m_path.Add(blockExit);
 			m_path.Add(nextPos);
-			m_path.Add(doorPosition - (doorDirection * 2.0f));
 		}
 
 		// Add the safe point as the finish.
@@ -141,9 +141,9 @@ public class EscortMode : MonoBehaviour
 		if (levelSpec.m_specificCivilians != null &&
 			levelSpec.m_specificCivilians.Count > 0)
 		{
-			// This takes the raw spec count again, so a zero here would leave no entries to index;
+			// This keeps the same minimum of one so every array entry is filled;
 			// civilians past the list's length reuse its first prefab.
-			m_numCivilians				=	levelSpec.m_numEscortees;
+			m_numCivilians				=	Mathf.Max(levelSpec.m_numEscortees, 1);
 
 			for (int i = 0; i < m_numCivilians; ++i)
 			{
