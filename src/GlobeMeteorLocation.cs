@@ -61,7 +61,7 @@ public class GlobeMeteorLocation : MonoBehaviour
 	public void OnMeteorDestroyed(GlobeMeteorLocationData data)
 	{
 		// A meteor that is not destroyed shows no secondary effects.
-		if (data.IsDestroyed() == false)
+		if (m_data.IsDestroyed() == false)
 		{
 			m_secondaryFX.SetState("NONE",false);
 			return;
