@@ -371,7 +371,7 @@ public class GlobeSideMissionDataController : MonoBehaviour
         foreach (var mission in m_unlockMissionSpecs)
         {
             var missionUnlock = mission.GetComponent<GlobeSideMissionUnlockData>();
-            if (missionUnlock != null && missionUnlock.IsAvailable())
+            if (missionUnlock == null || missionUnlock.IsAvailable())
             {
                 return mission;
             }
