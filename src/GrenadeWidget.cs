@@ -6,7 +6,7 @@ class GrenadeWidget : MonoBehaviour
 	GameObject m_goldButton;
 
 	LocalGrenadeLauncher m_launcher = null;
-	int m_numGrenades = 0;
+	int m_numGrenades = -1;
 
 	void Start()
 	{
