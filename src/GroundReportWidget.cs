@@ -61,6 +61,7 @@ internal class GroundReportWidget : MonoBehaviour
 			}
 			return;
 		}
+		GameObjectUtils.SetActiveRecursively(this.m_infectionLevelGO, true);
 		this.m_infectionLevelSlider.value = infectionLevel;
 		// Pod bands: above 0.9 high, above 0.7 medium, above 0.4 low, else weak. A level of
 		// exactly 0.9 falls into medium, since each test is strict.
