@@ -139,8 +139,8 @@ public class GunAmmo : MonoBehaviour
     public void FireShot()
     {
         int ammoBeforeShot = m_ammo;
-        // Integer Random.Range excludes its upper bound.
-        m_ammo -= Random.Range(1, m_bulletsUsedPerFire);
+        // Each fire uses the full per-fire bullet count from the spec.
+        m_ammo -= m_bulletsUsedPerFire;
         // The clip is clamped at zero, and the fired-shot stat counts only the rounds actually
         // removed.
         m_ammo = Mathf.Max(m_ammo, 0);
