@@ -64,7 +64,7 @@ class HealthPackWidget : MonoBehaviour
 	// When the healthpack button is clicked, try and heal your current soldier.
 	void OnClick()
 	{
-		if (LocalSoldierController.Instance().CanApplyHealthPack())
+		if (PlayerData15.Instance().GetNumHealthPacks() > 0 && LocalSoldierController.Instance().CanApplyHealthPack())
 		{
 			// The pack is spent before it is applied, and only when it can be applied.
 			PlayerData15.Instance().SpendHealthPack();
