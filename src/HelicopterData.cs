@@ -284,6 +284,7 @@ public class HelicopterData : MonoBehaviour
 		SigslotController.SendSignal( "OnHelicopterReturningToBase", m_id, m_locationID );
 		m_state 		= eState.RETURNING_TO_BASE;
 		m_locationID 	= -1;
+		m_isCleaningUp	= false;
 	}
 
 	// -----------------------------------------------------------------------------------------
