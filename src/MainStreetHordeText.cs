@@ -25,11 +25,10 @@ public class MainStreetHordeText : MonoBehaviour
 			cityName = PlayerLocationData.Instance().GetCampaignLocationName();
 		}
 
-		// The first localised line is formatted with an empty string, so the player name never
-		// appears in the localised intro.
+		// The first localised line is formatted with the player name.
 		if(BuildSettings.UseLocalisedStrings() == true)
 		{
-			m_text.SetText(string.Format(Localization.Get("TEXT_MainStreet_Intro_1"), string.Empty));
+			m_text.SetText(string.Format(Localization.Get("TEXT_MainStreet_Intro_1"), playerName));
 			m_text.AddText(Localization.Get("TEXT_MainStreet_Intro_2"));
 			m_text.AddText(string.Format(Localization.Get("TEXT_MainStreet_Intro_3"), cityName));
 			m_text.AddText(Localization.Get("TEXT_MainStreet_Intro_4"));
