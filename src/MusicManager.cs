@@ -358,9 +358,8 @@ class MusicManager : MonoBehaviour
 		m_secondarySource.loop = false;
 		m_secondarySource.Play();
 		
-		// Waits on playback time rather than isPlaying, ending when the clip reaches its full
-		// length.
-		while(m_secondarySource.time < m_levelUp.length)
+		// Waits until the clip has finished playing.
+		while(m_secondarySource.isPlaying)
 		{
 			yield return 0;
 		}
@@ -393,6 +392,7 @@ class MusicManager : MonoBehaviour
 		, float timeToChange
 	)
 	{
+		float relativeVolume = targetVolume;
 		targetVolume *= m_musicVolume;
 		
 		if(m_primarySource.clip != clip)
@@ -452,7 +452,7 @@ class MusicManager : MonoBehaviour
 		else
 		{
 			// FadeTo waits for any running transition to finish before starting.
-			StartCoroutine(FadeTo(targetVolume, timeToChange));
+			StartCoroutine(FadeTo(relativeVolume, timeToChange));
 		}
 	}
 	
