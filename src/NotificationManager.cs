@@ -22,8 +22,7 @@ public class NotificationManager : MonoBehaviour
 	private int m_nextNotificationID			= 0;
 	
 	/// <summary>
-	/// Entries are never removed, so every boost ever set is rescheduled on each pause, even after
-	/// its warning time has passed.
+	/// Entries are removed once their warning time has passed; the rest are rescheduled on each pause.
 	/// </summary>
 	private List<BoostNotification> m_boostNotifications = new List<BoostNotification>();
 
@@ -139,6 +138,8 @@ public class NotificationManager : MonoBehaviour
 
 		//------------------------------------------------
 		// Boosts	
+
+		m_boostNotifications.RemoveAll( e => e.expiryWarningTime <= now );
 
 		foreach ( BoostNotification entry in m_boostNotifications )
 		{
