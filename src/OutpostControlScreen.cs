@@ -139,7 +139,8 @@ public class OutpostControlScreen : MonoBehaviour
 		// just select the option
 		else
 		{
-			m_locationStatusWidget.Init(m_helicopter.GetLocationID());
+			if ( m_helicopter != null )
+				m_locationStatusWidget.Init(m_helicopter.GetLocationID());
 			m_helicopterButtons.Init(m_helicopter);
 		}
 	}
@@ -148,7 +149,7 @@ public class OutpostControlScreen : MonoBehaviour
 	{
 		// Another helicopter already on its way blocks this choice; the current helicopter's own
 		// route may still be selected.
-		if(locationData.IsHelicopterOnRoute() && locationData.GetHelicopterID() != m_helicopter.GetID())
+		if(locationData.IsHelicopterOnRoute() && (m_helicopter == null || locationData.GetHelicopterID() != m_helicopter.GetID()))
 		{
 			ContinueDialog.InitScreen(Localization.Get("TEXT_A_Heli_En_Route"), null);
 			FEScreenManager.Instance().PushScreen("ContinueDialog");
