@@ -94,7 +94,10 @@ class PCDragPlayerInput : MonoBehaviour
 				// changes.
 				m_currentPathTime -= NEW_NODE_TIME;
 			}
-			m_controls.m_shootTargetPosition = Vector3.Lerp(m_shootingPath[0], m_shootingPath[1], m_currentPathTime / NEW_NODE_TIME);
+			if(m_shootingPath.Count > 1)
+			{
+				m_controls.m_shootTargetPosition = Vector3.Lerp(m_shootingPath[0], m_shootingPath[1], m_currentPathTime / NEW_NODE_TIME);
+			}
 			m_controls.m_wantsToShoot = true;
 		}
 		else
