@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 using Hashtable = System.Collections.Hashtable;
 
 public class RegionDataFake : MonoBehaviour
@@ -32,9 +33,9 @@ public class RegionDataFake : MonoBehaviour
 	public void WriteRegionData(CSVLogger logger, Transform parent = null)
 	{
 		string parentName = parent == null ? string.Empty : parent.name;
-		// Numbers are written with default formatting and read back with float.Parse, so both
-		// sides use the current culture.
-		logger.WriteLine(this.transform.name + "," + parentName + "," + m_lat + "," + m_long + "," + m_minLatBounds + "," + m_maxLatBounds + "," + m_minLongBounds + "," + m_maxLongBounds);
+		// Numbers are written and read back with float.Parse using the invariant culture on
+		// both sides.
+		logger.WriteLine(this.transform.name + "," + parentName + "," + m_lat.ToString(CultureInfo.InvariantCulture) + "," + m_long.ToString(CultureInfo.InvariantCulture) + "," + m_minLatBounds.ToString(CultureInfo.InvariantCulture) + "," + m_maxLatBounds.ToString(CultureInfo.InvariantCulture) + "," + m_minLongBounds.ToString(CultureInfo.InvariantCulture) + "," + m_maxLongBounds.ToString(CultureInfo.InvariantCulture));
 		for(int i = 0; i < transform.childCount; ++i)
 		{
 			RegionDataFake childData = this.transform.GetChild(i).GetComponent<RegionDataFake>();
@@ -64,12 +65,12 @@ public class RegionDataFake : MonoBehaviour
 		string[] lineTokens = currentLine.Split(',');
 		if(this.gameObject.name == lineTokens[(int)eCsvToken.REGION])
 		{
-			m_lat = float.Parse(lineTokens[(int)eCsvToken.LATITUDE]);
-			m_long = float.Parse(lineTokens[(int)eCsvToken.LONGITUDE]);
-			m_minLatBounds = float.Parse(lineTokens[(int)eCsvToken.MIN_LAT]);
-			m_maxLatBounds = float.Parse(lineTokens[(int)eCsvToken.MAX_LAT]);
-			m_minLongBounds = float.Parse(lineTokens[(int)eCsvToken.MIN_LONG]);
-			m_maxLongBounds = float.Parse(lineTokens[(int)eCsvToken.MAX_LONG]);
+			m_lat = float.Parse(lineTokens[(int)eCsvToken.LATITUDE], CultureInfo.InvariantCulture);
+			m_long = float.Parse(lineTokens[(int)eCsvToken.LONGITUDE], CultureInfo.InvariantCulture);
+			m_minLatBounds = float.Parse(lineTokens[(int)eCsvToken.MIN_LAT], CultureInfo.InvariantCulture);
+			m_maxLatBounds = float.Parse(lineTokens[(int)eCsvToken.MAX_LAT], CultureInfo.InvariantCulture);
+			m_minLongBounds = float.Parse(lineTokens[(int)eCsvToken.MIN_LONG], CultureInfo.InvariantCulture);
+			m_maxLongBounds = float.Parse(lineTokens[(int)eCsvToken.MAX_LONG], CultureInfo.InvariantCulture);
 			// This row has been applied, so read the next row starting from this same node.
 			this.ReadRegionData(reader);
 		}
