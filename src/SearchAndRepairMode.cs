@@ -331,7 +331,7 @@ public class SearchAndRepairMode : MonoBehaviour
 								ViewObjectCamera.Instance().ViewObject(obj.gameObject, options);
 								if(m_giveFreeSentry)
 								{
-										m_engineerState = eEngineerState.UPDATING_FREE_SENTRY;
+										m_engineerState = eEngineerState.MOVING_TO_OBJECT;
 										Debug.LogError("RILEY: deprecated", gameObject);
 								}
 								else
