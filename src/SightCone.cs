@@ -176,7 +176,7 @@ class SightCone : MonoBehaviour
 		Collider[] hits;
 		// Wide cones search a full sphere of the cone length; narrow ones use a sphere centred
 		// half way along the axis, covering from origin to tip.
-		if (m_coneAngle > 180.0f)
+		if (m_coneAngle > 90.0f)
 		{
 			hits = Physics.OverlapSphere( transform.position, m_coneLength, (int)LayerManager.m_playerAttackableLayers);
 		}
