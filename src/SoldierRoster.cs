@@ -130,8 +130,9 @@ internal class SoldierRoster : MonoBehaviour
 		}
 		else
 		{
-			// Loading rebuilds the roster from scratch: existing soldiers are destroyed, IDs
-			// restart at 0 and the full name pool comes back.
+			// Loading rebuilds the roster from scratch: existing soldiers are destroyed, the saved
+			// ID counter is kept and the full name pool comes back.
+			int loadedNextSoldierID = m_nextSoldierID;
 			ClearRoster();
 			PopulateNamesList();
 
@@ -159,6 +160,7 @@ internal class SoldierRoster : MonoBehaviour
 				}
 				profile.Pop();
 			}
+			m_nextSoldierID = Mathf.Max( m_nextSoldierID, loadedNextSoldierID );
 		}
 	}
 
