@@ -241,7 +241,7 @@ public class StatsData : MonoBehaviour
 		
 		
 		// Track leaderboards.
-		Leaderboards.Post(Leaderboards.eLeaderboard.CREDITS_EARNED, money);
+		Leaderboards.Post(Leaderboards.eLeaderboard.CREDITS_EARNED, m_moneyEarned);
 	}
 
 	public void 	OnSpecialWeaponDeployed(DroneSpecialWeapon.eWeaponType weapon)
