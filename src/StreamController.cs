@@ -112,7 +112,19 @@ public class StreamController : MonoBehaviour
 		if (m_initialised)
 		{
 			// The index is cast to uint without a range check and sent directly to Steam.
-			Steamworks.SteamController.TriggerHapticPulse((uint)controllerIndex, leftMotor ? Steamworks.ESteamControllerPad.k_ESteamControllerPad_Left : Steamworks.ESteamControllerPad.k_ESteamControllerPad_Right, durationInMs);
+			StartCoroutine(RumbleRoutine((uint)controllerIndex, leftMotor ? Steamworks.ESteamControllerPad.k_ESteamControllerPad_Left : Steamworks.ESteamControllerPad.k_ESteamControllerPad_Right, durationInMs));
+		}
+	}
+
+	private System.Collections.IEnumerator RumbleRoutine(uint controllerIndex, Steamworks.ESteamControllerPad pad, ushort durationInMs)
+	{
+		// Steam takes the pulse length in microseconds, so long rumbles are repeated each frame.
+		float endTime = Time.unscaledTime + durationInMs / 1000f;
+		while (m_initialised && Time.unscaledTime < endTime)
+		{
+			ushort remainingMicroSec = (ushort)Mathf.Min((endTime - Time.unscaledTime) * 1000000f, ushort.MaxValue);
+			Steamworks.SteamController.TriggerHapticPulse(controllerIndex, pad, remainingMicroSec);
+			yield return null;
 		}
 	}
 
