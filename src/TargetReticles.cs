@@ -105,7 +105,7 @@ class TargetReticles : MonoBehaviour
 			// get a free reticle
 			foreach(GameObject reticle in m_reticlePool)
 			{
-				if(!reticle.GetComponent<Animation>().isPlaying)
+				if(!reticle.GetComponent<Animation>().isPlaying && !m_animQueue.Exists(a => a.m_reticle == reticle))
 				{
 					anim.m_reticle = reticle;
 					break;
