@@ -37,11 +37,11 @@ class TowerPurchaseList : MonoBehaviour
 			delegate(Equipment a, Equipment b)
 			{
 				TowerEquipment aTower = a.GetComponent<TowerEquipment>();
-				// Outposts go first, and when both are outposts the first one wins. Everything
+				// Outposts go first, and when both are outposts they compare equal. Everything
 				// else is ordered by cost.
 				if (aTower.m_towerType == TowerEquipment.eTowerType.OUTPOST)
 				{
-					return -1;
+					return b.GetComponent<TowerEquipment>().m_towerType == TowerEquipment.eTowerType.OUTPOST ? 0 : -1;
 				}
 				TowerEquipment bTower = b.GetComponent<TowerEquipment>();
 				if (bTower.m_towerType == TowerEquipment.eTowerType.OUTPOST)
