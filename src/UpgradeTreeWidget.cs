@@ -73,10 +73,13 @@ class UpgradeTreeWidget : MonoBehaviour
 
         // We need to list the active nodes so that we don't constantly call GetComponentsInChildren<>, which is a very slow function
         List<GameObject> activeNodes = new List<GameObject>();
-        // Hidden nodes are still counted, so they still take part in navigation below.
+        // Hidden nodes are skipped, so they take no part in navigation below.
         for( int i = 0; i < m_numUsedIcons; ++i )
         {
-            activeNodes.Add( m_iconPool[i].gameObject );
+            if ( m_iconPool[i].gameObject.activeSelf )
+            {
+                activeNodes.Add( m_iconPool[i].gameObject );
+            }
         }
         foreach(GameObject activeNode in activeNodes)
         {
