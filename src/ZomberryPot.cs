@@ -229,7 +229,8 @@ public class ZomberryPot : MonoBehaviour
 		}
 		
 		int reward = Mathf.Clamp((int)(m_numForRandomRewards), 0, m_maxNumForRandomReward);
-		--m_numForRandomRewards;
+		if(reward > 0)
+			--m_numForRandomRewards;
 		return reward;
 	}
 	
