@@ -128,8 +128,9 @@ public class ZombieEnemy : MonoBehaviour
 
 		m_attackSpeed *= DifficultySettings.Instance().m_zombieAttackSpeedFactor.Evaluate(scale);
 		m_damagePerSecond *= DifficultySettings.Instance().m_zombieDamageFactor.Evaluate(scale);
-		// Scales the remaining budget of the current attack only; a refill after a rest resets it
-		// to the unscaled m_maxDamagePerAttack.
+		// Scales the per-attack maximum used for refills and the remaining budget of the current
+		// attack.
+		m_maxDamagePerAttack *= DifficultySettings.Instance().m_zombieMaxDamageFactor.Evaluate(scale);
 		m_maxAllowedDamage *= DifficultySettings.Instance().m_zombieMaxDamageFactor.Evaluate(scale);
 		// Clamp after scaling so no difficulty curve pushes speed past m_maxAttackSpeed.
 		m_attackSpeed = Mathf.Min(m_attackSpeed, m_maxAttackSpeed);
