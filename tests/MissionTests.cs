@@ -623,6 +623,7 @@ public class MissionTests : GameTest
 		ExterminationResults results = (ExterminationResults)CurrentMissionResults.Instance().m_modeResults;
 		Assert.Equal(6, results.GetProgress());
 		Assert.Equal(6, results.GetTarget());
+		Assert.Equal(eModeResult.GOLD, results.GetResult(false));
 	}
 
 	[Fact]

@@ -15,8 +15,11 @@ public class SaveTests : GameTest
 		BootCampaign();
 		GlobeLocationData london = GlobeDataController.Instance().GetLocationData(0);
 		london.SetTowerInfectionLevel(0.4f);
-		SoldierData soldier = SoldierRoster.Instance().m_soldiers[0];
+		SoldierRoster roster = SoldierRoster.Instance();
+		SoldierData soldier = roster.m_soldiers[0];
 		soldier.GetStat(eSoldierStat.ARMOR).SetLevel(3);
+		roster.SoldierKilled(roster.m_soldiers[roster.m_soldiers.Count - 1]);
+		int recruited = roster.GetNumSoldiersRecruited();
 		PlayerData15.Instance().SetCredits(250);
 		MakeSaveScreen();
 
@@ -32,10 +35,11 @@ public class SaveTests : GameTest
 		UICamera.HostClick(UI("SaveGameScreen/OnLoadClicked"));
 
 		Assert.Equal(0.4f, london.GetInfectionLevel());
-		SoldierData loaded = SoldierRoster.Instance().m_soldiers[0];
+		SoldierData loaded = roster.m_soldiers[0];
 		Assert.Equal(soldier.GetName(), loaded.GetName());
 		Assert.Equal(3, loaded.GetStatLevel(eSoldierStat.ARMOR));
 		Assert.Equal(250, PlayerData15.Instance().GetNumCredits());
+		Assert.Equal(recruited, roster.GetNumSoldiersRecruited());
 		Assert.True(SaveGameManager.Instance().ManualSave("Again"));
 		Assert.Equal(SavedData(0), SavedData(1));
 		Engine.Step(2);
