@@ -5,7 +5,7 @@ using SimpleAI.Navigation;
 using Xunit;
 
 /// <summary>
-/// Issue 10: the squad, enemies and combat, driven frame by frame on objects built as the
+/// The squad, enemies and combat, driven frame by frame on objects built as the
 /// mission scene and the prefabs hold them.
 /// </summary>
 public class CombatTests : GameTest

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 11: the front-end screens, driven through the flow events and the clicks that UICamera
+/// The front-end screens, driven through the flow events and the clicks that UICamera
 /// delivers, on the data that the start builds.
 /// </summary>
 public class FrontEndScreenTests : GameTest

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 8: the globe's strategy layer, driven by the front-end clock and the UI's handlers.
+/// The globe's strategy layer, driven by the front-end clock and the UI's handlers.
 /// </summary>
 public class GlobeTests : GameTest
 {

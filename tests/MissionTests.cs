@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 9: ground missions, from the front end's start through the level, the modes and the results.
+/// Ground missions, from the front end's start through the level, the modes and the results.
 /// </summary>
 public class MissionTests : GameTest
 {

@@ -4,7 +4,7 @@ using VALVAVIO.PlayMaker;
 using Xunit;
 
 /// <summary>
-/// Issue 12: the platform services (Steam stats, analytics, movies, credits, the debug launcher)
+/// The platform services (Steam stats, analytics, movies, credits, the debug launcher)
 /// and the location search's fallback.
 /// </summary>
 public class PlatformTests : GameTest

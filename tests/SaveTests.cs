@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 6: campaign save slots through the save screen, the quit dialog and the game's own
+/// Campaign save slots through the save screen, the quit dialog and the game's own
 /// autosaves, and signals reaching the data classes' private slots.
 /// </summary>
 public class SaveTests : GameTest

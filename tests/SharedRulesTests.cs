@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 4: the rules that the shared enums, delegates and secure values carry.
+/// The rules that the shared enums, delegates and secure values carry.
 /// </summary>
 public class SharedRulesTests : GameTest
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 7: the start, from the boot scene's object to the front end and a mission.
+/// The start, from the boot scene's object to the front end and a mission.
 /// </summary>
 public class StartTests : GameTest
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 5: the project's own UI components, through the screens and widgets that use them.
+/// The project's own UI components, through the screens and widgets that use them.
 /// </summary>
 public class UiComponentTests : GameTest
 {
