@@ -18,10 +18,9 @@ internal class DoomsdayEffect : MonoBehaviour
 	private void Awake()
 	{
 		this.m_animations = base.gameObject.GetComponentsInChildren<Animation>(true);
-		Animation[] animations = this.m_animations;
-		for (int i = 0; i < animations.Length; i++)
+		for (int i = 0; i < this.m_animations.Length; i++)
 		{
-			Animation animation = animations[i];
+			Animation animation = this.m_animations[i];
 			animation.Stop();
 		}
 		// Animations are stopped and children hidden, so nothing shows until a blip starts.
@@ -50,10 +49,9 @@ internal class DoomsdayEffect : MonoBehaviour
 		{
 			GeneralAudioManager.Instance().StopClip("DoomsdayBlip");
 		}
-		Animation[] animations = this.m_animations;
-		for (int i = 0; i < animations.Length; i++)
+		for (int i = 0; i < this.m_animations.Length; i++)
 		{
-			Animation animation = animations[i];
+			Animation animation = this.m_animations[i];
 			if (animation != null)
 			{
 				animation.Stop();
@@ -67,7 +65,7 @@ internal class DoomsdayEffect : MonoBehaviour
 		float timeToDoomsday = TimeData.Instance().GetTimeToDoomsday();
 		if (timeToDoomsday > 0f)
 		{
-			if (timeToDoomsday < 300f && Time.time > this.m_nextBlipTime)
+			if (timeToDoomsday < TIME_TO_START_BLIP && Time.time > this.m_nextBlipTime)
 			{
 				if (timeToDoomsday > 30f)
 				{
@@ -79,7 +77,7 @@ internal class DoomsdayEffect : MonoBehaviour
 				{
 					// float.MaxValue stops further blip scheduling; the loop runs until the
 					// countdown leaves the window.
-					this.m_nextBlipTime = 3.40282347E+38f;
+					this.m_nextBlipTime = float.MaxValue;
 					base.StopAllCoroutines();
 					base.StartCoroutine(this.PlayAnimationsLooped());
 				}
@@ -91,24 +89,22 @@ internal class DoomsdayEffect : MonoBehaviour
 	{
 		GeneralAudioManager.Instance().PlayClip("DoomsdayBlip", 1f, true);
 		GameObjectUtils.EnableChildren(base.transform, true, true);
-		Animation[] array = this.m_animations;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.m_animations.Length; i++)
 		{
-			Animation anim = array[i];
+			Animation anim = this.m_animations[i];
 			anim.wrapMode = WrapMode.Loop;
 			anim.Rewind();
 			anim.Play();
 		}
 		// Exits once time reaches zero or rises back above 300.
-		while (TimeData.Instance().GetTimeToDoomsday() > 0f && TimeData.Instance().GetTimeToDoomsday() < 300f)
+		while (TimeData.Instance().GetTimeToDoomsday() > 0f && TimeData.Instance().GetTimeToDoomsday() < TIME_TO_START_BLIP)
 		{
 			yield return 0;
 		}
-		Animation[] array2 = this.m_animations;
-		for (int i = 0; i < array2.Length; i++)
+		for (int i = 0; i < this.m_animations.Length; i++)
 		{
-			Animation anim2 = array2[i];
-			anim2.Stop();
+			Animation anim = this.m_animations[i];
+			anim.Stop();
 		}
 		GameObjectUtils.EnableChildren(base.transform, false, true);
 		GeneralAudioManager.Instance().StopClip("DoomsdayBlip");
@@ -119,10 +115,9 @@ internal class DoomsdayEffect : MonoBehaviour
 	{
 		AudioSource source = GeneralAudioManager.Instance().PlayClip("DoomsdayBlip", 0.5f, false);
 		GameObjectUtils.EnableChildren(base.transform, true, true);
-		Animation[] array = this.m_animations;
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < this.m_animations.Length; i++)
 		{
-			Animation anim = array[i];
+			Animation anim = this.m_animations[i];
 			anim.wrapMode = WrapMode.Loop;
 			anim.Rewind();
 			anim.Play();
@@ -132,13 +127,12 @@ internal class DoomsdayEffect : MonoBehaviour
 		{
 			yield return 0;
 		}
-		Animation[] array2 = this.m_animations;
-		for (int i = 0; i < array2.Length; i++)
+		for (int i = 0; i < this.m_animations.Length; i++)
 		{
-			Animation anim2 = array2[i];
-			anim2.wrapMode = WrapMode.Loop;
-			anim2.Rewind();
-			anim2.Stop();
+			Animation anim = this.m_animations[i];
+			anim.wrapMode = WrapMode.Loop;
+			anim.Rewind();
+			anim.Stop();
 		}
 		GameObjectUtils.EnableChildren(base.transform, false, true);
 		yield break;
