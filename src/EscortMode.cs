@@ -444,7 +444,7 @@ public class EscortMode : MonoBehaviour
 				{
 					shortestDistToLeaderFromPlayer		=	1.0f;
 				}
-				else if (Vector3.Dot(leaderWaypoint, leaderPlayer) > 0.0f && leaderPlayer.sqrMagnitude < 20.0f * 20.0f)
+				else if (Vector3.Dot(leaderWaypoint, leaderPlayer) > 0.0f && leaderPlayer.sqrMagnitude < (DISTANCE_THRESHOLD_LEADER_MOVE_WITH_SQUAD * DISTANCE_THRESHOLD_LEADER_MOVE_WITH_SQUAD))
 				{
 					shortestDistToLeaderFromPlayer		=	Vector3.Dot(leaderWaypoint.normalized, leaderPlayer);
 				}
@@ -761,7 +761,7 @@ public class EscortMode : MonoBehaviour
 		}
 
 		Gizmos.color		=	Color.green;
-		Gizmos.DrawWireSphere(m_targetLocation, 6.0f);
+		Gizmos.DrawWireSphere(m_targetLocation, DISTANCE_SQUAD_AUTO_GO_TO_EXIT);
 	}
 
 	/// <summary>

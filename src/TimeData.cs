@@ -207,12 +207,12 @@ public class TimeData : MonoBehaviour
 
 	public float GetVisualSecondsElapsed()
 	{
-		return 30f * m_timePassed;
+		return VISUAL_TIME_MULTIPLIER * m_timePassed;
 	}
 
 	public float GetVisualSecondsToDoomsday()
 	{
-		return 30f * GetTimeToDoomsday();
+		return VISUAL_TIME_MULTIPLIER * GetTimeToDoomsday();
 	}
 
 	/// <summary>
@@ -221,7 +221,7 @@ public class TimeData : MonoBehaviour
 	/// </summary>
 	public static void GetVisualTime( float seconds, out int days, out int hours, out int minutes )
 	{
-		seconds *= 30f;
+		seconds *= VISUAL_TIME_MULTIPLIER;
 		days = Mathf.FloorToInt( seconds * 1.15740739E-05f );
 		seconds -= days * 86400f;
 		hours = Mathf.FloorToInt( seconds * 0.000277777785f );
@@ -231,7 +231,7 @@ public class TimeData : MonoBehaviour
 
 	public static float GetVisualTimeSeconds( float seconds )
 	{
-		return seconds * 30f;
+		return seconds * VISUAL_TIME_MULTIPLIER;
 	}
 
 }
