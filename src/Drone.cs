@@ -53,8 +53,8 @@ internal class Drone : MonoBehaviour
 	{
 		if (Camera.main != null)
 		{
-			Vector3 vector = Camera.main.WorldToViewportPoint(base.transform.position);
-			float droneDistance = Mathf.Abs(vector.x - 0.5f) + Mathf.Abs(vector.y - 0.5f);
+			Vector3 viewportPosition = Camera.main.WorldToViewportPoint(base.transform.position);
+			float droneDistance = Mathf.Abs(viewportPosition.x - 0.5f) + Mathf.Abs(viewportPosition.y - 0.5f);
 			AudioManager.Instance().SetDroneDistance(droneDistance);
 		}
 	}
@@ -68,20 +68,20 @@ internal class Drone : MonoBehaviour
 			return;
 		}
 		Vector3 targetPosition;
-		Vector3 vector;
+		Vector3 direction;
 
 		if (this.m_state == Drone.eState.IDLE)
 		{
-			this.HoverAroundPosition(this.m_targetToFollow.transform.position, this.m_hoverOffset, this.m_targetToFollow.rigidbody.velocity, out targetPosition, out vector);
+			this.HoverAroundPosition(this.m_targetToFollow.transform.position, this.m_hoverOffset, this.m_targetToFollow.rigidbody.velocity, out targetPosition, out direction);
 		}
 		else if (this.m_state == Drone.eState.DROPING_SPECIAL_WEAPON)
 		{
 			targetPosition = this.m_DeployingSpecialWeapon.transform.position + Vector3.up * 2f;
-			Vector3 vector2 = targetPosition - base.transform.position;
-			float magnitude = vector2.magnitude;
+			Vector3 toTarget = targetPosition - base.transform.position;
+			float distance = toTarget.magnitude;
 			// Arrival triggers deployment and returns the drone to idle with a new random hover
 			// offset.
-			if (magnitude < 0.05f)
+			if (distance < 0.05f)
 			{
 				this.m_DeployingSpecialWeapon.SendMessage("OnDeployed");
 				this.m_DeployingSpecialWeapon = null;
@@ -91,25 +91,24 @@ internal class Drone : MonoBehaviour
 				this.m_velocity = Vector3.zero;
 				this.m_state = Drone.eState.IDLE;
 			}
-			vector = vector2 * (1f / magnitude);
-			float d = this.m_speed;
-			base.transform.position = Vector3.MoveTowards(base.transform.position, targetPosition, d * Time.fixedDeltaTime);
+			direction = toTarget * (1f / distance);
+			base.transform.position = Vector3.MoveTowards(base.transform.position, targetPosition, this.m_speed * Time.fixedDeltaTime);
 		}
 		else if (this.m_state == Drone.eState.MOVING_TO_CUSTOM_POINT)
 		{
 			targetPosition = this.m_DeployingSpecialWeapon.transform.position + this.m_customHoverOffset;
-			Vector3 vector2 = targetPosition - base.transform.position;
-			float magnitude = vector2.magnitude;
-			vector = vector2 * (1f / magnitude);
-			float d = this.m_speed * 4f;
-			base.transform.position = Vector3.MoveTowards(base.transform.position, targetPosition, d * Time.fixedDeltaTime);
+			Vector3 toTarget = targetPosition - base.transform.position;
+			float distance = toTarget.magnitude;
+			direction = toTarget * (1f / distance);
+			float speed = this.m_speed * 4f;
+			base.transform.position = Vector3.MoveTowards(base.transform.position, targetPosition, speed * Time.fixedDeltaTime);
 			if (!this.m_DeployingSpecialWeapon.activeInHierarchy)
 			{
 				this.m_state = Drone.eState.IDLE;
 				this.m_DeployingSpecialWeapon = null;
 				this.m_targetPositionOffset = this.m_hoverOffset;
 			}
-			else if (magnitude < 0.05f)
+			else if (distance < 0.05f)
 			{
 				this.m_state = Drone.eState.HOVERING_OVER_CUSTOM_POINT;
 				this.m_DeployingSpecialWeapon = null;
@@ -117,7 +116,7 @@ internal class Drone : MonoBehaviour
 		}
 		else
 		{
-			this.HoverAroundPosition(this.m_DeployingSpecialWeapon.transform.position, this.m_customHoverOffset, Vector3.zero, out targetPosition, out vector);
+			this.HoverAroundPosition(this.m_DeployingSpecialWeapon.transform.position, this.m_customHoverOffset, Vector3.zero, out targetPosition, out direction);
 			if (!this.m_DeployingSpecialWeapon.activeInHierarchy)
 			{
 				this.m_state = Drone.eState.IDLE;
@@ -128,25 +127,25 @@ internal class Drone : MonoBehaviour
 		// The drone is drawn smaller as it climbs: scale 0.8 at height 0 and 0.4 at height 20 or
 		// above.
 		base.transform.localScale = Vector3.one * Mathf.Lerp(this.m_scaleWhenLow, this.m_scaleWhenHigh, Mathf.InverseLerp(0f, 20f, base.transform.position.y));
-		if (vector.sqrMagnitude > 0.01f)
+		if (direction.sqrMagnitude > 0.01f)
 		{
-			Vector3 vector3 = targetPosition - base.transform.position;
-			float magnitude2 = vector3.magnitude;
-			if (magnitude2 > 0.05f)
+			Vector3 toTarget = targetPosition - base.transform.position;
+			float distance = toTarget.magnitude;
+			if (distance > 0.05f)
 			{
 				// The tilt runs from -10° when on target to 45° at 10 units away, around an axis
 				// across the direction of travel, and is smoothed at 10% each step.
-				float num = Mathf.Lerp(-10f, 45f, magnitude2 / 10f);
-				Vector3 axis = Vector3.Cross(Vector3.up, base.transform.InverseTransformDirection(vector3.normalized));
-				this.m_acclerationOrientation = Quaternion.Lerp(this.m_acclerationOrientation, Quaternion.AngleAxis(num, axis), 0.1f);
+				float tiltAngle = Mathf.Lerp(-10f, 45f, distance / 10f);
+				Vector3 axis = Vector3.Cross(Vector3.up, base.transform.InverseTransformDirection(toTarget.normalized));
+				this.m_acclerationOrientation = Quaternion.Lerp(this.m_acclerationOrientation, Quaternion.AngleAxis(tiltAngle, axis), 0.1f);
 				// Heading follows only fairly level travel, with the vertical part removed, so
 				// steep climbs or dives leave the yaw unchanged.
-				if (vector.y < 0.5f)
+				if (direction.y < 0.5f)
 				{
-					vector.y = 0f;
-					Quaternion b = Quaternion.LookRotation(vector);
-					float num2 = Mathf.Lerp(10f, this.m_turnSpeed, magnitude2 / 20f);
-					this.m_directionOrientation = Quaternion.RotateTowards(this.m_directionOrientation, b, num2 * Time.fixedDeltaTime);
+					direction.y = 0f;
+					Quaternion heading = Quaternion.LookRotation(direction);
+					float turnSpeed = Mathf.Lerp(10f, this.m_turnSpeed, distance / 20f);
+					this.m_directionOrientation = Quaternion.RotateTowards(this.m_directionOrientation, heading, turnSpeed * Time.fixedDeltaTime);
 				}
 				base.transform.rotation = this.m_directionOrientation * this.m_acclerationOrientation;
 			}
@@ -161,7 +160,7 @@ internal class Drone : MonoBehaviour
 	private void HoverAroundPosition(Vector3 position, Vector3 baseHoverOffset, Vector3 targetVelocity, out Vector3 targetPosition, out Vector3 direction)
 	{
 		targetPosition = position + this.m_targetPositionOffset;
-		Vector3 vector = targetPosition - base.transform.position;
+		Vector3 toTarget = targetPosition - base.transform.position;
 		this.m_newHoverOffsetTimer -= Time.deltaTime;
 		if (this.m_newHoverOffsetTimer < 0f)
 		{
@@ -173,11 +172,11 @@ internal class Drone : MonoBehaviour
 		// Beyond about 2.2 units the drone speeds up toward the target, from 2 to 10 units per
 		// second as the squared distance reaches 100; nearer than that it drifts while its speed
 		// slowly decays.
-		if (vector.sqrMagnitude > 5f)
+		if (toTarget.sqrMagnitude > 5f)
 		{
-			direction = vector.normalized;
-			float d = Mathf.Lerp(2f, 10f, Mathf.InverseLerp(0f, 100f, vector.sqrMagnitude));
-			this.m_velocity += (direction * d - this.m_velocity) * 0.05f;
+			direction = toTarget.normalized;
+			float speed = Mathf.Lerp(2f, 10f, Mathf.InverseLerp(0f, 100f, toTarget.sqrMagnitude));
+			this.m_velocity += (direction * speed - this.m_velocity) * 0.05f;
 			this.m_velocity *= 0.98f;
 		}
 		else
@@ -201,21 +200,20 @@ internal class Drone : MonoBehaviour
 		// Slots are numbered from 1. The weapon faces away from the player, and the time is
 		// appended to its name so that each copy has a different name.
 		this.m_DeployingSpecialWeapon = (Instantiate(this.m_specialWeapons[slot - 1], position, Quaternion.LookRotation(position - this.m_targetToFollow.transform.position)) as GameObject);
-		GameObject deployingSpecialWeapon = this.m_DeployingSpecialWeapon;
-		deployingSpecialWeapon.name += Time.time;
+		this.m_DeployingSpecialWeapon.name += Time.time;
 		this.m_specialWeaponAmmo[slot - 1]--;
-		DroneSpecialWeapon component = this.m_DeployingSpecialWeapon.GetComponent<DroneSpecialWeapon>();
-		if (component.m_deployType == DroneSpecialWeapon.eDeployType.PLACE_ON_GROUND)
+		DroneSpecialWeapon specialWeapon = this.m_DeployingSpecialWeapon.GetComponent<DroneSpecialWeapon>();
+		if (specialWeapon.m_deployType == DroneSpecialWeapon.eDeployType.PLACE_ON_GROUND)
 		{
 			this.m_state = Drone.eState.DROPING_SPECIAL_WEAPON;
 		}
-		else if (component.m_deployType == DroneSpecialWeapon.eDeployType.HOVER_OVER_POINT)
+		else if (specialWeapon.m_deployType == DroneSpecialWeapon.eDeployType.HOVER_OVER_POINT)
 		{
 			this.m_state = Drone.eState.HOVERING_OVER_CUSTOM_POINT;
 			this.m_customHoverOffset = Vector3.up * 10f - Vector3.forward * 5f + Vector3.right * 2f;
 			this.m_targetPositionOffset = this.m_customHoverOffset;
 		}
-		StatsData.Instance().OnSpecialWeaponDeployed(component.m_weaponType);
+		StatsData.Instance().OnSpecialWeaponDeployed(specialWeapon.m_weaponType);
 		return true;
 	}
 
@@ -225,12 +223,11 @@ internal class Drone : MonoBehaviour
 		{
 			return false;
 		}
-		DroneSpecialWeapon component = this.m_specialWeapons[slot - 1].GetComponent<DroneSpecialWeapon>();
-		if (component.m_deployType == DroneSpecialWeapon.eDeployType.PLACE_ON_GROUND)
+		DroneSpecialWeapon specialWeapon = this.m_specialWeapons[slot - 1].GetComponent<DroneSpecialWeapon>();
+		if (specialWeapon.m_deployType == DroneSpecialWeapon.eDeployType.PLACE_ON_GROUND)
 		{
 			// Ground weapons need a clear half-unit radius on the spawn layers.
-			Collider[] array = Physics.OverlapSphere(position, 0.5f, LayerManager.m_spawnLayers);
-			return array.Length == 0;
+			return Physics.OverlapSphere(position, 0.5f, LayerManager.m_spawnLayers).Length == 0;
 		}
 		return true;
 	}
@@ -269,14 +266,14 @@ internal class Drone : MonoBehaviour
 
 	public int GetTotalAmmo()
 	{
-		int num = 0;
+		int total = 0;
 		for (int i = 0; i < this.m_specialWeapons.Length; i++)
 		{
 			if (this.m_specialWeapons[i] != null)
 			{
-				num += this.m_specialWeaponAmmo[i];
+				total += this.m_specialWeaponAmmo[i];
 			}
 		}
-		return num;
+		return total;
 	}
 }
