@@ -74,15 +74,15 @@ public class Equipment : MonoBehaviour
 		m_level = 0;
 		m_expiryDate = 0f;
 		StartCampaign();
-		EquipmentStat[] componentsInChildren = base.gameObject.GetComponentsInChildren<EquipmentStat>( true );
-		foreach( EquipmentStat equipmentStat in componentsInChildren )
+		EquipmentStat[] stats = base.gameObject.GetComponentsInChildren<EquipmentStat>( true );
+		foreach( EquipmentStat equipmentStat in stats )
 		{
 			equipmentStat.Reset();
 		}
-		ResearchTree15 componentInChildren = base.gameObject.GetComponentInChildren<ResearchTree15>();
-		if( componentInChildren != null )
+		ResearchTree15 researchTree = base.gameObject.GetComponentInChildren<ResearchTree15>();
+		if( researchTree != null )
 		{
-			componentInChildren.Reset();
+			researchTree.Reset();
 		}
 	}
 
@@ -144,8 +144,8 @@ public class Equipment : MonoBehaviour
 			Transform parent = m_researchable.transform.parent;
 			if( parent != null )
 			{
-				Researchable component = parent.GetComponent<Researchable>();
-				if( component != null && component.GetState() == Researchable.eState.UNLOCKED )
+				Researchable parentResearchable = parent.GetComponent<Researchable>();
+				if( parentResearchable != null && parentResearchable.GetState() == Researchable.eState.UNLOCKED )
 				{
 					m_researchable.InstantFinish( true );
 				}

@@ -269,18 +269,18 @@ public class FrontEndStateController : MonoBehaviour
 		// helicopter who are assigned to the mission.
 		int num = 1;
 		SoldierRoster roster = SoldierRoster.Instance();
-		foreach (SoldierData current in roster.m_soldiers)
+		foreach (SoldierData soldier in roster.m_soldiers)
 		{
-			if (current.IsAssignedToHelicopter(selectedHelicopter.GetID()))
+			if (soldier.IsAssignedToHelicopter(selectedHelicopter.GetID()))
 			{
-				if (current.IsAssignedToMission())
+				if (soldier.IsAssignedToMission())
 				{
-					CurrentMissionSetup.Instance().AddSoldier(current);
-					paramsDictionary.Add("Soldier " + num + " Level", current.GetLevel().ToString());
-					paramsDictionary.Add("Soldier " + num + " Health", current.GetHealth().ToString());
-					paramsDictionary.Add("Soldier " + num + " Primary Weapon", current.GetPrimaryWeaponID());
-					paramsDictionary.Add("Soldier " + num + " Secondary Weapon", current.GetSecondaryWeaponID());
-					paramsDictionary.Add("Soldier " + num + " Grenades", current.GetNumGrenades().ToString());
+					CurrentMissionSetup.Instance().AddSoldier(soldier);
+					paramsDictionary.Add("Soldier " + num + " Level", soldier.GetLevel().ToString());
+					paramsDictionary.Add("Soldier " + num + " Health", soldier.GetHealth().ToString());
+					paramsDictionary.Add("Soldier " + num + " Primary Weapon", soldier.GetPrimaryWeaponID());
+					paramsDictionary.Add("Soldier " + num + " Secondary Weapon", soldier.GetSecondaryWeaponID());
+					paramsDictionary.Add("Soldier " + num + " Grenades", soldier.GetNumGrenades().ToString());
 					num++;
 				}
 			}

@@ -18,8 +18,8 @@ internal class HelicopterAssignDialog : MonoBehaviour
 	{
 		this.m_callback = callback;
 		this.m_report.Init(location);
-		UILabel childComponent = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "MessageLabel", true);
-		childComponent.text = message;
+		UILabel messageLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "MessageLabel", true);
+		messageLabel.text = message;
 	}
 
 	private void OnYesClicked()

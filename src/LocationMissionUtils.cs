@@ -237,9 +237,9 @@ public class LocationMissionUtils
             GlobeDataController.Instance().GetLocationData(locationID).OnHelicopterCancelled(helicopter.GetID());
         }
         List<SoldierData> soldiers = SoldierRoster.Instance().m_soldiers;
-        List<SoldierData> list2 = soldiers.FindAll((SoldierData a) => a.IsAssignedToHelicopter(helicopter.GetID()));
+        List<SoldierData> assignedSoldiers = soldiers.FindAll((SoldierData a) => a.IsAssignedToHelicopter(helicopter.GetID()));
         // Only SQUAD helicopters need soldiers; other types are sent even with none assigned.
-        if ((list2.Count == 0) && (helicopter.GetHelicopterType() == HelicopterData.eType.SQUAD))
+        if ((assignedSoldiers.Count == 0) && (helicopter.GetHelicopterType() == HelicopterData.eType.SQUAD))
         {
             return SendHelicopterResult.NoSoldiers;
         }
@@ -247,9 +247,9 @@ public class LocationMissionUtils
         // HelicopterAlreadyEnRoute.
         location.OnHelicopterOnRoute(helicopter.GetID());
         helicopter.SendToMission(location.GetID(), location.GetCoords());
-        foreach (SoldierData data2 in list2)
+        foreach (SoldierData soldier in assignedSoldiers)
         {
-            data2.SendToMission();
+            soldier.SendToMission();
         }
         return SendHelicopterResult.Success;
     }

@@ -46,16 +46,16 @@ internal class OptionsDialog : MonoBehaviour
 	{
 		this.m_callback = callback;
 		this.m_options = options;
-		UILabel childComponent = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "MessageLabel", true);
-		childComponent.text = message;
+		UILabel messageLabel = GameObjectUtils.GetChildComponent<UILabel>(base.transform, "MessageLabel", true);
+		messageLabel.text = message;
 		// Message and buttons are centred: with 3 options the label sits at 4 * 0.5 * 35 = 70 and
 		// the buttons at 35, 0 and -35.
-		float num = (float)(options.Count + 1);
-		float num2 = num * 0.5f * this.m_spacing;
-		Vector3 localPosition = childComponent.transform.localPosition;
-		localPosition.y = num2;
-		childComponent.transform.localPosition = localPosition;
-		num2 -= this.m_spacing;
+		float rows = options.Count + 1;
+		float y = rows * 0.5f * this.m_spacing;
+		Vector3 localPosition = messageLabel.transform.localPosition;
+		localPosition.y = y;
+		messageLabel.transform.localPosition = localPosition;
+		y -= this.m_spacing;
 		for (int i = 0; i < options.Count; i++)
 		{
 			this.m_buttons[i] = (UnityEngine.Object.Instantiate(this.m_optionButtonPrefab) as GameObject);
@@ -63,13 +63,13 @@ internal class OptionsDialog : MonoBehaviour
 			this.m_buttons[i].transform.localScale = Vector3.one;
 			this.m_buttons[i].transform.localRotation = Quaternion.identity;
 			GameObjectUtils.SetActiveRecursively(this.m_buttons[i], true);
-			UIButtonMessage component = this.m_buttons[i].GetComponent<UIButtonMessage>();
+			UIButtonMessage buttonMessage = this.m_buttons[i].GetComponent<UIButtonMessage>();
 			// NGUI sends this name on click, so button i calls OnOptionClickedi.
-			component.functionName = "OnOptionClicked" + i;
-			UILabel componentInChildren = this.m_buttons[i].GetComponentInChildren<UILabel>();
-			componentInChildren.text = options[i];
-			this.m_buttons[i].transform.localPosition = Vector3.up * num2;
-			num2 -= this.m_spacing;
+			buttonMessage.functionName = "OnOptionClicked" + i;
+			UILabel optionLabel = this.m_buttons[i].GetComponentInChildren<UILabel>();
+			optionLabel.text = options[i];
+			this.m_buttons[i].transform.localPosition = Vector3.up * y;
+			y -= this.m_spacing;
 		}
 		// The prefab is hidden again so the template itself never shows or takes clicks.
 		GameObjectUtils.SetActiveRecursively(this.m_optionButtonPrefab, false);

@@ -190,21 +190,21 @@ public class PlayerData15 : MonoBehaviour
 		// Bonus accrues as a fraction of the award, e.g. 3 points with a 0.5 boost adds 1.5,
 		// giving 1 bonus point and leaving 0.5 carried over.
 		m_bonusResearchPointsDelta += num * Instance().GetBoostAmount( eBoostType.RESEARCH_POINTS );
-		int num2 = 0;
+		int bonusPoints = 0;
 
-		// Repeated subtraction moves whole points into num2; a very large boost makes this loop
-		// long.
+		// Repeated subtraction moves whole points into bonusPoints; a very large boost makes this
+		// loop long.
 		while( m_bonusResearchPointsDelta >= 1f )
 		{
-			num2++;
+			bonusPoints++;
 			m_bonusResearchPointsDelta -= 1f;
 		}
 
-		if( num2 > 0 )
+		if( bonusPoints > 0 )
 		{
-			m_totalNumResearchPointsFromBoost += num2;
-			m_numResearchPoints += num2;
-			SigslotController.SendSignal( "OnResearchPointsBoostAwarded", num2 );
+			m_totalNumResearchPointsFromBoost += bonusPoints;
+			m_numResearchPoints += bonusPoints;
+			SigslotController.SendSignal( "OnResearchPointsBoostAwarded", bonusPoints );
 		}
 	}
 
@@ -346,7 +346,7 @@ public class PlayerData15 : MonoBehaviour
 	/// </summary>
 	public float GetBoostAmount( eBoostType type )
 	{
-		float num = 0f;
+		float total = 0f;
 		float currentTimeInDays = CurrentTime.GetCurrentTimeInDays();
 
 		for( int i = m_boosts.Count - 1; i >= 0; i-- )
@@ -357,11 +357,11 @@ public class PlayerData15 : MonoBehaviour
 			}
 			else if( m_boosts[i].boostType == type )
 			{
-				num += m_boosts[i].amount;
+				total += m_boosts[i].amount;
 			}
 		}
 
-		return num;
+		return total;
 	}
 
 	public void AddBonusGrenade( float durationInDays )
