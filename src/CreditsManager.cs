@@ -172,7 +172,7 @@ class CreditsManager: MonoBehaviour
         GameState.Instance().SetFinished();
 
         // Give loadsa ammo
-        PlayerGunManager playerGunMgr = LocalPlayer.Instance().GetComponent<PlayerGunManager>() as  PlayerGunManager;
+        PlayerGunManager playerGunMgr = LocalPlayer.Instance().GetComponent<PlayerGunManager>();
         playerGunMgr.AddAmmoIntoClip(10000);
 
         foreach (ShootableCredit credit in m_credits)

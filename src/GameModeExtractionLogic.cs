@@ -35,7 +35,7 @@ public class GameModeExtractionLogic : MonoBehaviour
         }
 
         // Load up landing sequence
-        PlayerSpawnPoint spawnPoint = m_extractionArea.transform.parent.GetComponentInChildren<PlayerSpawnPoint>() as PlayerSpawnPoint;
+        PlayerSpawnPoint spawnPoint = m_extractionArea.transform.parent.GetComponentInChildren<PlayerSpawnPoint>();
         m_extractionSequence = Instantiate(m_extractionSequence, spawnPoint.transform.position, Quaternion.identity) as GameObject;
         m_pickupComponent = m_extractionSequence.GetComponentInChildren<OspreyPickup>();
 

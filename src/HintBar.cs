@@ -23,8 +23,8 @@ public class HintBar : MonoBehaviour {
 	}
 
 	void Start() {
-		m_text = gameObject.GetComponentInChildren<UILabel>() as UILabel;
-		m_textTicker = gameObject.GetComponentInChildren<UILabelTicker>() as UILabelTicker;
+		m_text = gameObject.GetComponentInChildren<UILabel>();
+		m_textTicker = gameObject.GetComponentInChildren<UILabelTicker>();
 		m_anim = gameObject.animation["SmallPopUpAnim"];
 		KillMessage();
 	}

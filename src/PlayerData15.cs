@@ -293,9 +293,9 @@ public class PlayerData15 : MonoBehaviour
 	{
 		// Amount is captured before the balance changes so the event reports the spend, not the
 		// result.
-		int stockedAmount = (int)num;
+		int stockedAmount = num;
 
-        m_numCredits -= (int)num;
+        m_numCredits -= num;
 
 		Dictionary<string, string> paramsDictionary = AnalyticsTracker.Instance().GetParamsDictionary();
 		paramsDictionary.Add( "TimeInMinutes", TimeData.Instance().GetTotalMinutesPlayed().ToString() );

@@ -38,7 +38,7 @@ public class ReinforcementSoldier : MonoBehaviour
 		m_fallBackPosition = m_startPosition - m_fallbackDirection * 10f;
 		
 		HasFloatingHealthBar healthbar = gameObject.AddComponent<HasFloatingHealthBar>();
-		healthbar.m_prefab = (((GameObject)Resources.Load("Extraction15/UI/CivilianHealthBar")) as GameObject).GetComponent<HudWidget_FloatingHealthBar>();
+		healthbar.m_prefab = ((GameObject)Resources.Load("Extraction15/UI/CivilianHealthBar")).GetComponent<HudWidget_FloatingHealthBar>();
 		healthbar.m_worldPosOffset = new Vector3(0f, 2.5f, 0f);
 	}
 	

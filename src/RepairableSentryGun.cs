@@ -12,7 +12,7 @@ public class RepairableSentryGun : MonoBehaviour {
 	SentryGun m_gun;
 
 	void Awake() {
-		m_gun = gameObject.GetComponentInChildren<SentryGun>() as SentryGun;
+		m_gun = gameObject.GetComponentInChildren<SentryGun>();
 		m_gun.enabled = false;
 
 		m_repairAnimation = gameObject.GetComponentInChildren<Animation>();		

@@ -193,7 +193,7 @@ public class ShootWithRecoil : MonoBehaviour
         if (canBeShotByPlayer)
         {
             float scale = GlobalGunStats.Instance().GetAccuracyDamageScale(bulletDirection, hitObject.transform.position, hitPoint);
-            float dmg = (float)(m_spec.m_damage) * scale;
+            float dmg = m_spec.m_damage * scale;
             float damageDone = canBeShotByPlayer.Damage(hitPoint, hitNormal, m_owningGameObject, dmg, true);
             m_owningGameObject.SendMessage("OnCausedEnemyDamage", damageDone, SendMessageOptions.DontRequireReceiver);
             if (canBeShotByPlayer.IsDead())

@@ -11,8 +11,8 @@ class ShootableCredit : MonoBehaviour
 
     private void Awake()
     {
-        m_health = gameObject.GetComponent<Health>() as Health;
-        m_shotByPlayer = gameObject.GetComponent<CanBeShotByPlayer>() as CanBeShotByPlayer;
+        m_health = gameObject.GetComponent<Health>();
+        m_shotByPlayer = gameObject.GetComponent<CanBeShotByPlayer>();
     }
 
     /// <summary>
