@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 class HealthPackWidget : MonoBehaviour
 {
-	UILabel m_primaryObjectiveLabel;
+	UILabel m_numPacksLabel;
 
 	GameObject m_activeState;
 	GameObject m_inactiveState;
@@ -15,7 +15,7 @@ class HealthPackWidget : MonoBehaviour
 
 	void Awake()
 	{
-		m_primaryObjectiveLabel = GameObjectUtils.GetChildComponent<UILabel>(transform, "NumLabel", true);
+		m_numPacksLabel = GameObjectUtils.GetChildComponent<UILabel>(transform, "NumLabel", true);
 
 		m_activeState = GameObjectUtils.FindChildGameObject( transform, "FirstAid_Available");
 		m_inactiveState = GameObjectUtils.FindChildGameObject( transform, "FirstAid_Inactive");
@@ -58,7 +58,7 @@ class HealthPackWidget : MonoBehaviour
 
 	void UpdateView()
 	{
-		m_primaryObjectiveLabel.text = "" + PlayerData15.Instance().GetNumHealthPacks();
+		m_numPacksLabel.text = "" + PlayerData15.Instance().GetNumHealthPacks();
 	}
 
 	// When the healthpack button is clicked, try and heal your current soldier.
