@@ -141,10 +141,7 @@ public class EscortMode : MonoBehaviour
 		if (levelSpec.m_specificCivilians != null &&
 			levelSpec.m_specificCivilians.Count > 0)
 		{
-			// This keeps the same minimum of one so every array entry is filled;
-			// civilians past the list's length reuse its first prefab.
-			m_numCivilians				=	Mathf.Max(levelSpec.m_numEscortees, 1);
-
+			// Civilians past the list's length reuse its first prefab.
 			for (int i = 0; i < m_numCivilians; ++i)
 			{
 				if (i < levelSpec.m_specificCivilians.Count)

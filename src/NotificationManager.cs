@@ -22,7 +22,8 @@ public class NotificationManager : MonoBehaviour
 	private int m_nextNotificationID			= 0;
 	
 	/// <summary>
-	/// Entries are removed once their warning time has passed; the rest are rescheduled on each pause.
+	/// Entries are removed once their warning time has passed; the rest are rescheduled on each
+	/// pause.
 	/// </summary>
 	private List<BoostNotification> m_boostNotifications = new List<BoostNotification>();
 

@@ -28,8 +28,8 @@ public class ResourceAllocationPot
         serialiser.Serialise("m_previouslySampled", ref m_previouslySampled);
         serialiser.Pop();
 
-        // After loading, the sampled total is raised to at least the curve value so curve edits do not release
-        // resources twice.
+        // After loading, the sampled total is raised to at least the curve value so curve edits do
+        // not release resources twice.
         if (serialiser.IsReading() && m_previouslySampled > float.Epsilon)
         {
             m_previouslySampled = Mathf.Max(m_previouslySampled, m_allocationOverStage.Evaluate(m_lastSampleTime));
