@@ -60,7 +60,7 @@ public class GlobeProtectionMissionDataController : MonoBehaviour
 		}
 	}
 
-	private GlobeProtectionMissionData GetNextMission()
+	private GlobeProtectionMissionData GetNextMission( float hours )
 	{
 		float remaining = TimeData.Instance().GetTimeToDoomsday();
 		
@@ -92,7 +92,7 @@ public class GlobeProtectionMissionDataController : MonoBehaviour
 		GlobeProtectionMissionData mission = m_missionSpecs[ m_nextMissionIndex ];
 
 		//	Don't allow the user to sign up so close to the end as they haven't a hope of collecting it.
-		if( mission.m_hoursToCollect < ( MathUtils.SecondsToHours( remaining ) + 0.25f ) )
+		if( hours < ( MathUtils.SecondsToHours( remaining ) + 0.25f ) )
 		{		
 			// Advances so the next call starts at the following spec.
 			m_nextMissionIndex++;
@@ -142,7 +142,7 @@ public class GlobeProtectionMissionDataController : MonoBehaviour
 	
 	public bool CreateMission( float hours, int credits, int researchPoints )
 	{
-		GlobeProtectionMissionData mission = GetNextMission();
+		GlobeProtectionMissionData mission = GetNextMission( hours );
 		if( mission == null )
 		{
 			return false;
