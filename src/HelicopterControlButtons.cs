@@ -147,15 +147,6 @@ public class HelicopterControlButtons : MonoBehaviour
 		}
 		
 		// Does helicopter have assigned squads?
-		int locationId = m_helicopterData.GetLocationID();
-		// -1 means no current location; otherwise the old location drops this helicopter before it
-		// leaves.
-		if (locationId != -1)
-		{
-			GlobeLocationData locationData = GlobeDataController.Instance().GetLocationData(locationId);
-			locationData.OnHelicopterCancelled(m_helicopterData.GetID());
-		}
-		
 		SoldierRoster soldierRoster = SoldierRoster.Instance();
 		System.Collections.Generic.List<SoldierData> assignedSquad = new System.Collections.Generic.List<SoldierData>();
 		foreach (SoldierData soldier in soldierRoster.m_soldiers)
@@ -172,6 +163,15 @@ public class HelicopterControlButtons : MonoBehaviour
 			ContinueDialog.InitScreen(Localization.Get("TEXT_No_Soldiers_Assigned"));
 			FEScreenManager.Instance().PushScreen("ContinueDialog");
 			return;
+		}
+
+		int locationId = m_helicopterData.GetLocationID();
+		// -1 means no current location; otherwise the old location drops this helicopter before it
+		// leaves.
+		if (locationId != -1)
+		{
+			GlobeLocationData locationData = GlobeDataController.Instance().GetLocationData(locationId);
+			locationData.OnHelicopterCancelled(m_helicopterData.GetID());
 		}
 
 		// lock the destination location and send it's destination id to the heli

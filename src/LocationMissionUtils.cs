@@ -227,21 +227,19 @@ public class LocationMissionUtils
         {
             return SendHelicopterResult.HelicopterAlreadyEnRoute;
         }
-        int locationID = helicopter.GetLocationID();
-        // -1 means no current location; otherwise the old location is told the helicopter is
-        // cancelled.
-        if (locationID != -1)
-        {
-            // The cancellation happens before the soldier check, so a NoSoldiers result can still
-            // have cancelled the previous assignment.
-            GlobeDataController.Instance().GetLocationData(locationID).OnHelicopterCancelled(helicopter.GetID());
-        }
         List<SoldierData> soldiers = SoldierRoster.Instance().m_soldiers;
         List<SoldierData> assignedSoldiers = soldiers.FindAll((SoldierData a) => a.IsAssignedToHelicopter(helicopter.GetID()));
         // Only SQUAD helicopters need soldiers; other types are sent even with none assigned.
         if ((assignedSoldiers.Count == 0) && (helicopter.GetHelicopterType() == HelicopterData.eType.SQUAD))
         {
             return SendHelicopterResult.NoSoldiers;
+        }
+        int locationID = helicopter.GetLocationID();
+        // -1 means no current location; otherwise the old location is told the helicopter is
+        // cancelled.
+        if (locationID != -1)
+        {
+            GlobeDataController.Instance().GetLocationData(locationID).OnHelicopterCancelled(helicopter.GetID());
         }
         // The location is marked first so a second dispatch to it returns
         // HelicopterAlreadyEnRoute.

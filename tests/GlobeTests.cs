@@ -149,6 +149,7 @@ public class GlobeTests : GameTest
 	{
 		Boot(10);
 		GlobeProtectionMissionDataController missions = GlobeProtectionMissionDataController.Instance();
+		Assert.False(missions.CreateMission(MathUtils.SecondsToHours(TimeData.Instance().GetTimeToDoomsday()) + 1f, 100, 5));
 		Assert.True(missions.CreateMission(0.015f, 100, 5));
 		GlobeLocationData site = missions.GetActiveMission(0);
 		Assert.True(site.IsProtectionMission());
@@ -203,6 +204,11 @@ public class GlobeTests : GameTest
 		Assert.True(target.IsHelicopterOnRoute());
 		StepUntil(() => heli.IsAtLocation(), 20);
 		Assert.True(heli.GetFuel() < heli.m_maxFuel - 0.1f);
+		heli.m_capacity = 1;
+		FrontEndStateController.Instance().SetSelectedLocation(outpost.GetID());
+		actions.DoAction(AvailableGlobeActions.Action.SendTo);
+		Assert.True(target.IsHelicopterOnRoute());
+		heli.m_capacity = 0;
 		Engine.Step();
 		Assert.True(heli.IsEvacuating());
 		Assert.True(heli.IsAttacking());
