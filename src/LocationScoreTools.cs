@@ -212,9 +212,9 @@ public class LocationScoreTools
         // Unlike ReduceToBestLocations there is no -0.1 margin, and an empty list throws on the
         // first index.
         float bestScore = locations[0].GetSortScore() * goodScorePercentage;
-        int count = 0;
-        // With a best score of 0 or below, even the top entry may fail this test, leaving the list
-        // empty.
+        // Counting starts after the top entry, which would fail this test with a best score of 0
+        // or below and leave the list empty.
+        int count = 1;
         while (count < locations.Count && locations[count].GetSortScore() > bestScore)
             count++;
 
