@@ -50,6 +50,11 @@ public class GlobeLocationLinkData
 		HashTableReader r = new HashTableReader( obj as Hashtable );
 		
 		GlobeLocationLinkData data = new GlobeLocationLinkData();
+		// Write keys the saved section by the link's id, so the new link takes its id from that key.
+		foreach( object key in ( obj as Hashtable ).Keys )
+		{
+			data.m_id = int.Parse( (string)key );
+		}
 		data.Serialise( r );
 		return data;
 	}
