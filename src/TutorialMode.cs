@@ -130,7 +130,7 @@ public class TutorialMode : MonoBehaviour
                 else if (!m_extractionLogic.IsPlayerExtracted() || (m_extractionLogic.HasHelicopterTakenOff() && m_extractionLogic.GetTimeSinceHelicopterTakeOff() > 2.5f))
                 {          
                     Debug.Log("KILLING");
-                    // kill soldiers that died                
+                    // the tutorial's own squad leaves the roster, survivors too
                     for (int i = 0; i < CurrentMissionSetup.Instance().GetNumSoldiers(); ++i)
                     {
                         SoldierData soldier = CurrentMissionSetup.Instance().GetSoldier(i);
